@@ -1,0 +1,6 @@
+namespace Seldevex.Core.Domain.Messaging.UI;
+
+/// <summary>
+/// Unlike its neighbours, this record does not derive from UIMessageBase.
+/// </summary>
+public record MailReadStatusChanged(Guid UniqueId);

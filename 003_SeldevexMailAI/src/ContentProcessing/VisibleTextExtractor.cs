@@ -1,0 +1,12 @@
+using HtmlAgilityPack;
+
+namespace Seldevex.Mail.AI.ContentProcessing;
+
+public sealed class VisibleTextExtractor : IVisibleTextExtractor
+{
+    /// <summary>
+    /// A null input is treated as empty, so the result is never built from null.
+    /// </summary>
+    public string Extract(string sanitizedHtml)
+        => MailTextNormalizer.Normalize(HtmlEntity.DeEntitize(sanitizedHtml ?? string.Empty));
+}

@@ -1,0 +1,12 @@
+namespace Seldevex.Agent.Runtime.Plan;
+
+/// <summary>
+/// Used to narrow sender matches.
+/// </summary>
+public enum SenderKind
+{
+    Any,
+    Person,
+    Service,
+    Newsletter,
+}
