@@ -5,11 +5,8 @@ using Seldevex.Core.SourceGeneration.Translator;
 
 namespace Seldevex.Core.Domain
 {
-    [TranslatorGen]
     public partial class Translator
     {
-        public static SeldevexTranslationDictionary Resources { get; set; }
-
         public static string SettingsLinkBrowser_Title => Resources.GetTranslatedString("SettingsLinkBrowser_Title");
         public static string SettingsLinkBrowser_Description => Resources.GetTranslatedString("SettingsLinkBrowser_Description");
         public static string SettingsLinkBrowser_Browser => Resources.GetTranslatedString("SettingsLinkBrowser_Browser");
