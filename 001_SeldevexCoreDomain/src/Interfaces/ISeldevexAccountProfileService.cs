@@ -6,6 +6,11 @@ using Seldevex.Core.Domain.Entities.Shared;
 
 namespace Seldevex.Core.Domain.Interfaces
 {
+    public interface ISeldevexAccountProfileService
+    {
+        Task<SeldevexAccount?> GetActiveAccountAsync();
+    }
+
     /// <summary>
     /// Describes an active Seldevex account session and its generation.
     /// </summary>

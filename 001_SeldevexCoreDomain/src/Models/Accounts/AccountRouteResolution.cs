@@ -1,6 +1,5 @@
 using System;
 using Seldevex.Core.Domain.Entities.Shared;
-using Seldevex.Core.Domain.Models.MailModels;
 
 namespace Seldevex.Core.Domain.Models.Accounts;
 

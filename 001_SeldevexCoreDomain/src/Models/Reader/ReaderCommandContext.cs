@@ -1,5 +1,4 @@
 using Seldevex.Core.Domain.Enums;
-using Seldevex.Core.Domain.Models.Collections;
 
 namespace Seldevex.Core.Domain.Models.Reader;
 

@@ -1,0 +1,9 @@
+namespace Seldevex.Core.Domain.Enums;
+
+public enum CalendarDisplayType
+{
+    Day,
+    WorkWeek,
+    Week,
+    Month,
+}

@@ -1,0 +1,9 @@
+namespace Seldevex.Core.Domain.Enums;
+
+public enum CalendarEventDisplayMode
+{
+    Squeezed,
+    Overlapped,
+    LimitedOverlap,
+    ProtectTitles,
+}

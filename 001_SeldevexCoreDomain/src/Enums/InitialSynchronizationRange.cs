@@ -1,0 +1,10 @@
+namespace Seldevex.Core.Domain.Enums;
+
+public enum InitialSynchronizationRange
+{
+    ThreeMonths,
+    SixMonths,
+    NineMonths,
+    OneYear,
+    Everything,
+}

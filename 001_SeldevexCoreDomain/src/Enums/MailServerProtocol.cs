@@ -1,0 +1,10 @@
+namespace Seldevex.Core.Domain.Enums;
+
+public enum MailServerProtocol
+{
+    Imap,
+    Smtp,
+    Pop3,
+    CalDav,
+    CardDav,
+}

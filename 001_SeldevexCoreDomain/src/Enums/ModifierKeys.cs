@@ -1,0 +1,7 @@
+namespace Seldevex.Core.Domain.Enums;
+
+[Flags]
+public enum ModifierKeys
+{
+    None = 0,
+}

@@ -1,0 +1,5 @@
+namespace Seldevex.Core.Domain.Enums;
+
+public enum SpecialImapProvider
+{
+}

@@ -1,0 +1,5 @@
+namespace Seldevex.Core.Domain.Interfaces;
+
+public interface IInitializeAsync
+{
+}

@@ -1,0 +1,5 @@
+namespace Seldevex.Core.Domain.Models.Authentication;
+
+public class TokenInformationEx
+{
+}

@@ -1,0 +1,5 @@
+namespace Seldevex.Core.Domain.Models.AutoDiscovery;
+
+public class AutoDiscoverySettings
+{
+}

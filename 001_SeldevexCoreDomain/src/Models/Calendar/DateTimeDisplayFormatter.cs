@@ -1,0 +1,31 @@
+using System.Globalization;
+
+namespace Seldevex.Core.Domain.Models.Calendar;
+
+public static class DateTimeDisplayFormatter
+{
+    /// <summary>
+    /// Formats a range of days in the culture's month-day pattern. Within one month the month is
+    /// written once, on the side the pattern puts it ("March 3 - 9", "3 - 9 March").
+    /// </summary>
+    public static string FormatMonthDayRange(DateTime start, DateTime end, CultureInfo culture)
+    {
+        culture ??= CultureInfo.CurrentCulture;
+        var pattern = culture.DateTimeFormat.MonthDayPattern;
+
+        if (start.Year != end.Year || start.Month != end.Month)
+        {
+            return start.ToString(pattern, culture) + " - " + end.ToString(pattern, culture);
+        }
+
+        if (start.Day == end.Day)
+        {
+            return start.ToString(pattern, culture);
+        }
+
+        bool dayFirst = pattern.IndexOf('d') < pattern.IndexOf('M');
+        return dayFirst
+            ? start.Day.ToString(culture) + " - " + end.ToString(pattern, culture)
+            : start.ToString(pattern, culture) + " - " + end.Day.ToString(culture);
+    }
+}

@@ -1,0 +1,6 @@
+namespace Seldevex.Core.Domain.Models.Menus;
+
+public enum MailOperationMenuPlacement
+{
+    Menu,
+}
