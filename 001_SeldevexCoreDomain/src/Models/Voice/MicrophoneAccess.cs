@@ -12,5 +12,10 @@ public enum MicrophoneAccess
     /// NoDevice means no microphone exists, not that permission was refused.
     /// </summary>
     NoDevice,
-    Unavailable
+    Unavailable,
+    Authorized,
+    /// <summary>
+    /// Failed means the capture could not be started although access was not refused.
+    /// </summary>
+    Failed
 }

@@ -1,0 +1,6 @@
+namespace Seldevex.Core.Domain.Interfaces;
+
+public interface IDispatcher
+{
+    Task ExecuteOnUIThread(Action action);
+}

@@ -1,0 +1,8 @@
+using Seldevex.Core.Domain.Models.PushRelay;
+
+namespace Seldevex.Core.Domain.Interfaces;
+
+public interface IPushRelayDeviceIdentityStore
+{
+    Task<PushRelayDeviceIdentity?> LoadAsync(CancellationToken cancellationToken = default);
+}

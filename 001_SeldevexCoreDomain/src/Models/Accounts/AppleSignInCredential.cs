@@ -1,0 +1,3 @@
+namespace Seldevex.Core.Domain.Models.Accounts;
+
+public sealed record AppleSignInCredential(string IdentityToken, string AuthorizationCode, string? GivenName, string? FamilyName);

@@ -1,0 +1,3 @@
+namespace Seldevex.Core.Domain.Models.Voice;
+
+public sealed record MicrophoneDevice(string Id, string Name, bool IsDefault);
