@@ -3,4 +3,6 @@ namespace Seldevex.Core.Domain.Enums;
 public enum AccountIntegrationSource
 {
     Local,
+    Native,
+    ProtocolBased,
 }

@@ -2,4 +2,8 @@ namespace Seldevex.Core.Domain.Enums;
 
 public enum AttendeeStatus
 {
+    NotResponded,
+    Accepted,
+    Tentative,
+    Declined,
 }

@@ -2,4 +2,5 @@ namespace Seldevex.Core.Domain.Enums;
 
 public enum CalendarEventTargetType
 {
+    Single,
 }

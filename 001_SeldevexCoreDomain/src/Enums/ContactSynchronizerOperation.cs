@@ -2,4 +2,7 @@ namespace Seldevex.Core.Domain.Enums;
 
 public enum ContactSynchronizerOperation
 {
+    CreateContact,
+    DeleteContact,
+    UpdateContactListMembers,
 }

@@ -2,5 +2,6 @@ namespace Seldevex.Core.Domain.Enums;
 
 public enum DavServiceKind
 {
+    CalDav,
     CardDav,
 }

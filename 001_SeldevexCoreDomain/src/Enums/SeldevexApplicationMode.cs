@@ -2,4 +2,8 @@ namespace Seldevex.Core.Domain.Enums;
 
 public enum SeldevexApplicationMode
 {
+    Mail,
+    Calendar,
+    Contact,
+    Settings,
 }

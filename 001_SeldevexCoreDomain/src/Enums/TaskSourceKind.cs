@@ -2,4 +2,8 @@ namespace Seldevex.Core.Domain.Enums;
 
 public enum TaskSourceKind
 {
+    Local,
+    CalDav,
+    Outlook,
+    Google,
 }

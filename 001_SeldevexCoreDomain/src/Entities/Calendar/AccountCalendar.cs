@@ -1,0 +1,10 @@
+namespace Seldevex.Core.Domain.Entities.Calendar;
+
+public class AccountCalendar
+{
+    public Guid Id { get; set; }
+    public string RemoteCalendarId { get; set; }
+    public bool IsPrimary { get; set; }
+    public bool IsReadOnly { get; set; }
+    public bool IsSynchronizationEnabled { get; set; }
+}

@@ -1,0 +1,6 @@
+namespace Seldevex.Core.Domain.Entities.Shared;
+
+public class MailAccountPreferences
+{
+    public bool IsSemanticIndexingEnabled { get; set; }
+}

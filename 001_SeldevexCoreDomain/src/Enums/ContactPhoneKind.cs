@@ -1,0 +1,6 @@
+namespace Seldevex.Core.Domain.Enums;
+
+public enum ContactPhoneKind
+{
+    Mobile
+}

@@ -1,0 +1,9 @@
+namespace Seldevex.Core.Domain.Enums;
+
+public enum TaskPriority
+{
+    None,
+    Low,
+    Medium,
+    High
+}

@@ -1,0 +1,6 @@
+namespace Seldevex.Core.Domain.Models.MailItem;
+
+public enum SearchMode
+{
+    Boolean
+}
