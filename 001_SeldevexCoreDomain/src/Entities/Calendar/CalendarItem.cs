@@ -10,6 +10,7 @@ public class CalendarItem
     public string RemoteEventId { get; set; }
     public Guid EventTrackingId { get; set; }
     public string Title { get; set; }
+    public DateTime StartDate { get; set; }
     public DateTime LocalStartDate { get; set; }
     public DateTime LocalEndDate { get; set; }
     public bool IsAllDayEvent { get; set; }

@@ -9,6 +9,12 @@ public class MailItemFolder : IMailItemFolder
     public Guid MailAccountId { get; set; }
     public string RemoteFolderId { get; set; }
     public string FolderName { get; set; }
+
+    /// <summary>
+    /// The name shown for the folder.
+    /// </summary>
+    public string ResolvedDisplayName => FolderName;
+
     public SpecialFolderType SpecialFolderType { get; set; }
     public bool IsSystemFolder { get; set; }
     public bool IsHidden { get; set; }

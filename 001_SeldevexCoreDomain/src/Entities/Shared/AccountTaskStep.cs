@@ -6,6 +6,7 @@ public class AccountTaskStep
 {
     public Guid Id { get; set; }
     public Guid MailAccountId { get; set; }
+    public Guid TaskId { get; set; }
     public TaskSourceKind SourceKind { get; set; }
     public string RemoteId { get; set; }
     public string RemoteVersion { get; set; }
@@ -13,4 +14,5 @@ public class AccountTaskStep
     public bool IsCompleted { get; set; }
     public int Order { get; set; }
     public DateTime CreatedAtUtc { get; set; }
+    public TaskPendingMutation PendingMutation { get; set; }
 }

@@ -8,4 +8,5 @@ public class ContactPhoneNumber
     public Guid ContactId { get; set; }
     public string Number { get; set; }
     public ContactPhoneKind Kind { get; set; }
+    public bool IsPrimary { get; set; }
 }

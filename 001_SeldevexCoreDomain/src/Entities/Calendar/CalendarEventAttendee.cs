@@ -1,0 +1,5 @@
+namespace Seldevex.Core.Domain.Entities.Calendar;
+
+public class CalendarEventAttendee
+{
+}
