@@ -14,8 +14,14 @@ public class AccountTaskList
     public string RemoteVersion { get; set; }
     public string ListDeltaLink { get; set; }
     public string TaskDeltaLink { get; set; }
+    public string DeltaLink { get; set; }
+    public int SortOrder { get; set; }
+    public bool IsDefault { get; set; }
     public bool IsReadOnly { get; set; }
+    public bool HoldsCalendarEvents { get; set; }
     public bool IsSharedCalendarCollection { get; set; }
     public bool IsOutlookDefaultList { get; set; }
     public TaskPendingMutation PendingMutation { get; set; }
+    public DateTime CreatedAtUtc { get; set; }
+    public DateTime ModifiedAtUtc { get; set; }
 }
