@@ -23,7 +23,12 @@ public enum MailContentProjectionProfile
     Translation,
     Inference,
     Preview,
-    Accessibility
+    Accessibility,
+    Dequoted,
+    KnowledgeBase,
+    ReaderPreExplanation,
+    SemanticPreview,
+    Summary
 }
 
 /// <summary>

@@ -25,3 +25,21 @@ public abstract record TemporalPayload
 {
     public double Confidence { get; init; }
 }
+
+public sealed record DeadlineTemporalPayload(TemporalPointPayload Due, DeadlineKind Kind, DeadlineAction Action) : TemporalPayload;
+
+public sealed record EventTemporalPayload(TemporalPointPayload Start, TemporalPointPayload? End) : TemporalPayload;
+
+public sealed record DateRangeTemporalPayload(TemporalPointPayload Start, TemporalPointPayload End) : TemporalPayload;
+
+public sealed record AvailabilityWindowTemporalPayload(TemporalPointPayload Start, TemporalPointPayload End) : TemporalPayload;
+
+public sealed record CoveragePeriodTemporalPayload(TemporalPointPayload Start, TemporalPointPayload End) : TemporalPayload;
+
+public sealed record ExpectedTemporalPayload(TemporalPointPayload At) : TemporalPayload;
+
+public sealed record ExpirationTemporalPayload(TemporalPointPayload At) : TemporalPayload;
+
+public sealed record RenewalTemporalPayload(TemporalPointPayload At) : TemporalPayload;
+
+public sealed record TravelTemporalPayload(TemporalPointPayload Departure, TemporalPointPayload? Arrival) : TemporalPayload;
