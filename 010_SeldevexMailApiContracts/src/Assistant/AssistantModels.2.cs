@@ -78,3 +78,10 @@ public sealed record AssistantRuleCondition(
     [property: JsonPropertyName("op")] string Op,
     [property: JsonPropertyName("value")] string? Value = null,
     [property: JsonPropertyName("ref")] string? Ref = null);
+
+/// <summary>
+/// One action of a rule; Folder is the ref id of the target folder of a move.
+/// </summary>
+public sealed record AssistantRuleAction(
+    [property: JsonPropertyName("type")] string Type,
+    [property: JsonPropertyName("folder")] string? Folder = null);

@@ -58,3 +58,9 @@ public sealed record ReportSignInMethodRequest(
     [Required][StringLength(4096)] string Token);
 
 public sealed record ReportSignInMethodResultDto(string Provider);
+
+/// <summary>The signed-in user an auth result belongs to.</summary>
+public sealed record AuthUserDto(
+    Guid Id,
+    string Email,
+    string? DisplayName);
