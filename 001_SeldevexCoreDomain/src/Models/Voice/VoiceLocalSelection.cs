@@ -24,8 +24,8 @@ public sealed record VoiceLocalSelection(
     /// </summary>
     public int Count => Kind switch
     {
-        AssistantSelectionKind.Mail => Mails.Count,
-        AssistantSelectionKind.Calendar => Events.Count,
+        AssistantSelectionKind.Message => Mails.Count,
+        AssistantSelectionKind.Event => Events.Count,
         AssistantSelectionKind.Task => Tasks.Count,
         AssistantSelectionKind.Contact => Contacts.Count,
         _ => Folder is null ? 0 : 1
@@ -35,10 +35,10 @@ public sealed record VoiceLocalSelection(
     /// Passes empty arrays for the other lists, so they are never null.
     /// </summary>
     public static VoiceLocalSelection ForMails(IReadOnlyList<MailCopy> mails)
-        => new(AssistantSelectionKind.Mail, mails, System.Array.Empty<CalendarItem>(), System.Array.Empty<AccountTask>(), System.Array.Empty<AccountContact>(), null);
+        => new(AssistantSelectionKind.Message, mails, System.Array.Empty<CalendarItem>(), System.Array.Empty<AccountTask>(), System.Array.Empty<AccountContact>(), null);
 
     public static VoiceLocalSelection ForEvents(IReadOnlyList<CalendarItem> events)
-        => new(AssistantSelectionKind.Calendar, System.Array.Empty<MailCopy>(), events, System.Array.Empty<AccountTask>(), System.Array.Empty<AccountContact>(), null);
+        => new(AssistantSelectionKind.Event, System.Array.Empty<MailCopy>(), events, System.Array.Empty<AccountTask>(), System.Array.Empty<AccountContact>(), null);
 
     public static VoiceLocalSelection ForTasks(IReadOnlyList<AccountTask> tasks)
         => new(AssistantSelectionKind.Task, System.Array.Empty<MailCopy>(), System.Array.Empty<CalendarItem>(), tasks, System.Array.Empty<AccountContact>(), null);
