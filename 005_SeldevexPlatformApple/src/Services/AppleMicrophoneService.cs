@@ -276,7 +276,7 @@ namespace Seldevex.Platform.Apple.Services
             return 0;
         }
 
-        private static class CoreAudio
+        private static partial class CoreAudio
         {
             private const string Library = "/System/Library/Frameworks/CoreAudio.framework/CoreAudio";
 
