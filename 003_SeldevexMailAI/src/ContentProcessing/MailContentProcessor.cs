@@ -67,10 +67,10 @@ public sealed partial class MailContentProcessor : IMailContentProcessor
         var contentHash = Convert.ToHexStringLower(SHA256.HashData(Encoding.UTF8.GetBytes(versionedText)));
 
         return new PreparedMailContent(
-            Sender: sender,
+            From: sender,
             Subject: normalizedSubject,
             Body: finalBody,
-            Text: text,
+            CanonicalText: text,
             ContentHash: contentHash,
             WasTruncated: wasTruncated);
     }

@@ -56,7 +56,7 @@ public sealed class MailContentProjectionResult
         // Section order is fixed as main message, then signature, then quoted history. The last
         // two are folded into <details> and only appear when they have segments.
         StringBuilder builder = new("<article class=\"seldevex-reader\">");
-        AppendSection(builder, MailContentSection.PrimaryMessage, translations);
+        AppendSection(builder, MailContentSection.CurrentMessage, translations);
         AppendCollapsibleSection(builder, MailContentSection.Signature, signatureLabel, translations);
         AppendCollapsibleSection(builder, MailContentSection.QuotedHistory, quotedHistoryLabel, translations);
         builder.Append("</article>");

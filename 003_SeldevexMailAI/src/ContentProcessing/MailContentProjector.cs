@@ -74,7 +74,7 @@ public sealed partial class MailContentProjector : IMailContentProjector
 
         var bindings = new List<MailContentSegmentBinding>();
         var state = new ProjectionState();
-        CollectSegments(document.DocumentNode, MailContentSection.Body, bindings, state);
+        CollectSegments(document.DocumentNode, MailContentSection.CurrentMessage, bindings, state);
 
         // Segments are filtered by profile, but bindings keeps every segment, including quoted and
         // signature ones.
@@ -111,11 +111,11 @@ public sealed partial class MailContentProjector : IMailContentProjector
 
     /// <summary>
     /// ReaderPreExplanation, KnowledgeBase and Summary keep every section. Any other profile keeps
-    /// Body only.
+    /// the current message only.
     /// </summary>
     private static bool IncludesSection(MailContentProjectionProfile profile, MailContentSection section)
         => profile is MailContentProjectionProfile.ReaderPreExplanation or MailContentProjectionProfile.KnowledgeBase or MailContentProjectionProfile.Summary ||
-           section is MailContentSection.Body;
+           section is MailContentSection.CurrentMessage;
 
     private static void RemoveDroppedAndHiddenNodes(HtmlNode node)
     {
@@ -271,7 +271,7 @@ public sealed partial class MailContentProjector : IMailContentProjector
 
         // Only body segments whose text starts with a "--" line become Signature. Under non-reader
         // profiles such a segment is then filtered out.
-        if (section == MailContentSection.Body && SignatureDelimiter().IsMatch(StripMarkers(template)))
+        if (section == MailContentSection.CurrentMessage && SignatureDelimiter().IsMatch(StripMarkers(template)))
         {
             section = MailContentSection.Signature;
         }
@@ -374,14 +374,14 @@ public sealed partial class MailContentProjector : IMailContentProjector
     {
         // A non-body section is final. Nested markers cannot change it back to body or switch it
         // between quoted and signature.
-        if (inherited != MailContentSection.Body)
+        if (inherited != MailContentSection.CurrentMessage)
         {
             return inherited;
         }
 
         if (node.Name.Equals("blockquote", StringComparison.OrdinalIgnoreCase) || HasMarker(node, QuotedContainerMarkers))
         {
-            return MailContentSection.Quoted;
+            return MailContentSection.QuotedHistory;
         }
 
         return HasMarker(node, ["signature", "mail-signature", "gmail_signature", "protonmail_signature"])
@@ -400,13 +400,13 @@ public sealed partial class MailContentProjector : IMailContentProjector
     private static MailContentSegmentKind ResolveKind(HtmlNode node, MailContentSection section)
     {
         if (section == MailContentSection.Signature) return MailContentSegmentKind.Signature;
-        if (section == MailContentSection.Quoted) return MailContentSegmentKind.Quotation;
+        if (section == MailContentSection.QuotedHistory) return MailContentSegmentKind.Quote;
         return node.Name.ToLowerInvariant() switch
         {
             "h1" or "h2" or "h3" or "h4" or "h5" or "h6" => MailContentSegmentKind.Heading,
             "li" => MailContentSegmentKind.ListItem,
-            "blockquote" => MailContentSegmentKind.Quotation,
-            "td" or "th" => MailContentSegmentKind.Table,
+            "blockquote" => MailContentSegmentKind.Quote,
+            "td" or "th" => MailContentSegmentKind.TableCell,
             "pre" or "code" => MailContentSegmentKind.Code,
             _ => MailContentSegmentKind.Paragraph,
         };
