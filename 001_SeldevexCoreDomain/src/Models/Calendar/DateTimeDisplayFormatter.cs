@@ -23,9 +23,11 @@ public static class DateTimeDisplayFormatter
             return start.ToString(pattern, culture);
         }
 
+        // "%d" is the bare day; a lone "d" would be read as the short date pattern.
+        var dayFormat = pattern.Contains("dd", StringComparison.Ordinal) ? "dd" : "%d";
         bool dayFirst = pattern.IndexOf('d') < pattern.IndexOf('M');
         return dayFirst
-            ? start.Day.ToString(culture) + " - " + end.ToString(pattern, culture)
-            : start.ToString(pattern, culture) + " - " + end.Day.ToString(culture);
+            ? start.ToString(dayFormat, culture) + " - " + end.ToString(pattern, culture)
+            : start.ToString(pattern, culture) + " - " + end.ToString(dayFormat, culture);
     }
 }
