@@ -26,18 +26,18 @@ public sealed record RelaySocketHello(
 /// <param name="EventId">The relay's event id. Always ack with this exact value.</param>
 /// <param name="Kind">Push generation event kind, e.g. <c>pg.message-added.v1</c>.</param>
 /// <param name="Payload">The event's payload fields.</param>
-/// <param name="WasEncrypted"><c>true</c> when the event arrived end-to-end sealed; <c>false</c> on the
+/// <param name="Encrypted"><c>true</c> when the event arrived end-to-end sealed; <c>false</c> on the
 /// transport-legacy path.</param>
-/// <param name="ReceivedAtUtc">When the socket received the frame.</param>
-/// <param name="IsReplayed"><c>true</c> when the relay re-sent the event after a reconnect gap. Every
+/// <param name="ReceivedAt">When the socket received the frame.</param>
+/// <param name="Replayed"><c>true</c> when the relay re-sent the event after a reconnect gap. Every
 /// handler must be idempotent.</param>
 public sealed record RelaySocketEvent(
     string EventId,
     string Kind,
     IReadOnlyDictionary<string, string> Payload,
-    bool WasEncrypted,
-    DateTimeOffset ReceivedAtUtc,
-    bool IsReplayed = false)
+    bool Encrypted,
+    DateTimeOffset ReceivedAt,
+    bool Replayed = false)
 {
     /// <summary>The client account id carried in the payload's <c>cid</c> entry, or <c>null</c> when the
     /// payload has none.</summary>

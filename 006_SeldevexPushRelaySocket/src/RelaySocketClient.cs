@@ -37,7 +37,25 @@ public enum RelaySocketDisconnectReason
     ServerRequested,
 
     /// <summary>A transport error dropped the connection.</summary>
-    TransportLost,
+    ConnectionLost,
+
+    /// <summary>The relay said <c>restart</c>: it is going down and comes back shortly.</summary>
+    RelayRestarting,
+
+    /// <summary>The relay said <c>replaced</c>: another connection took this device's socket.</summary>
+    Replaced,
+
+    /// <summary>The relay said <c>revoked</c>, or refused the device as revoked.</summary>
+    Revoked,
+
+    /// <summary>The relay said <c>abuse</c>.</summary>
+    Abuse,
+
+    /// <summary>The relay sign-in was lost.</summary>
+    SignInRequired,
+
+    /// <summary>The relay refused the socket for this platform or key.</summary>
+    Refused,
 }
 
 /// <summary>
@@ -51,7 +69,7 @@ public enum RelaySocketDisconnectReason
 /// <param name="Problem">The UI-safe problem when the relay reported one with its close frame.</param>
 public sealed record RelaySocketDisconnection(
     RelaySocketDisconnectReason Reason,
-    bool WillReconnect,
+    bool WillReconnect = false,
     string? ByeReason = null,
     Exception? Error = null,
     PushRelayProblem? Problem = null);

@@ -1,0 +1,6 @@
+namespace Seldevex.PushRelay.Socket.Transport;
+
+public interface IRelayHubConnectionFactory
+{
+    IRelayHubConnection Create(RelayHubConnectionSettings settings);
+}
