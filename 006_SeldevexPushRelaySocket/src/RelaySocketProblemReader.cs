@@ -27,7 +27,7 @@ public static class RelaySocketProblemReader
                     title = ReadString(root, "title");
                     detail = ReadString(root, "detail");
                     reason = ReadString(root, "reason");
-                    if (root.TryGetProperty("retryAfterSeconds", out var seconds) && seconds.TryGetInt32(out var value))
+                    if (root.TryGetProperty("retryAfterSeconds", out var seconds) && seconds.ValueKind == JsonValueKind.Number && seconds.TryGetInt32(out var value))
                     {
                         retryAfterSeconds = value;
                     }
