@@ -89,6 +89,7 @@ internal sealed class Preferences : IPreferencesService
 internal sealed class Capabilities(bool pushRelay) : IPlatformCapabilities
 {
     public bool PushRelay => pushRelay;
+    public bool OAuthLoopbackRedirect => true;
 }
 
 internal sealed class Registration(Guid? deviceId) : IPushRelayRegistrationService
