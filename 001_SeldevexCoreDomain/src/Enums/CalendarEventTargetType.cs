@@ -3,4 +3,5 @@ namespace Seldevex.Core.Domain.Enums;
 public enum CalendarEventTargetType
 {
     Single,
+    Series,
 }

@@ -6,5 +6,5 @@ public enum CalendarItemShowAs
     Tentative,
     Busy,
     OutOfOffice,
-    WorkingElsewhere
+    WorkingElsewhere,
 }

@@ -6,5 +6,5 @@ public enum CalendarItemStatus
     Accepted,
     Tentative,
     Declined,
-    Cancelled
+    Cancelled,
 }

@@ -2,5 +2,8 @@ namespace Seldevex.Core.Domain.Enums;
 
 public enum ContactPhoneKind
 {
-    Mobile
+    Mobile,
+    Home,
+    Work,
+    Other,
 }

@@ -3,4 +3,6 @@ namespace Seldevex.Core.Domain.Enums;
 public enum ContactSourceKind
 {
     LocalAddressBook,
+    ProviderContacts,
+    CardDav,
 }

@@ -3,6 +3,7 @@ namespace Seldevex.Core.Domain.Enums;
 public enum ContactSynchronizerOperation
 {
     CreateContact,
+    UpdateContact,
     DeleteContact,
     UpdateContactListMembers,
 }

@@ -3,5 +3,5 @@ namespace Seldevex.Core.Domain.Enums;
 public enum MailItemType
 {
     Mail,
-    CalendarInvitation
+    CalendarInvitation,
 }

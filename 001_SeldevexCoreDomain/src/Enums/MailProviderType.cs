@@ -4,4 +4,6 @@ public enum MailProviderType
 {
     Gmail,
     Outlook,
+    Office365,
+    IMAP4,
 }

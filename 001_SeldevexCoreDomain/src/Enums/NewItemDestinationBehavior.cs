@@ -1,10 +1,8 @@
 namespace Seldevex.Core.Domain.Enums;
 
-/// <summary>
-/// Where a new item goes when the user does not pick a place.
-/// </summary>
 public enum NewItemDestinationBehavior
 {
+    AlwaysAsk,
     LastUsed,
-    SpecificFolder
+    SpecificFolder,
 }

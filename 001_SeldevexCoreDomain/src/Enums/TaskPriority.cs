@@ -5,5 +5,5 @@ public enum TaskPriority
     None,
     Low,
     Medium,
-    High
+    High,
 }

@@ -9,4 +9,6 @@ public class CalendarEventAttendee
     public string Name { get; set; }
     public string Email { get; set; }
     public AttendeeStatus AttendenceStatus { get; set; }
+    public bool IsOrganizer { get; set; }
+    public bool IsOptionalAttendee { get; set; }
 }

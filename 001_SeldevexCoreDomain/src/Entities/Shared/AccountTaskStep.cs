@@ -13,6 +13,6 @@ public class AccountTaskStep
     public string Title { get; set; }
     public bool IsCompleted { get; set; }
     public int Order { get; set; }
-    public DateTime CreatedAtUtc { get; set; }
+    public DateTime? CreatedAtUtc { get; set; }
     public TaskPendingMutation PendingMutation { get; set; }
 }

@@ -9,7 +9,7 @@ public class ContactEmailAddress
     public bool IsPrimary { get; set; }
 
     /// <summary>
-    /// The form addresses are compared in: trimmed and lower case.
+    /// Trimmed and lower-cased, the form lookups compare.
     /// </summary>
-    public static string Normalize(string address) => address?.Trim().ToLowerInvariant() ?? string.Empty;
+    public static string Normalize(string address) => (address ?? string.Empty).Trim().ToLowerInvariant();
 }

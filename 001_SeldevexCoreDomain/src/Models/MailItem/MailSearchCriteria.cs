@@ -2,27 +2,27 @@ using Seldevex.Core.Domain.Enums;
 
 namespace Seldevex.Core.Domain.Models.MailItem;
 
-public sealed record MailSearchCriteria(
+/// <summary>
+/// What a mail search asks for. Empty holds the defaults of a new search.
+/// </summary>
+public record MailSearchCriteria(
     string Query,
     SearchMode Mode,
     MailSearchScope Scope,
     MailSearchReach Reach,
     string FromText,
     string ToText,
-    DateTime? DateFrom,
-    DateTime? DateTo,
+    DateTimeOffset? DateFrom,
+    DateTimeOffset? DateTo,
     bool HasAttachements,
     MailReadStatusFilter ReadStatus,
     bool FlaggedOnly,
     IReadOnlyList<Guid> FolderIds,
     IReadOnlyList<Guid> AccountIds)
 {
-    public MailSenderKind SenderKind { get; init; }
+    public MailSenderKind SenderKind { get; init; } = MailSenderKind.All;
 
-    /// <summary>
-    /// Criteria that match every mail.
-    /// </summary>
     public static MailSearchCriteria Empty { get; } = new(
-        string.Empty, default, MailSearchScope.CurrentFolder, default, string.Empty, string.Empty,
-        null, null, false, MailReadStatusFilter.All, false, [], []);
+        string.Empty, SearchMode.Simple, MailSearchScope.CurrentFolder, MailSearchReach.DownloadedOnly,
+        string.Empty, string.Empty, null, null, false, MailReadStatusFilter.All, false, [], []);
 }

@@ -34,7 +34,8 @@ public static class TaskFields
     {
         var cleaned = (categories ?? [])
             .Where(category => !string.IsNullOrWhiteSpace(category))
-            .Select(category => category.Trim())
+            .Select(category => category.Trim().Replace(CategorySeparator.ToString(), string.Empty, StringComparison.Ordinal).Trim())
+            .Where(category => category.Length > 0)
             .Distinct(StringComparer.OrdinalIgnoreCase)
             .ToList();
 
@@ -95,5 +96,7 @@ public static class TaskFields
     private static IReadOnlyList<string> SplitCategories(string categories)
         => string.IsNullOrWhiteSpace(categories)
             ? []
-            : categories.Split(CategorySeparator, StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries);
+            : categories.Split(CategorySeparator, StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries)
+                        .Distinct(StringComparer.OrdinalIgnoreCase)
+                        .ToList();
 }

@@ -1,0 +1,10 @@
+namespace Seldevex.Core.Domain.Enums;
+
+public enum FolderOperation
+{
+    MarkAllAsRead,
+    Empty,
+    Rename,
+    Pin,
+    UnPin,
+}

@@ -1,0 +1,12 @@
+namespace Seldevex.Core.Domain.Enums;
+
+public enum MailFilterConditionOperator
+{
+    Equals,
+    NotEquals,
+    Contains,
+    NotContains,
+    DoesNotContain,
+    StartsWith,
+    EndsWith
+}

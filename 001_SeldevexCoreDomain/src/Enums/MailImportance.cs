@@ -1,0 +1,8 @@
+namespace Seldevex.Core.Domain.Enums;
+
+public enum MailImportance
+{
+    Low,
+    Normal,
+    High
+}

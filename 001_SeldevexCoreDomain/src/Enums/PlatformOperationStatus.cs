@@ -1,0 +1,8 @@
+namespace Seldevex.Core.Domain.Enums;
+
+public enum PlatformOperationStatus
+{
+    Success,
+    Failed,
+    Cancelled,
+}

@@ -1,0 +1,7 @@
+namespace Seldevex.Core.Domain.Enums;
+
+public enum SearchMode
+{
+    Simple,
+    Boolean,
+}

@@ -1,6 +1,0 @@
-namespace Seldevex.Core.Domain.Models.MailItem;
-
-public enum SearchMode
-{
-    Boolean
-}
