@@ -2,4 +2,6 @@ namespace Seldevex.Core.Domain.Enums;
 
 public enum CalendarEventTargetType
 {
+    Single,
+    Series,
 }

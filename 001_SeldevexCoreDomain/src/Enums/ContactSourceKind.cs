@@ -2,4 +2,7 @@ namespace Seldevex.Core.Domain.Enums;
 
 public enum ContactSourceKind
 {
+    LocalAddressBook,
+    ProviderContacts,
+    CardDav,
 }
