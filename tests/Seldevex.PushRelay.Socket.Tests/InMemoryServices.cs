@@ -84,6 +84,22 @@ internal sealed class Preferences : IPreferencesService
     }
 
     public event EventHandler<string>? PreferenceChanged;
+
+    // The application's other preferences, which the relay socket does not read.
+    public bool AreNewMailNotificationsEnabled { get; set; }
+    public bool AreQuietHoursEnabled { get; set; }
+    public bool AreCalendarRemindersEnabled { get; set; }
+    public bool AreTaskRemindersEnabled { get; set; }
+    public bool IsVoiceAutoConfirmEnabled { get; set; }
+    public bool IsWorkingHoursEnabled => false;
+    public TimeSpan WorkingHourStart => TimeSpan.FromHours(9);
+    public TimeSpan WorkingHourEnd => TimeSpan.FromHours(17);
+    public string AiDefaultTranslationLanguageCode => "en";
+    public Guid? DefaultNewEventCalendarId => null;
+    public Guid? LastUsedTaskListId => null;
+    public NewItemDestinationBehavior ContactCreationBehavior => default;
+    public Guid? LastUsedContactAddressBookId => null;
+    public Guid? SpecificContactAddressBookId => null;
 }
 
 internal sealed class Capabilities(bool pushRelay) : IPlatformCapabilities
