@@ -6,7 +6,6 @@ public enum MailFilterConditionOperator
     NotEquals,
     Contains,
     NotContains,
-    DoesNotContain,
     StartsWith,
-    EndsWith
+    EndsWith,
 }
