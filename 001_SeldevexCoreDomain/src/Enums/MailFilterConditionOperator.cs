@@ -1,0 +1,11 @@
+namespace Seldevex.Core.Domain.Enums;
+
+public enum MailFilterConditionOperator
+{
+    Equals,
+    NotEquals,
+    Contains,
+    NotContains,
+    StartsWith,
+    EndsWith,
+}
