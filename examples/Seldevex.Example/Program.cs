@@ -2,3 +2,4 @@
 using Seldevex.Example;
 
 await Part005.RunAsync();
+await Part006.RunAsync();
