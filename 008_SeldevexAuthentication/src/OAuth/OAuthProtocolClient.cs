@@ -578,7 +578,7 @@ namespace Seldevex.Authentication.OAuth
                     "The token response is not valid JSON.",
                     statusCode: (int)response.StatusCode,
                     retryable: true,
-                    ex);
+                    inner: ex);
             }
 
             if (parsed == null || string.IsNullOrWhiteSpace(parsed.AccessToken))

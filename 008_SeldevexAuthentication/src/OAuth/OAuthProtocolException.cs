@@ -6,7 +6,7 @@ namespace Seldevex.Authentication.OAuth;
 /// Exception that carries the RFC 6749 <c>error</c> code, HTTP status and a
 /// transient/fatal distinction.
 /// </summary>
-public sealed class OAuthProtocolException(string message, string? oauthError, int? statusCode, bool isTransient, Exception? innerException = null) : Exception(message, innerException)
+public sealed class OAuthProtocolException(string message, string? oauthError = null, int? statusCode = null, bool retryable = false, Exception? inner = null) : Exception(message, inner)
 {
     /// <summary>RFC 6749 <c>error</c> code, e.g. <c>invalid_client</c>.</summary>
     public string? OAuthError { get; } = oauthError;
@@ -15,5 +15,5 @@ public sealed class OAuthProtocolException(string message, string? oauthError, i
     public int? StatusCode { get; } = statusCode;
 
     /// <summary>True when the failure may succeed on retry.</summary>
-    public bool IsTransient { get; } = isTransient;
+    public bool IsTransient { get; } = retryable;
 }

@@ -1,0 +1,98 @@
+using System;
+
+namespace Seldevex.Authentication.OAuth;
+
+/// <summary>
+/// Reads an authorization response (RFC 6749 §4.1.2, RFC 9207) that came back to a redirect.
+/// </summary>
+public static class OAuthAuthorizationCallback
+{
+    /// <summary>
+    /// Returns the authorization code, or throws <see cref="OAuthSignInException"/> when the
+    /// response does not belong to this sign-in or carries an OAuth error.
+    /// </summary>
+    /// <param name="response">The query of the redirect, without '?', or the whole redirect URI
+    /// when <paramref name="isAbsoluteRedirect"/> is set.</param>
+    /// <param name="issuer">The issuer the sign-in was started with; when given, an <c>iss</c>
+    /// parameter in the response must name it.</param>
+    public static string ReadCode(string response, bool isAbsoluteRedirect, string expectedState, string? issuer)
+    {
+        var query = response ?? string.Empty;
+        if (isAbsoluteRedirect)
+        {
+            if (!Uri.TryCreate(query, UriKind.Absolute, out var redirect))
+            {
+                throw new OAuthSignInException(OAuthSignInFailureKind.InvalidResponse,
+                                               "The sign-in redirect is not a valid address.",
+                                               null);
+            }
+
+            query = redirect.Query;
+        }
+
+        if (query.StartsWith('?')) query = query[1..];
+
+        string? state = null;
+        string? code = null;
+        string? error = null;
+        string? responseIssuer = null;
+
+        // Each name is unescaped with '+' read as space, and only its first occurrence counts.
+        foreach (var pair in query.Split('&', StringSplitOptions.RemoveEmptyEntries))
+        {
+            var separator = pair.IndexOf('=');
+            var name = Uri.UnescapeDataString((separator < 0 ? pair : pair[..separator]).Replace('+', ' '));
+            var value = separator < 0 ? string.Empty : Uri.UnescapeDataString(pair[(separator + 1)..].Replace('+', ' '));
+
+            switch (name)
+            {
+                case "state" when state is null:
+                    state = value;
+                    break;
+                case "code" when code is null:
+                    code = value;
+                    break;
+                case "error" when error is null:
+                    error = value;
+                    break;
+                case "iss" when responseIssuer is null:
+                    responseIssuer = value;
+                    break;
+            }
+        }
+
+        // State first: a response without this sign-in's state, error responses included, is
+        // not this sign-in's answer.
+        if (!string.Equals(state, expectedState, StringComparison.Ordinal))
+        {
+            throw new OAuthSignInException(OAuthSignInFailureKind.InvalidResponse,
+                                           "The sign-in response does not belong to this sign-in.",
+                                           null);
+        }
+
+        // RFC 9207: an iss that names another issuer means the response came from another server
+        // (mix-up attack), whatever else it says.
+        if (issuer is not null && responseIssuer is not null && !OAuthProtocolClient.IssuerEquals(responseIssuer, issuer))
+        {
+            throw new OAuthSignInException(OAuthSignInFailureKind.InvalidResponse,
+                                           "The sign-in response came from a different issuer.",
+                                           null);
+        }
+
+        if (!string.IsNullOrWhiteSpace(error))
+        {
+            throw new OAuthSignInException(OAuthSignInFailureKind.ProviderError,
+                                           $"The sign-in was refused ({error}).",
+                                           null);
+        }
+
+        if (string.IsNullOrWhiteSpace(code))
+        {
+            throw new OAuthSignInException(OAuthSignInFailureKind.InvalidResponse,
+                                           "The sign-in response has no authorization code.",
+                                           null);
+        }
+
+        return code;
+    }
+}
