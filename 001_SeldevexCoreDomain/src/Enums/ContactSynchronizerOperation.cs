@@ -1,0 +1,8 @@
+namespace Seldevex.Core.Domain.Enums;
+
+public enum ContactSynchronizerOperation
+{
+    CreateContact,
+    DeleteContact,
+    UpdateContactListMembers,
+}
