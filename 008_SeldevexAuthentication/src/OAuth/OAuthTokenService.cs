@@ -52,14 +52,14 @@ public sealed class OAuthTokenService : IOAuthTokenService
     /// </summary>
     /// <exception cref="OAuthGrantInvalidException">No grant is stored, or the server refused it.</exception>
     /// <exception cref="OAuthTransientException">The issuer could not be reached.</exception>
-    public Task<string> GetAccessTokenAsync(Guid key, CancellationToken cancellationToken = default)
-        => GetTokenAsync(key, force: false, cancellationToken);
+    public Task<string> GetAccessTokenAsync(Guid tokenKey, CancellationToken cancellationToken = default)
+        => GetTokenAsync(tokenKey, force: false, cancellationToken);
 
     /// <summary>
     /// Refreshes the grant whatever its expiry says, for a token the server has just rejected.
     /// </summary>
-    public Task<string> RefreshNowAsync(Guid key, CancellationToken cancellationToken = default)
-        => GetTokenAsync(key, force: true, cancellationToken);
+    public Task<string> RefreshNowAsync(Guid tokenKey, CancellationToken cancellationToken = default)
+        => GetTokenAsync(tokenKey, force: true, cancellationToken);
 
     private async Task<string> GetTokenAsync(Guid key, bool force, CancellationToken cancellationToken)
     {
