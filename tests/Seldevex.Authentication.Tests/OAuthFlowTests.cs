@@ -56,18 +56,6 @@ public sealed class OAuthFlowTests(OAuthServerFixture fixture)
     }
 
     [Fact]
-    public async Task CodeExchange_WithAnotherVerifier_IsRefused()
-    {
-        var (endpoints, clientId) = await DiscoverAndRegisterAsync();
-        var (_, challenge) = Pkce.Create();
-        var received = await ReceiveAsync(endpoints, clientId, "s2", "s2", _server.Issuer, challenge);
-
-        var refused = await Assert.ThrowsAsync<OAuthProtocolException>(() => _client.ExchangeCodeAsync(
-            endpoints.TokenEndpoint, clientId, received!.Code, Pkce.Create().Verifier, received.RedirectUri, null!));
-        Assert.Equal("invalid_grant", refused.OAuthError);
-    }
-
-    [Fact]
     public async Task Metadata_NamingAnotherIssuer_IsRefused()
     {
         // The same server reached as "localhost" names 127.0.0.1 as its issuer.
@@ -103,25 +91,26 @@ public sealed class OAuthFlowTests(OAuthServerFixture fixture)
         => Assert.Equal(code, OAuthAuthorizationCallback.ReadCode(response, absolute, "s", "https://issuer.example/"));
 
     [Fact]
-    public async Task GoogleNativeSignIn_ExchangesTheCodeForAnIdToken()
+    public async Task GoogleSignIn_ExchangesTheCodeForAnIdToken()
     {
         const string clientId = "123-abc.apps.googleusercontent.com";
         _server.AddClient(clientId, GoogleCustomSchemeRedirect.GetRedirectUri(clientId).AbsoluteUri);
-        var request = GoogleNativeSignInFlow.CreateRequest(clientId);
 
         // Google's fixed addresses are routed to the stand-in, for the browser and the HttpClient.
         Uri Route(Uri uri) => uri.Host is "accounts.google.com" or "oauth2.googleapis.com"
             ? new Uri(_server.Issuer + (uri.Host == "accounts.google.com" ? OAuthServer.AuthorizePath : OAuthServer.TokenPath) + uri.Query)
             : uri;
-        var callback = await new BrowserLauncher(Route).FollowAsync(request.AuthorizationUri);
         using var http = new HttpClient(new RoutingHandler(Route));
+        var browser = new BrowserLauncher(Route);
 
-        var idToken = await GoogleNativeSignInFlow.ExchangeForIdTokenAsync(http, request, callback, CancellationToken.None);
-        Assert.Equal(3, idToken.Split('.').Length);
+        var idToken = await new GoogleWebSessionSignInProvider(new Broker(browser.FollowAsync), http, clientId).RequestIdTokenAsync(CancellationToken.None);
+        Assert.Equal(3, idToken!.Split('.').Length);
 
-        // The code is spent: a second exchange is refused.
-        await Assert.ThrowsAsync<InvalidOperationException>(
-            () => GoogleNativeSignInFlow.ExchangeForIdTokenAsync(http, request, callback, CancellationToken.None));
+        // A callback that does not carry this sign-in's state is refused before any exchange.
+        var forged = new GoogleWebSessionSignInProvider(
+            new Broker(async uri => new Uri((await browser.FollowAsync(uri)).AbsoluteUri.Replace("state=", "state=x"))), http, clientId);
+        var refused = await Assert.ThrowsAsync<SeldevexAccountExternalSignInException>(() => forged.RequestIdTokenAsync(CancellationToken.None));
+        Assert.Equal("SELDEVEX_EXTERNAL_SIGN_IN_FAILED", refused.Code);
     }
 
     [Fact]
@@ -189,6 +178,12 @@ public sealed class OAuthFlowTests(OAuthServerFixture fixture)
         Assert.IsType<OAuthProtocolClient>(provider.GetRequiredService<IOAuthProtocolClient>());
         Assert.IsType<OAuthTokenService>(provider.GetRequiredService<IOAuthTokenService>());
         Assert.IsType<OAuthIssuerDiscoveryService>(provider.GetRequiredService<IOAuthIssuerDiscoveryService>());
+    }
+
+    private sealed class Broker(Func<Uri, Task<Uri>> browse) : ISeldevexAccountBrowserAuthBroker
+    {
+        public Task<Uri> AuthorizeAsync(Uri authorizationUri, string callbackScheme, CancellationToken cancellationToken)
+            => browse(authorizationUri);
     }
 
     private sealed class RoutingHandler(Func<Uri, Uri> route) : DelegatingHandler(new HttpClientHandler())

@@ -83,10 +83,10 @@ public sealed class OAuthTokenService : IOAuthTokenService
             OAuthTokenResult refreshed;
             try
             {
-                refreshed = await _protocolClient.RefreshAsync(new Uri(stored.TokenEndpoint),
-                                                               stored.ClientId,
+                refreshed = await _protocolClient.RefreshAsync(new Uri(stored.TokenEndpoint!),
+                                                               stored.ClientId!,
                                                                stored.RefreshToken,
-                                                               stored.Resource,
+                                                               stored.Resource!,
                                                                cancellationToken).ConfigureAwait(false);
             }
             catch (OAuthProtocolException exception) when (exception.IsTransient)
