@@ -3,3 +3,4 @@ using Seldevex.Example;
 
 await Part005.RunAsync();
 await Part006.RunAsync();
+await Part008.RunAsync();
