@@ -1,6 +1,7 @@
 // Calls one job of each part in the build, on input made here, and prints the results.
 using Seldevex.Example;
 
+Part003.Run();
 await Part005.RunAsync();
 await Part006.RunAsync();
 await Part008.RunAsync();
