@@ -92,12 +92,16 @@ public sealed class BrainSubject
         Name = name,
     };
 
+    public static BrainSubject Contact(string address) => Contact(address, null!);
+
     public static BrainSubject Account(Guid id, string name) => new()
     {
         Type = BrainSubjectType.Account,
         AccountId = id,
         Name = name,
     };
+
+    public static BrainSubject Account(Guid id) => Account(id, null!);
 
     public static BrainSubject Container(ItemKind kind, Guid accountId, Guid id, string name) => new()
     {
@@ -121,6 +125,8 @@ public sealed class BrainSubject
         Text = folded,
         ItemKind = kind?.ToString(),
     };
+
+    public static BrainSubject Words(string folded) => Words(folded, null);
 
     public static BrainSubject Self() => new() { Type = BrainSubjectType.Self };
 

@@ -124,7 +124,7 @@ public abstract record StepArgs
         /// True when any action moves or deletes a message, so a rule that only moves mail also
         /// counts. Throws if Actions is null.
         /// </summary>
-        public bool Deletes => Actions.Any(a => a.Type is MailFilterActionType.Move or MailFilterActionType.Delete);
+        public bool Deletes => Actions.Any(a => a.Type is MailFilterActionType.MoveToFolder or MailFilterActionType.Delete);
     }
 
     public sealed record SettingArgs(AgentSetting Setting, bool Enabled) : StepArgs;

@@ -27,9 +27,9 @@ public static class ActionCatalog
         if (Target(action) != "none")
             return false;
 
-        // These four also target nothing but open a view, send or sync instead of making an item,
+        // These three also target nothing but open a view, send or sync instead of making an item,
         // so they are kept out by name.
-        return action is not (AgentAction.OpenCalendarView or AgentAction.OpenTasksView
+        return action is not (AgentAction.OpenView
             or AgentAction.SendDrafts or AgentAction.SyncMail);
     }
 
@@ -42,7 +42,7 @@ public static class ActionCatalog
         "contacts" => ItemKind.Contact,
         "folder" => ItemKind.Folder,
         "list" => ItemKind.TaskList,
-        _ => (action is AgentAction.CreateDraft or AgentAction.ReplyLike) ? ItemKind.Draft
+        _ => (action is AgentAction.CreateDraft or AgentAction.CreateReplyDraft) ? ItemKind.Draft
            : action is AgentAction.CreateEvent ? ItemKind.Event
            : action is AgentAction.CreateTask or AgentAction.CreateTaskList ? ItemKind.Task
            : action is AgentAction.CreateContact ? ItemKind.Contact

@@ -15,6 +15,9 @@ public sealed class NeedsClarificationException : Exception
     /// Carries the structured choice only; no wording is composed here.
     /// </summary>
     public Clarification Clarification { get; }
+
+    public NeedsClarificationException(Clarification clarification)
+        : base(clarification.Kind.ToString()) => Clarification = clarification;
 }
 
 /// <summary>
@@ -22,7 +25,7 @@ public sealed class NeedsClarificationException : Exception
 /// blocked or forbidden request, an unsupported type. Kind and gloss only, never composed prose
 /// (Calendar-agent §1.4, §8.10).
 /// </summary>
-public sealed class TurnMessageException(AgentMessageKind kind, string gloss) : Exception
+public sealed class TurnMessageException(AgentMessageKind kind, string? gloss = null) : Exception
 {
     /// <summary>
     /// Kind selects the adapter's wording; Gloss is a short hint, not a sentence for the author.

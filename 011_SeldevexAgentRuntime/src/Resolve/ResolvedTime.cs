@@ -11,9 +11,9 @@ public sealed record ResolvedTime(
     DateTime? End,
     bool AllDay,
     IReadOnlyList<string> Assumed,
-    string? TimeZoneId,
-    bool Vague,
-    string? Recurrence)
+    string? TimeZoneId = null,
+    bool Vague = false,
+    string? Recurrence = null)
 {
     /// <summary>
     /// Shared "no time given" value: every field null or false and no assumptions.

@@ -101,12 +101,12 @@ public static class TimeResolver
             }
 
         return new ResolvedTime(
-            StartLocal: start,
-            EndLocal: end,
+            Start: start,
+            End: end,
             AllDay: allDay,
             Assumed: assumed,
             TimeZoneId: tz,
-            NeedsClarification: needsClarification,
+            Vague: needsClarification,
             Recurrence: t.Recurrence);
     }
 

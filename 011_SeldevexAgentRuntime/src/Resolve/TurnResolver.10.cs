@@ -1,8 +1,6 @@
 using Seldevex.Agent.Runtime.Brain;
 using Seldevex.Agent.Runtime.Clarify;
-using Seldevex.Agent.Runtime.Completions;
 using Seldevex.Agent.Runtime.Ports;
-using Seldevex.Agent.Runtime.Pw;
 using Seldevex.Agent.Runtime.Session;
 using Seldevex.Mail.Api.Contracts.Assistant;
 
@@ -46,7 +44,7 @@ public sealed partial class TurnResolver
         var candidates = unique.Select((Plan.Recipient b) => ContactCandidate(b.Address, b.Name, 0.5)).ToList();
         // Only Contact picks become recipients; any other kind the user chooses in the box is
         // dropped here, so an answer can legitimately yield an empty list.
-        return new PeopleResult(Consume(step.N, field, ClarificationKind.PickPerson, SaidAs(r), candidates, webOnly: true, allowExtra: true).Chosen.Where((Candidate c) => c.Ref.Kind == Plan.ItemKind.Contact).Select((Func<Candidate, Plan.Recipient>)ToRecipient).ToList());
+        return new PeopleResult(Consume(step.N, field, ClarificationKind.PickPerson, SaidAs(r), candidates, many: true, searchable: true).Chosen.Where((Candidate c) => c.Ref.Kind == Plan.ItemKind.Contact).Select((Func<Candidate, Plan.Recipient>)ToRecipient).ToList());
     }
 
     // Group ref → saved team → an inline members list → ask
@@ -100,7 +98,7 @@ public sealed partial class TurnResolver
         // left out since they cannot be recipients.
         var book = (await _q.SearchContactsAsync(string.Empty, 50, ct).ConfigureAwait(false)).Where(c => !string.IsNullOrWhiteSpace(c.Address))
             .Select(c => ContactCandidate(c.Address, c.Name, 0)).ToList();
-        var consumed = Consume(step.N, field, ClarificationKind.PickPeople, SaidAs(r), book, webOnly: true, allowExtra: true, offerAdd: true);
+        var consumed = Consume(step.N, field, ClarificationKind.PickPeople, SaidAs(r), book, many: true, searchable: true, newAddress: true);
         var recipients = consumed.Chosen.Where((Candidate c) => c.Ref.Kind == Plan.ItemKind.Contact).Select((Func<Candidate, Plan.Recipient>)ToRecipient).ToList();
         // The custom box — a typed address nobody knows counts.
         if (consumed.NewAddress is { } newAddress && TextMatch.LooksLikeAddress(newAddress)) recipients.Add(new Plan.Recipient(newAddress.Trim()));
@@ -112,7 +110,7 @@ public sealed partial class TurnResolver
         return new PeopleResult(recipients);
     }
 
-    private string MemberName(string address) => _brain.Entries.FirstOrDefault((BrainEntry e) => e.Subject.Type == BrainSubjectType.Person && string.Equals(e.Subject.Address, address, StringComparison.OrdinalIgnoreCase) && e.Subject.Name != null)?.Subject.Name;
+    private string MemberName(string address) => _brain.Entries.FirstOrDefault((BrainEntry e) => e.Subject.Type == BrainSubjectType.Contact && string.Equals(e.Subject.Address, address, StringComparison.OrdinalIgnoreCase) && e.Subject.Name != null)?.Subject.Name;
 
     #endregion
 
@@ -127,15 +125,15 @@ public sealed partial class TurnResolver
         var candidates = new List<Candidate>();
         // Every remembered label that matches, concept or said — several labels for one org merge, they never contradict.
         foreach (var label in _brain.Find(BrainEntryKind.SenderLabel).Where(e => e.Subject.Address != null && (ConceptMatches(e.Value, r) || e.SaidAs.Any(s => TextMatch.Same(s, r.Text)))))
-            candidates.Add(lc(label.Subject.Address, label.Subject.Name, 1.0));
+            candidates.Add(SenderCandidate(label.Subject.Address, label.Subject.Name, 1.0));
         // A concept's remembered org OR a said word's last pick beats any guesswork below.
         if (_brain.FindPick(phrase, Plan.ItemKind.Sender) is { } remembered && Plan.ItemRef.Parse(remembered.Value) is { } pinned
-            && !candidates.Any(c => c.Exact)) candidates.Add(lc(pinned.Id, remembered.Subject.Name, 0.95));
+            && !candidates.Any(c => c.Exact)) candidates.Add(SenderCandidate(pinned.Id, remembered.Subject.Name, 0.95));
         // A full address or bare domain in the phrase is taken as-is; a domain keeps its folded
         // form so ToOrg later treats it as a domain rather than an address.
-        if (TextMatch.LooksLikeAddress(r.Norm)) candidates.Add(lc(r.Norm.Trim(), null, 1.0));
-        else if (TextMatch.LooksLikeDomain(r.Norm)) candidates.Add(lc(concept, null, 0.95));
-        else if (r.Props?.Domain is { } domain && TextMatch.LooksLikeDomain(domain)) candidates.Add(lc(TextMatch.Fold(domain), null, 0.95));
+        if (TextMatch.LooksLikeAddress(r.Norm)) candidates.Add(SenderCandidate(r.Norm.Trim(), null, 1.0));
+        else if (TextMatch.LooksLikeDomain(r.Norm)) candidates.Add(SenderCandidate(concept, null, 0.95));
+        else if (r.Props?.Domain is { } domain && TextMatch.LooksLikeDomain(domain)) candidates.Add(SenderCandidate(TextMatch.Fold(domain), null, 0.95));
 
         // Sender search runs only when nothing else matched and the folded phrase has at least two
         // characters, so one-letter words never trigger a search.
@@ -146,22 +144,22 @@ public sealed partial class TurnResolver
                 // A first domain word equal to the concept (e.g. "acme" for acme.com) scores 0.95
                 // and yields the domain; a looser substring hit scores 0.7 and yields the single
                 // address.
-                if (((TextMatch.Words(sender.Domain).FirstOrDefault() ?? "") == concept || TextMatch.Fold(sender.Domain) == concept)) candidates.Add(lc(sender.Domain, sender.Name, 0.95, false));
-                else if (TextMatch.Contains(sender.Name, concept) || TextMatch.Contains(sender.Domain, concept) || TextMatch.Contains(sender.Address, concept)) candidates.Add(lc(sender.Address, sender.Name, 0.7, false));
+                if (((TextMatch.Words(sender.Domain).FirstOrDefault() ?? "") == concept || TextMatch.Fold(sender.Domain) == concept)) candidates.Add(SenderCandidate(sender.Domain, sender.Name, 0.95, false));
+                else if (TextMatch.Contains(sender.Name, concept) || TextMatch.Contains(sender.Domain, concept) || TextMatch.Contains(sender.Address, concept)) candidates.Add(SenderCandidate(sender.Address, sender.Name, 0.7, false));
             }
         }
 
         // Unique needs a candidate at 0.7 or above that leads the rest by at least 0.3.
         var (d, best, ranked) = Ranking.Decide(candidates, 0.7, 0.3);
-        if (d == Decision.Unique) return ToOrg(best);
+        if (d == Decision.Resolved) return ToOrg(best);
         // Nothing found for a plain name: no question, the phrase goes on as words.
         if (d == Decision.None && r.By != "description") return new OrgResult([], [], r.Norm ?? r.Text);
         // Otherwise ask which sender, with room to type a new address.
-        var answer = Consume(step.N, field, ClarificationKind.PickSender, SaidAs(r), ranked, webOnly: false, allowExtra: true, offerAdd: true, search: r.Norm ?? r.Text);
+        var answer = Consume(step.N, field, ClarificationKind.PickSender, SaidAs(r), ranked, many: false, searchable: true, newAddress: true, filter: r.Norm ?? r.Text);
         // A chosen sender wins over a typed address; the typed text is trimmed but not checked for
         // address shape here.
         if (answer.Chosen.FirstOrDefault((Candidate c) => c.Ref.Kind == Plan.ItemKind.Sender) is not { } picked)
-            picked = answer.NewAddress is { } newAddress ? lc(newAddress.Trim(), null) : null;
+            picked = answer.NewAddress is { } newAddress ? SenderCandidate(newAddress.Trim(), null) : null;
         // No pick and no typed address: the phrase continues as free words, same as a plain name
         // with no match.
         if (picked is null) return new OrgResult([], [], r.Norm ?? r.Text);
@@ -197,7 +195,7 @@ public sealed partial class TurnResolver
     {
         var phrase = TextMatch.Key(r.Norm ?? r.Text);
         // A remembered pick for these exact words short-circuits all searching and asking.
-        if (_brain.FindPick(phrase) is { } pick && Plan.ItemRef.Parse(pick.Value) is { } known) return known;
+        if (_brain.FindPick(phrase, null) is { } pick && Plan.ItemRef.Parse(pick.Value) is { } known) return known;
 
         // With no kinds supplied, all three are searched.
         var kinds = r.Kinds is { Count: > 0 } ? r.Kinds : new List<string> { "account", "container", "person" };
@@ -221,13 +219,13 @@ public sealed partial class TurnResolver
         {
             // With a single kind the bar is stricter than for orgs: 0.8 and a lead of 0.25.
             var (d, best, ranked) = Ranking.Decide(byKind.Values.First(), 0.8, 0.25);
-            if (d == Decision.Unique) return best.Ref;
-            var answer = Consume(step.N, field, ClarificationKind.ChooseKind, SaidAs(r), ranked, webOnly: false);
+            if (d == Decision.Resolved) return best.Ref;
+            var answer = Consume(step.N, field, ClarificationKind.ChooseKind, SaidAs(r), ranked, many: false);
             return RememberUnknownPick(r, phrase, answer);
         }
         // More than one KIND means exactly that — name the kinds and ask.
         List<Candidate> flat = [.. byKind.SelectMany((KeyValuePair<string, List<Candidate>> kv) => kv.Value.Select((Candidate c) => c with { Group = kv.Key })).OrderByDescending((Candidate c) => c.Score)];
-        var consumed = Consume(step.N, field, ClarificationKind.ChooseKind, SaidAs(r), flat, webOnly: false);
+        var consumed = Consume(step.N, field, ClarificationKind.ChooseKind, SaidAs(r), flat, many: false);
         return RememberUnknownPick(r, phrase, consumed);
     }
 

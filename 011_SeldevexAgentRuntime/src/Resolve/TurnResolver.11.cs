@@ -1,10 +1,8 @@
 using Seldevex.Agent.Runtime.Clarify;
 using Seldevex.Agent.Runtime.Plan;
 using Seldevex.Agent.Runtime.Ports;
-using Seldevex.Agent.Runtime.Safety;
 using Seldevex.Agent.Runtime.Session;
 using Seldevex.Core.Domain.Entities.Calendar;
-using Seldevex.Core.Domain.Entities.Contacts;
 using Seldevex.Core.Domain.Entities.Mail;
 using Seldevex.Core.Domain.Enums;
 using Seldevex.Mail.Api.Contracts.Assistant;
@@ -33,11 +31,6 @@ public sealed partial class TurnResolver
         "attendee", "due", "calendar", "list", "person",
     };
 
-    /// <summary>
-    /// Null when there is no last turn for this moment or its reading has no ref with this id.
-    /// </summary>
-    private AssistantRef? Ref(string id) => _ctx.Last(Now)?.Reading.Ref(id);
-
     /// <summary>An account as a candidate.</summary>
     internal static Candidate AccountCandidate(DomainIndex.AccountEntry a, double score, bool exact) =>
         new(ItemRef.Account(a.Id), a.Name, a.Address, null, score, exact);
@@ -60,7 +53,7 @@ public sealed partial class TurnResolver
     /// Whether a ref is a person or group the reading calls an attendee, which no
     /// step argument uses and no other ref holds as a member.
     /// </summary>
-    private bool IsNamedPerson(AssistantRef r) =>
+    private bool IsUnattachedAttendee(AssistantRef r) =>
         r.Kind is "person" or "group" &&
         r.Role == "attendee" &&
         !R.Steps.Any(s => s.Args.Any(a => a.Ref == r.Id || (a.Refs?.Contains(r.Id) ?? false))) &&
@@ -72,13 +65,13 @@ public sealed partial class TurnResolver
     /// </summary>
     private bool IsRelationshipToAttendee(AssistantMemoryStatement s) =>
         s.Predicate == "relationship" && s.Polarity &&
-        Ref(s.Subject) is { } p && IsNamedPerson(p);
+        Ref(s.Subject) is { } p && IsUnattachedAttendee(p);
 
     /// <summary>
     /// A sender address or domain as a candidate. A given name is shown, with the
     /// address kept beside it.
     /// </summary>
-    internal static Candidate SenderCandidate(string addressOrDomain, string? name, double score, bool exact) =>
+    internal static Candidate SenderCandidate(string addressOrDomain, string? name, double score = 1.0, bool exact = true) =>
         new(ItemRef.Sender(addressOrDomain), name ?? addressOrDomain, name is null ? null : addressOrDomain,
             null, score, exact);
 
@@ -90,7 +83,7 @@ public sealed partial class TurnResolver
         // The contact search is by local part and capped at ten hits, so the exact, case-sensitive
         // email comparison narrows it; two accounts sharing the contact make the result null.
         var id = (await _q.SearchContactsAsync(TextMatch.LocalPart(address), 10, ct).ConfigureAwait(false))
-            .Where(c => string.Equals(c.Email, address)).Select(c => c.AccountId).Distinct().ToList();
+            .Where(c => string.Equals(c.Address, address)).Select(c => c.AccountId).Distinct().ToList();
         // An empty list and a list of two or more both give null; only a single distinct account
         // wins.
         return id.Count == 1 ? id[0] : null;
@@ -191,6 +184,18 @@ public sealed partial class TurnResolver
                 return Action.ToString();
             }
         }
+
+        /// <summary>
+        /// Where the candidate stood when it was built; candidates are built in order, so the
+        /// default keeps that order under a stable sort.
+        /// </summary>
+        public int Order { get; init; }
+
+        /// <summary>Whether an answer to the action question names this candidate.</summary>
+        public bool Matches(ItemRef r) => r.Kind == ItemKind.Action && r.Id == Name;
+
+        /// <summary>The create and update of the same kind of thing are siblings.</summary>
+        public bool IsSiblingOf(ActionCandidate other) => IsCreateUpdatePair(Action, other.Action);
     }
 
     /// <summary>
@@ -218,18 +223,7 @@ public sealed partial class TurnResolver
     /// <summary>
     /// The people a request resolved to, and the words that named them.
     /// </summary>
-    private sealed partial record PeopleResult
-    {
-        /// <summary>
-        /// An explicit constructor on a partial record; other members live in the rest of the
-        /// partial declaration.
-        /// </summary>
-        public PeopleResult(List<Recipient> People, string? Words)
-        {
-            this.People = People;
-            this.Words = Words;
-        }
-    }
+    private sealed partial record PeopleResult;
 
     /// <summary>
     /// How much an address is known to exist, and whether it was found.

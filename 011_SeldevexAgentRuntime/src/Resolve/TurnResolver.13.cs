@@ -7,7 +7,7 @@ using Seldevex.Mail.Api.Contracts.Assistant;
 using Seldevex.Agent.Runtime.Plan;
 using Seldevex.Agent.Runtime.Ports;
 using Seldevex.Agent.Runtime.Reading;
-using Seldevex.Agent.Runtime.Tools;
+using Seldevex.Core.Domain.Enums;
 
 namespace Seldevex.Agent.Runtime.Resolve;
 
@@ -58,12 +58,12 @@ public sealed partial class TurnResolver
             if (resolved is { Kind: ItemKind.Folder } folder && Find(folder) is { } container)
                 folders = [container];
         }
-        if (folders.Count == 0 && item != null && action == AgentAction.Move && scope.One is { } accountId)
+        if (folders.Count == 0 && item != null && action == AgentAction.MoveToFolder && scope.One is { } accountId)
         {
             // A move with no source folder searches the single account's inbox; with several
             // accounts in scope there is no one inbox to pick, so the search stays over all
             // folders.
-            var inbox = _index.Containers.FirstOrDefault(c => c.AccountId == accountId && c.Kind == ItemKind.Folder && c.WellKnown == WellKnownContainer.Inbox);
+            var inbox = _index.Containers.FirstOrDefault(c => c.AccountId == accountId && c.Kind == ItemKind.Folder && c.Special == SpecialFolderType.Inbox);
             if (inbox != null) folders = [inbox];
         }
         // Non-folder containers are dropped from FolderIds, but they still count toward
@@ -77,7 +77,7 @@ public sealed partial class TurnResolver
         // The first step may name its person as a recipient only, so those refs are used as
         // senders when no sender ref exists.
         if (senders.Count == 0 && step.N == 1)
-            senders = [.. R.Refs.Where(r => r.Use == "recipient")];
+            senders = [.. R.Refs.Where(r => r.Role == "recipient")];
         var org = new List<string>();
         var words = new List<string>();
         var morePeople = new List<string>();

@@ -64,7 +64,7 @@ public sealed partial class TurnResolver
         }
 
         var primary = candidates[0];
-        var evidence = await ExistsAsync(primary, ct).ConfigureAwait(false);
+        var evidence = await StandsAsync(primary, ct).ConfigureAwait(false);
         var pair = candidates.FirstOrDefault(c => c.IsSiblingOf(primary));
         // A non-primary candidate from the reader counts as competition, so even a confident,
         // standing primary falls through to comparison.
@@ -84,7 +84,7 @@ public sealed partial class TurnResolver
 
         foreach (var c in candidates.Skip(1))
         {
-            var e = await ExistsAsync(c, ct).ConfigureAwait(false);
+            var e = await StandsAsync(c, ct).ConfigureAwait(false);
             if (e.Stands)
             {
                 alive.Add((c, e));
@@ -104,7 +104,7 @@ public sealed partial class TurnResolver
         var science = evidence.Status;
         // Without a confirmed target of the user's own, unverified candidates cannot win by
         // confidence alone.
-        if (science is Existence.NotMine or Existence.Unavailable)
+        if (science is Existence.WrongRole or Existence.Impossible)
         {
             alive.RemoveAll(x => !x.E.Found);
         }
@@ -156,7 +156,7 @@ public sealed partial class TurnResolver
         {
             // A destructive or outgoing action is asked about when the primary's target could
             // not be confirmed as the user's.
-            return science is Existence.NotMine or Existence.Unavailable && ActionCatalog.IsDestructiveOrOutgoing(top.Action)
+            return science is Existence.WrongRole or Existence.Impossible && ActionCatalog.IsDestructiveOrOutgoing(top.Action)
                 ? Ask(step, [top, primary], top)
                 : Take(step, top);
         }

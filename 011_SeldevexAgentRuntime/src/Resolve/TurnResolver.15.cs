@@ -14,7 +14,7 @@ namespace Seldevex.Agent.Runtime.Resolve;
 
 public sealed partial class TurnResolver
 {
-	public async Task<Evidence> StandsAsync(ActionCandidate c, CancellationToken ct)
+	private async Task<Evidence> StandsAsync(ActionCandidate c, CancellationToken ct)
 	{
 		AssistantStep step = c.Step;
 		AgentAction action = c.Action;
@@ -31,7 +31,7 @@ public sealed partial class TurnResolver
 		case "contacts":
 		{
 			// Deleting a contact or a contact list needs the list to exist.
-			Evidence containers = ContainerOk(step, "list", ItemKind.ContactList, action == AgentAction.DeleteContact || action == AgentAction.DeleteContactList).And(ContainerOk(step, "category", ItemKind.Category));
+			Evidence containers = ContainerOk(step, "list", ItemKind.ContactList, action == AgentAction.DeleteContact || action == AgentAction.RemoveContactFromList).And(ContainerOk(step, "category", ItemKind.Category));
 			Evidence exists = await ContactExistsAsync(step, thing, ct).ConfigureAwait(continueOnCapturedContext: false);
 			return containers.And(exists);
 		}
@@ -254,7 +254,7 @@ public sealed partial class TurnResolver
 		}
 		}
 		(Decision decision, Candidate best, List<Candidate> ranked) = Ranking.Decide(candidates, 0.9, 0.3);
-		if (decision == Decision.Pick)
+		if (decision == Decision.Resolved)
 		{
 			return _index.Account(best.Ref.AccountId);
 		}

@@ -2,16 +2,10 @@ using System;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
-using DomainIndex;
-using Seldevex.Agent.Runtime.Assistant;
-using Seldevex.Agent.Runtime.Classify;
 using Seldevex.Agent.Runtime.Reading;
 using Seldevex.Agent.Runtime.Plan;
-using Seldevex.Agent.Runtime.Structure;
 using Seldevex.Agent.Runtime.Session;
-using Seldevex.Mail.Api.Contracts.Agent;
 using Seldevex.Mail.Api.Contracts.Assistant;
-using Seldevex.Mail.Api.Contracts.Mail;
 
 namespace Seldevex.Agent.Runtime.Resolve;
 
@@ -41,54 +35,54 @@ public sealed partial class TurnResolver
             {
                 AgentAction.CreateReplyDraft => await ResolveDraftArgsAsync(step, action, scope, ct),
                 _ => new StepArgs.MailChangeArgs(
-                    folderId: action == AgentAction.MoveToFolder
+                    DestinationFolderId: action == AgentAction.MoveToFolder
                         ? ((await ResolveContainersAsync(step, action, "destination", scope, true, ct)).FirstOrDefault()
                             ?? throw new TurnMessageException(AgentMessageKind.NothingMatched, step.Gloss)).Id
                         : null,
-                    categoryId: action is AgentAction.AddCategory or AgentAction.RemoveCategory
+                    CategoryId: action is AgentAction.Categorize or AgentAction.Uncategorize
                         ? (await ResolveContainersAsync(step, action, "category", scope, true, ct)).FirstOrDefault()?.Id
                         : null,
-                    label: step.Literal("language"), always: step.Literal("always") == "true"),
+                    Language: step.Literal("language"), Always: step.Literal("always") == "true"),
             },
             "task" => action switch
             {
-                AgentAction.CreateTask => await ResolveTaskArgsAsync(step, scope, ct),
+                AgentAction.CreateTask => await NewTaskArgsAsync(step, scope, ct),
                 AgentAction.CreateTaskList => new StepArgs.FolderArgs(scope.One ?? DefaultAccount(step, "task", step.Gloss ?? "list")?.Id, ContentText(Refs(step, "name").FirstOrDefault()), null, null),
                 AgentAction.RenameTaskList => new StepArgs.FolderArgs(null, null, ContentText(Refs(step, "newName").FirstOrDefault()), null),
                 _ => new StepArgs.TaskChangeArgs(
-                    toListId: (await ResolveContainersAsync(step, action, "toList", scope, true, ct)).FirstOrDefault()?.Id,
-                    newDue: TimeOf(step, "newDue").Start,
-                    newTitle: ContentText(Refs(step, "newTitle").FirstOrDefault()),
-                    newNotes: ContentText(Refs(step, "notes").FirstOrDefault()),
-                    clearDue: step.Literal("clearDue") == "true",
-                    important: Bool(step.Literal("setImportant")),
-                    myDay: Bool(step.Literal("setMyDay")),
-                    step: ContentText(Refs(step, "step").FirstOrDefault())),
+                    ToListId: (await ResolveContainersAsync(step, action, "toList", scope, true, ct)).FirstOrDefault()?.Id,
+                    NewDue: TimeOf(step, "newDue").Start,
+                    NewTitle: ContentText(Refs(step, "newTitle").FirstOrDefault()),
+                    Notes: ContentText(Refs(step, "notes").FirstOrDefault()),
+                    ClearDue: step.Literal("clearDue") == "true",
+                    SetImportant: Bool(step.Literal("setImportant")),
+                    SetMyDay: Bool(step.Literal("setMyDay")),
+                    Step: ContentText(Refs(step, "step").FirstOrDefault())),
             },
             "calendar" => action switch
             {
-                AgentAction.CreateEvent => await ResolveEventArgsAsync(step, scope, ct),
+                AgentAction.CreateEvent => await ResolveCreateEventAsync(step, scope, ct),
                 _ => await ResolveEventChangeArgsAsync(step, action, scope, ct),
             },
             "contact" => new StepArgs.ContactChangeArgs(
-                groupId: (await ResolveContainersAsync(step, action, "list", AccountScope.All, true, ct)).FirstOrDefault()?.Id,
-                contactId: (await ResolveContainersAsync(step, action, "category", scope, true, ct)).FirstOrDefault()?.Id,
-                newName: ContentText(Refs(step, "name").FirstOrDefault()),
-                email: step.Literal("email"), phone: step.Literal("phone")),
+                ListId: (await ResolveContainersAsync(step, action, "list", AccountScope.All, true, ct)).FirstOrDefault()?.Id,
+                CategoryId: (await ResolveContainersAsync(step, action, "category", scope, true, ct)).FirstOrDefault()?.Id,
+                Name: ContentText(Refs(step, "name").FirstOrDefault()),
+                Email: step.Literal("email"), Phone: step.Literal("phone")),
             "folder" => (action == AgentAction.CreateFolder
                     ? (await ResolveContainersAsync(step, action, "parent", scope, true, ct)).FirstOrDefault()
                     : null) switch
                 {
                     var parent => new StepArgs.FolderArgs(
-                        accountId: scope.One ?? parent?.AccountId
+                        AccountId: scope.One ?? parent?.AccountId
                             ?? (action == AgentAction.CreateFolder
                                 ? DefaultAccount(step, "mail", step.Gloss ?? "folder")?.Id
                                 : null),
-                        name: ContentText(Refs(step, "name").FirstOrDefault()),
-                        newName: ContentText(Refs(step, "newName").FirstOrDefault()), parentId:
+                        Name: ContentText(Refs(step, "name").FirstOrDefault()),
+                        NewName: ContentText(Refs(step, "newName").FirstOrDefault()), ParentFolderId:
                             parent?.Id),
                 },
-            "rule" => await ResolveMailRuleArgsAsync(step, action, scope, ct),
+            "rule" => await RuleAsync(step, scope, action, ct),
             "draft" => await ResolveDraftArgsAsync(step, action, scope, ct),
             _ => action == AgentAction.ChangeSetting && Enum.TryParse(step.Literal("setting"), true, out AgentSetting selected)
                 ? new StepArgs.SettingArgs(selected, step.Literal("enabled") == "true")

@@ -111,7 +111,7 @@ public sealed partial class TurnResolver
             // and the event then lasts one hour.
             var rounded = TimeResolver.RoundUp(Now.AddMinutes(30));
             var pref = new Candidate(new ItemRef(ItemKind.Time, null, rounded.ToString("s")), rounded.ToString("yyyy-MM-dd HH:mm"), null, null, .5, false);
-            var tok = Consume(step.N, "start", ClarificationKind.ConfirmTime, SaidAs(startRef), [pref], allowFree: false, fuzzy: false, multi: false, initiation: pref).Refs.FirstOrDefault(r => r.Kind is ItemKind.Time);
+            var tok = Consume(step.N, "start", ClarificationKind.ConfirmTime, SaidAs(startRef), [pref], newAddress: false, searchable: false, many: false, suggested: pref).Refs.FirstOrDefault(r => r.Kind is ItemKind.Time);
             var at = tok is null ? rounded : TimeResolver.Parse(tok.Id) ?? rounded;
             rt = new ResolvedTime(at, at.AddHours(1), false, ["duration"]);
         }
@@ -121,7 +121,7 @@ public sealed partial class TurnResolver
         if (rt.Start is { } st && st < Now.AddDays(-1) && startRef?.Time?.Dir != "past" && !rt.AllDay)
         {
             var ask = new Candidate(new ItemRef(ItemKind.Time, null, st.ToString("s")), st.ToString("yyyy-MM-dd HH:mm"), null, null, .5, false);
-            var chosen = Consume(step.N, "start", ClarificationKind.ConfirmTime, SaidAs(startRef), [ask], allowFree: false, fuzzy: false, multi: false, initiation: ask).Refs.FirstOrDefault(r => r.Kind is ItemKind.Time);
+            var chosen = Consume(step.N, "start", ClarificationKind.ConfirmTime, SaidAs(startRef), [ask], newAddress: false, searchable: false, many: false, suggested: ask).Refs.FirstOrDefault(r => r.Kind is ItemKind.Time);
             if (chosen is not null && TimeResolver.Parse(chosen.Id) is { } fixedS)
                 rt = rt with { Start = fixedS, End = fixedS + ((rt.End ?? st.AddHours(1)) - st) };
         }

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using System.Threading;
 using System.Threading.Tasks;
-using DomainIndex;
 using Seldevex.Agent.Runtime.Brain;
 using Seldevex.Agent.Runtime.Plan;
 using Seldevex.Agent.Runtime.Session;
@@ -122,7 +121,7 @@ public sealed partial class TurnResolver
                     case "hasAttachments":
                         // "true" unless the model wrote the negation: `false` flags the mail as attachment-less (wire "false")
                         var wantsAttached = !string.Equals(condition.Value, "false", StringComparison.OrdinalIgnoreCase);
-                        if (op is MailFilterConditionOperator.NotEquals or MailFilterConditionOperator.DoesNotContain)
+                        if (op is MailFilterConditionOperator.NotEquals or MailFilterConditionOperator.NotContains)
                             wantsAttached = !wantsAttached;
                         conditions.Add(new MailRuleCondition(MailFilterConditionField.HasAttachments, MailFilterConditionOperator.Equals, wantsAttached ? "true" : "false"));
                         break;
@@ -132,7 +131,7 @@ public sealed partial class TurnResolver
                         // error. If it was the only condition, the rule is refused below.
                         if (Enum.TryParse<MailImportance>(condition.Value, ignoreCase: true, out var importance))
                             conditions.Add(new MailRuleCondition(MailFilterConditionField.Importance,
-                                op is MailFilterConditionOperator.NotEquals or MailFilterConditionOperator.DoesNotContain
+                                op is MailFilterConditionOperator.NotEquals or MailFilterConditionOperator.NotContains
                                     ? MailFilterConditionOperator.NotEquals
                                     : MailFilterConditionOperator.Equals,
                                 importance.ToString()));
@@ -200,7 +199,7 @@ public sealed partial class TurnResolver
             if (TextMatch.LooksLikeDomain(sender.Norm))
                 return ([], [TextMatch.Fold(sender.Norm!)], null);
 
-            var people = await ResolvePeopleAsync(step, field, PersonUse.FilterRule, ct, falsifying: sender with { Role = "sender" }).ConfigureAwait(false);
+            var people = await ResolvePeopleAsync(step, field, PersonUse.RuleSender, ct, refs: [sender with { Role = "sender" }]).ConfigureAwait(false);
             return ([..people.People.Select(p => p.Address)], [], people.Words);
         }
     }

@@ -29,6 +29,7 @@ public sealed partial class TurnResolver
         Recipient,
         Filter,
         RuleSender,
+        Loose,
     }
 
     /// <summary>
@@ -106,7 +107,7 @@ public sealed partial class TurnResolver
         {
             case "mails":
             {
-                var queryTask = BuildMailQueryAsync(step, action, r, scope, ct).ConfigureAwait(false);
+                var queryTask = ResolveMailQueryAsync(step, action, r, scope, ct).ConfigureAwait(false);
                 var query = await queryTask;
                 Guid? account = scope.One ?? (query.FolderIds.Count > 0
                     ? _index.Containers.FirstOrDefault(c => c.Id == query.FolderIds[0])?.AccountId
@@ -122,7 +123,7 @@ public sealed partial class TurnResolver
                 int? upTo = null;
                 // Finding, opening, reading and copying a code are not bounded by a count, so they
                 // skip it.
-                if (!ActionCatalog.IsFind(action) && action is not (AgentAction.OpenMail or AgentAction.ReadMail or AgentAction.CopyCode))
+                if (!ActionCatalog.IsFind(action) && action is not (AgentAction.Summarize or AgentAction.CopyCode))
                 {
                     try
                     {
@@ -151,7 +152,7 @@ public sealed partial class TurnResolver
                 return await ResolveContactTargetAsync(step, action, r, scope, ct).ConfigureAwait(false);
             case "folder":
             {
-                var folders = await ResolveContainersAsync(step, action, "folder", scope, searchGlobally: true, ct).ConfigureAwait(false);
+                var folders = await ResolveContainersAsync(step, action, "folder", scope, ct: ct).ConfigureAwait(false);
                 if (folders.Count == 0)
                 {
                     var wellKnown = r?.Props?.WellKnown;
@@ -163,7 +164,7 @@ public sealed partial class TurnResolver
                     // As a last try, the reference itself is added as a folder argument and the
                     // search is run again.
                     folders = (await ResolveContainersAsync(step with { Args = [..step.Args, new AssistantArg("folder", r.Id, null, null)] },
-                            action, "folder", scope, searchGlobally: true, ct).ConfigureAwait(false)).ToList();
+                            action, "folder", scope, ct: ct).ConfigureAwait(false)).ToList();
                 }
 
                 if (folders.Count == 0) throw new TurnMessageException(AgentMessageKind.NothingMatched, step.Gloss);
@@ -181,7 +182,7 @@ public sealed partial class TurnResolver
             }
             case "list":
             {
-                var lists = await ResolveContainersAsync(step, action, "list", scope, searchGlobally: true, ct).ConfigureAwait(false);
+                var lists = await ResolveContainersAsync(step, action, "list", scope, ct: ct).ConfigureAwait(false);
                 if (lists.Count == 0) throw new TurnMessageException(AgentMessageKind.NothingMatched, step.Gloss);
                 // When several lists match, the first is used without asking.
                 return (new StepTarget.TaskListTarget(lists[0].AccountId, lists[0].Id), null);

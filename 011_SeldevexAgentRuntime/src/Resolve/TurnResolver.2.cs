@@ -1,18 +1,12 @@
 using System.Linq.Expressions;
-using CoreDomainTimeFormatter = Seldevex.Core.Domain.Agent.TimeFormatter;
 using Seldevex.Agent.Runtime.Brain;
-using Seldevex.Agent.Runtime.DomainIndex;
 using Seldevex.Agent.Runtime.Plan;
 using Seldevex.Agent.Runtime.Ports;
 using Seldevex.Agent.Runtime.Reading;
 using Seldevex.Agent.Runtime.Session;
-using ApiAssistantCapabilities = Seldevex.Core.Domain.Agent.AssistantCapabilities;
 using ApiAssistantActionInfo = Seldevex.Mail.Api.Contracts.Assistant.AssistantActionInfo;
 using ApiAssistantArg = Seldevex.Mail.Api.Contracts.Assistant.AssistantArg;
 using ApiAssistantContent = Seldevex.Mail.Api.Contracts.Assistant.AssistantContent;
-using ApiAssistantModeChoice = Seldevex.Mail.Api.Contracts.Assistant.AssistantModeChoice;
-using ApiAssistantQuestion = Seldevex.Mail.Api.Contracts.Assistant.AssistantQuestion;
-using ApiAssistantQuestionOption = Seldevex.Mail.Api.Contracts.Assistant.AssistantQuestionOption;
 using ApiAssistantReading = Seldevex.Mail.Api.Contracts.Assistant.AssistantReading;
 using ApiAssistantRef = Seldevex.Mail.Api.Contracts.Assistant.AssistantRef;
 using ApiAssistantRefAlternative = Seldevex.Mail.Api.Contracts.Assistant.AssistantRefAlternative;
@@ -118,7 +112,7 @@ public sealed partial class TurnResolver
                 break;
             case "contacts":
                 if (!Cross("person", person?.Id)) return null;
-                if (to is AgentAction.RenameContact or AgentAction.DeleteContact)
+                if (to is AgentAction.AddContactToList or AgentAction.RemoveContactFromList)
                 {
                     if (!Cross("list", container?.Id)) return null;
                 }
@@ -140,6 +134,23 @@ public sealed partial class TurnResolver
         // A selection target is kept as it was; alternatives belonged to the old action and are
         // cleared.
         return step with { Action = to.ToString(), On = step.On == "selection" ? step.On : on, Args = args, Alt = null };
+
+        // Carries a ref id over to the named place of the new action; false when there is none.
+        bool Cross(string name, string? id)
+        {
+            if (id is null) return false;
+            args.RemoveAll(a => a.Name == name);
+            args.Add(new ApiAssistantArg(name, id));
+            return true;
+        }
+
+        // Sets a literal of the new action; a null value sets nothing.
+        void Add(string name, string? value)
+        {
+            if (value is null) return;
+            args.RemoveAll(a => a.Name == name);
+            args.Add(new ApiAssistantArg(name, null, null, value));
+        }
     }
 
     /// <summary>
@@ -212,7 +223,7 @@ public sealed partial class TurnResolver
             if (r.Kind is "person" or "group" or "org" or "time" or "content" or "self") return Evidence.Impossible;
             // A stored synonym for this kind confirms the container outright.
             if (_brain.Find(BrainEntryKind.ContainerSynonym).Any(e => e.Subject.ItemKind == kind.ToString() && (ConceptMatches(e.Value, r) || e.SaidAs.Any(s => TextMatch.Same(s, r.Text))))) worst = worst.And(Evidence.Confirmed);
-            else if (r.Props?.WellKnown is { } wk && kind == ItemKind.Folder && WellKnownContainers(wk).Any()) worst = worst.And(Evidence.Confirmed);
+            else if (r.Props?.WellKnown is { } wk && kind == ItemKind.Folder && WellKnownContainers(wk, null).Any()) worst = worst.And(Evidence.Confirmed);
             else
             {
                 // A container typed as another kind must match more closely.

@@ -128,7 +128,7 @@ public sealed partial class TurnResolver
     /// narrowing rules for the selected account, then a set of identical near-exact names. Only
     /// when none applies is the user asked. References already taken as accounts are skipped.
     /// </summary>
-    private async Task<List<DomainIndex.Container>> ResolveContainersAsync(AssistantStep step, AgentAction action, string argName, AccountScope scope, bool single, CancellationToken ct)
+    private async Task<List<DomainIndex.Container>> ResolveContainersAsync(AssistantStep step, AgentAction action, string argName, AccountScope scope, bool single = false, CancellationToken ct = default)
     {
         var result = new List<DomainIndex.Container>();
         var index = 0;
@@ -149,7 +149,7 @@ public sealed partial class TurnResolver
             }
             if (r.Kind == "account")
             {
-                if (await ResolveAccountAsync(step, r, label, ct).ConfigureAwait(false) is { } account && _index.Primary(kind, account.Id) is { } c)
+                if (await PickAccountAsync(step, r, label).ConfigureAwait(false) is { } account && _index.Primary(kind, account.Id) is { } c)
                     result.Add(c);
                 continue;
             }
@@ -157,7 +157,7 @@ public sealed partial class TurnResolver
             // Take means the top candidate clears 0.9. The 0.2 margin decides when runners-up are
             // close enough to make it a question.
             var (decision, top, candidates) = Ranking.Decide(ContainerCandidates(r, kind, scope.Ids).ToList(), 0.9, 0.2);
-            if (decision == Decision.Take) { result.Add(Find(top!.Ref)!); continue; }
+            if (decision == Decision.Resolved) { result.Add(Find(top!.Ref)!); continue; }
 
             // A well-known name such as an inbox can stand for one container per account, so all
             // candidates are kept when several may be returned.
@@ -200,7 +200,7 @@ public sealed partial class TurnResolver
             var offer = candidates.Count > 0 ? candidates : _index.ContainersOf(kind, scope.Ids).Select(c => ContainerToCandidate(c, 0, false)).ToList();
             if (offer.Count == 0) throw new TurnMessageException(AgentMessageKind.Unavailable, SaidAs(r));
 
-            var picks = Consume(step.N, label, ClarificationKind.PickContainer, SaidAs(r), offer, multiple: false, createable: true, defaultPick: false, causedBy: candidates.FirstOrDefault(), prose: r.Norm ?? r.Text).Refs.Select(Find).OfType<DomainIndex.Container>().ToList();
+            var picks = Consume(step.N, label, ClarificationKind.PickContainer, SaidAs(r), offer, many: false, searchable: true, newAddress: false, suggested: candidates.FirstOrDefault(), filter: r.Norm ?? r.Text).Refs.Select(Find).OfType<DomainIndex.Container>().ToList();
             if (picks.Count == 0) throw new TurnMessageException(AgentMessageKind.NothingMatched, SaidAs(r));
             foreach (var c in picks)
             {
@@ -275,7 +275,7 @@ public sealed partial class TurnResolver
         // The primary calendar gets a score of 0.5, so it ranks first among the choices offered.
         var calendar = Consume(step.N, "calendar", ClarificationKind.PickContainer, step.Gloss ?? "calendar",
                 inScope.Select(c => ContainerToCandidate(c, c.IsPrimary ? 0.5 : 0, false)).ToList(),
-                multiple: false, createable: true, defaultPick: false)
+                many: false, searchable: true, newAddress: false)
             .Refs.Select(Find).OfType<DomainIndex.Container>().FirstOrDefault()
             ?? throw new TurnMessageException(AgentMessageKind.NothingMatched, "calendar");
         // A choice made here is proposed as the new default, stored with the same "calendar="
@@ -328,7 +328,7 @@ public sealed partial class TurnResolver
 
         var list = Consume(step.N, "list", ClarificationKind.PickContainer, step.Gloss ?? "list",
                 inScope.Select(c => ContainerToCandidate(c, c.IsDefault ? 0.5 : 0, false)).ToList(),
-                multiple: false, createable: true, defaultPick: false)
+                many: false, searchable: true, newAddress: false)
             .Refs.Select(Find).OfType<DomainIndex.Container>().FirstOrDefault()
             ?? throw new TurnMessageException(AgentMessageKind.NothingMatched, "list");
         _t.Proposals.Add(new BrainProposal(Guid.NewGuid(), BrainEntryKind.Default, BrainSubject.Self(), "taskList=" + list.Ref.Key, list.Name));

@@ -185,7 +185,7 @@ public sealed partial class TurnResolver
     private async Task<ResolvedStep> ResolveStepAsync(AssistantStep step, CancellationToken ct)
     {
         step = LinkPronounToEarlierFind(step);
-        var (action, chosen) = await ChooseActionAsync(step, ct).ConfigureAwait(false);
+        var (action, chosen) = await ResolveAsync(step, ct).ConfigureAwait(false);
         step = chosen;
 
         if (action is AgentAction.AddContactToList or AgentAction.RemoveContactFromList)
@@ -227,7 +227,7 @@ public sealed partial class TurnResolver
         }
         else
         {
-            (target, count) = await ResolveTargetAsync(step, action, scope, ct).ConfigureAwait(false);
+            (target, count) = await TargetOfAsync(step, action, scope, ct).ConfigureAwait(false);
         }
 
         // Acting on mails from one account narrows an all-accounts scope to that account, which
@@ -235,7 +235,7 @@ public sealed partial class TurnResolver
         if (target is StepTarget.Mails { AccountId: { } accountId } && scope.IsAll)
             scope = AccountScope.Of(accountId);
 
-        var args = await ResolveArgsAsync(step, action, scope, target, ct).ConfigureAwait(false);
+        var args = await ResolveStepAsync(step, action, scope, ct).ConfigureAwait(false);
         var assessment = PlanPolicy.Assess(action, target, args, count, _index);
         var resolved = new ResolvedStep(step.N, action, target, args, dependsOn, linkPart,
             assessment.Risk, assessment.NeedsConfirmation || _switchedRisky.Contains(step.N),

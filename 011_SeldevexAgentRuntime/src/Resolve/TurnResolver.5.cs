@@ -60,7 +60,7 @@ public sealed partial class TurnResolver
     private static string SaidAs(AssistantRef r) => r.Text ?? r.Norm ?? r.Kind;
 
     private void Learn(BrainEntryKind kind, BrainSubject subject, string value, BrainSource source,
-                       string saidAs, bool replace = false)
+                       string saidAs = null, bool replace = false)
         => _t.Learned.Add(new LearnedEntry(kind, subject, value, source, saidAs, replace));
 
     private void AddPeople(string role, IEnumerable<Recipient> people)
@@ -142,7 +142,7 @@ public sealed partial class TurnResolver
         {
             // A ref meaning all accounts wins over any named ones in the same step.
             if (r.By == "all") return AccountScope.All;
-            if (await ResolveAccountAsync(step, r, "account", ct).ConfigureAwait(false) is { } a) ids.Add(a.Id);
+            if (await PickAccountAsync(step, r, "account").ConfigureAwait(false) is { } a) ids.Add(a.Id);
         }
         // If none of the account refs resolved, the step works across all accounts rather than
         // none.
@@ -292,7 +292,7 @@ public sealed partial class TurnResolver
 
     private bool SelectionKindMatches(ItemKind kind) => _t.Request.Selection?.Kind switch
     {
-        AssistantSelectionKind.Message => kind is ItemKind.Message or ItemKind.Draft,
+        AssistantSelectionKind.Message => kind is ItemKind.Mail or ItemKind.Draft,
         AssistantSelectionKind.Event => kind == ItemKind.Event,
         AssistantSelectionKind.Task => kind == ItemKind.Task,
         AssistantSelectionKind.Contact => kind == ItemKind.Contact,

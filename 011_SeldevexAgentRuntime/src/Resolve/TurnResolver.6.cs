@@ -91,7 +91,7 @@ public sealed partial class TurnResolver
         var candidates = found.Select(m => new Candidate(new ItemRef(ItemKind.Event, m.AccountId, m.Id.ToString()), m.Title, m.AllDay ? m.Start.ToString("yyyy-MM-dd") : m.Start.ToString("yyyy-MM-dd HH:mm"), _index.AccountName(m.AccountId), 0.5, false)).ToList();
         // With no period, the first candidate is passed as the preselected pick, which after the
         // future filter is the soonest upcoming event; with a period, the user must choose.
-        var refs = Consume(step.N, "event", ClarificationKind.Ambiguous, item?.Text ?? step.Gloss ?? "event", candidates, picked: from is null && to is null ? candidates[0] : null).Refs.Where(r => r.Kind == ItemKind.Event).ToList();
+        var refs = Consume(step.N, "event", ClarificationKind.ChooseItem, item?.Text ?? step.Gloss ?? "event", candidates, suggested: from is null && to is null ? candidates[0] : null).Refs.Where(r => r.Kind == ItemKind.Event).ToList();
         // Consume may return refs of other kinds; when none are events, the step reports nothing
         // matched.
         if (refs.Count == 0) throw new TurnMessageException(AgentMessageKind.NothingMatched, step.Gloss);
@@ -121,7 +121,7 @@ public sealed partial class TurnResolver
         if (found.Count == 1)
             return (new StepTarget.TaskItems([new ItemRef(ItemKind.Task, found[0].AccountId, found[0].Id.ToString())]), 1);
         var candidates = found.Select(m => new Candidate(new ItemRef(ItemKind.Task, m.AccountId, m.Id.ToString()), m.Title, m.Due?.ToString("yyyy-MM-dd"), _index.AccountName(m.AccountId), 0.5, false)).ToList();
-        var refs = Consume(step.N, "task", ClarificationKind.Ambiguous, item?.Text ?? step.Gloss ?? "task", candidates).Refs.Where(r => r.Kind == ItemKind.Task).ToList();
+        var refs = Consume(step.N, "task", ClarificationKind.ChooseItem, item?.Text ?? step.Gloss ?? "task", candidates).Refs.Where(r => r.Kind == ItemKind.Task).ToList();
         if (refs.Count == 0) throw new TurnMessageException(AgentMessageKind.NothingMatched, step.Gloss);
         return (new StepTarget.TaskItems(refs), refs.Count);
     }
@@ -171,7 +171,7 @@ public sealed partial class TurnResolver
         var subject = Refs(step, "subject").FirstOrDefault();
         var body = Refs(step, "body").FirstOrDefault();
         ReplyKind? kind = action == AgentAction.CreateReplyDraft
-            ? (Enum.TryParse<ReplyKind>(step.Literal("kind"), true, out var rk) ? rk : ReplyKind.Answer)
+            ? (Enum.TryParse<ReplyKind>(step.Literal("kind"), true, out var rk) ? rk : ReplyKind.Reply)
             : null;
         DraftBody? composed = null;
         if (body is not null)

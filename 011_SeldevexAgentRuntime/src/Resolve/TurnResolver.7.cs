@@ -7,9 +7,7 @@ using Seldevex.Agent.Runtime.Brain;
 using Seldevex.Agent.Runtime.Clarify;
 using Seldevex.Agent.Runtime.Plan;
 using Seldevex.Agent.Runtime.Ports;
-using Seldevex.Agent.Runtime.Providers.Anthropic;
 using Seldevex.Agent.Runtime.Session;
-using Seldevex.Agent.Runtime.Skills;
 using Seldevex.Mail.Api.Contracts.Assistant;
 
 namespace Seldevex.Agent.Runtime.Resolve;
@@ -22,74 +20,6 @@ namespace Seldevex.Agent.Runtime.Resolve;
 public sealed partial class TurnResolver
 {
     // ---------------- one step -> one action ----------------
-
-    /// <summary>An event step's arguments.</summary>
-    private async Task<StepArgs> ResolveEventArgsAsync(AssistantStep step, AccountScope scope, CancellationToken ct)
-    {
-        var start = TimeOf(step, "start");
-        var end = TimeOf(step, "end");
-        var date = TimeOf(step, "date");
-
-        AssistantRef? messageRef = Refs(step, "message").FirstOrDefault();
-        var message = ContentText(messageRef);
-        // Cross-turn revision means "use the reply I gave you", not "compose another".
-        if (messageRef?.Content?.Mode == "composed"
-            && messageRef.Content.Points is { Count: > 0 } composedRevision)
-        {
-            _t.Composes.Add(new PendingCompose(step.N, "message", composedRevision,
-                "responseMessage", messageRef.Content.Language,
-                messageRef.Content.Tone, messageRef.Content.Length, [], scope.One));
-        }
-        string? type = step.Literal("type")?.ToLowerInvariant().Replace("-", "");
-        SlotRequest? slot = null;
-
-        AssistantRef? slotRef = Refs(step, "slot").FirstOrDefault();
-        if (slotRef != null)
-        {
-            // The model carries a window and a duration, never a minute; the free slot is computed
-            // here over the busy intervals the device already holds.
-            var window = TimeResolver.Resolve(slotRef, _clock);
-            // An open window start falls back to now, and an open end to midnight seven days after
-            // the start's date. For example, a start of Tuesday 15:00 with no end searches until
-            // the following Tuesday 00:00.
-            var from = window.Start ?? Now;
-            var until = window.End ?? from.Date.AddDays(7);
-            // A missing or non-numeric durationMinutes asks for a 60-minute slot. The
-            // DurationMinutes argument below stays null in that case, so the 60 applies only to
-            // the slot search.
-            int minutes = step.Literal("durationMinutes") is string raw && int.TryParse(raw, out var parsed)
-                ? parsed
-                : 60;
-            var request = new SlotRequest(
-                Within: from,
-                Until: until,
-                DurationMinutes: minutes,
-                RequireStartAfter: false,
-                AdjustToWorkday: true,
-                Suggested: null);
-            // Busy intervals are fetched for the first scoped account only and only across the
-            // searched window, so a conflict outside the window or in another account is never
-            // seen.
-            var busy = await _q.GetBusyIntervalsAsync(scope.One, from, until, ct);
-            // Suggested may still be null when nothing fits; the request is kept anyway so the
-            // window and duration travel with the step.
-            slot = request with { Suggested = TimeResolver.FindFreeSlot(request, busy, Now, _clock.WorkDayStart, _clock.WorkDayEnd) };
-        }
-
-        return new StepArgs.EventChangeArgs(
-            TargetDate: date.Start,
-            TargetStart: start.Start,
-            ShiftMinutes: Int(step.Literal("shiftMinutes")),
-            DurationMinutes: Int(step.Literal("durationMinutes")),
-            NewTitle: ContentText(Refs(step, "newTitle").FirstOrDefault()),
-            NewLocation: ContentText(Refs(step, "newLocation").FirstOrDefault()),
-            ShowAs: step.Literal("showAs"),
-            RsvpResponse: step.Literal("response"),
-            Message: message,
-            ReminderMinutes: Int(step.Literal("reminderMinutes")),
-            Series: step.Literal("series") == "true",
-            Slot: slot);
-    }
 
     /// <summary>
     /// An event change step's arguments.
@@ -155,123 +85,6 @@ public sealed partial class TurnResolver
     /// </summary>
     private static int? Int(string? literal) =>
         literal != null && int.TryParse(literal, out var parsed) ? parsed : null;
-
-    private async Task<StepArgs> ResolveTaskArgsAsync(AssistantStep step, AccountScope scope, CancellationToken ct)
-    {
-        AssistantRef? message = Refs(step, "message").FirstOrDefault();
-        if (message?.Content?.Mode == "composed"
-            && message.Content.Points is { Count: > 0 } composedRevision)
-        {
-            // Unlike the event steps, the compose here targets the "responseMessage" argument
-            // rather than "message".
-            _t.Composes.Add(new PendingCompose(step.N, "responseMessage", composedRevision,
-                "responseMessage", message.Content.Language,
-                message.Content.Tone, message.Content.Length, [], scope.One));
-        }
-
-        AssistantRef? status = Refs(step, "status").FirstOrDefault();
-        // A status reference maps to both a native status and the requested name; a status that
-        // OutlookLabels cannot map leaves both null.
-        RequestedStatus? definition = status == null ? null : OutlookLabels.RequestedStatus(ContentText(status));
-        AssistantRef? projectRef = Refs(step, "project").FirstOrDefault();
-        ResolvedProject? project = projectRef == null ? null : await ResolveProjectRefAsync(projectRef, ct);
-        return new StepArgs.TaskArgs(
-            Title: ContentText(Refs(step, "title").FirstOrDefault()),
-            Status: definition?.Native,
-            RequestedStatus: definition?.Name,
-            Notes: ContentText(Refs(step, "notes").FirstOrDefault()),
-            Priority: step.Literal("priority") is string priority
-                && int.TryParse(priority, out var rank) ? rank : null,
-            ReminderMinutes: step.Literal("reminderMinutes") is string reminder
-                && int.TryParse(reminder, out var alert) ? alert : null,
-            Category: step.Literal("category"),
-            ProjectGuid: project?.Guid,
-            ProjectName: project?.Name,
-            StartDate: ResolveTimeRef(step, "startDate"),
-            DueDate: ResolveTimeRef(step, "dueDate"),
-            TaskList: step.Literal("taskList"));
-    }
-
-    private async Task ResolveMemoryAsync(CancellationToken ct)
-    {
-        foreach (AssistantMemoryStatement statement in R.Memory)
-        {
-            // A statement without a subject of its own falls back to the "s1" reference.
-            AssistantRef subject = Ref(statement.Subject) ?? Ref("s1")!;
-            if (subject.Kind == "self" && statement.Field == "account.nickname")
-            {
-                await ResolveAccountNicknameAsync(statement, subject, statement.Field,
-                    statement.Basis == "stated", statement.SaidAs, ct);
-                continue;
-            }
-            // A person identity is rarely stated alone. A request to use a recipient's
-            // external work address also implies that the same known person is the contact
-            // named by that address. Treat both explicit facts as part of one transaction.
-            if (statement.Kind == "person_contact")
-            {
-                // Every step argument that refers to this subject becomes a person, so later
-                // resolution of the steps and of this statement agrees on the kind.
-                foreach (AssistantStep step in _t.Steps)
-                    foreach (AssistantRef reference in ArgRefs(step.A))
-                        if (reference.Id == statement.Subject && reference.Key == subject.Key)
-                        {
-                            reference.Kind = "person";
-                            subject.Kind = "person";
-                            subject.PersonKind = "person_contact";
-                        }
-            }
-            // Resolve both sides of "person person-address"; a concrete linked peer wins,
-            // otherwise the person names the address. Only take the address here when the
-            // subject does not stand for a concrete account or contact of its own.
-            AssistantRef? address = statement.Object is null ? null : Ref(statement.Object);
-            // This path runs only for a person.contact statement about a person whose object is an
-            // address with a non-empty normalized form; anything else goes on to ApplyMemoryAsync.
-            if (address?.Kind == "address" && subject.Kind == "person"
-                && statement.Field == "person.contact"
-                && address.Norm is { } wanted && wanted.Length > 0)
-            {
-                // Only exact candidates of contact, person or unknown kind count as a concrete
-                // match.
-                static bool concrete(Candidate c) =>
-                    c.Exact && c.Ref.Kind is Plan.ItemKind.Contact or Plan.ItemKind.Person or Plan.ItemKind.Unknown;
-                var peer = (await NameCandidatesAsync(subject, ct)).Where(concrete).ToList();
-
-                // A concrete peer with the matching address: save the address and move on,
-                // so no extra statement overrides the address field.
-                if (peer.Count > 0 && peer.Any(p => p.Text?.Equals(subject.Norm ?? subject.Text, StringComparison.OrdinalIgnoreCase) == true)
-                    && TextMatch.LooksLikeAddress(wanted))
-                {
-                    // A subject other than "s1" that is not self points at a contact already
-                    // returned, so it is reused instead of being learned as a new person email.
-                    if (statement.Subject != "s1" && subject.Kind != "self")
-                        UseReturnedContact(subject);
-                    else
-                        Learn(
-                            kind: BrainEntryKind.PersonEmail,
-                            subject: BrainSubject.Person(subject.Norm ?? subject.Text ?? "", subject.By),
-                            value: wanted,
-                            source: statement.Basis == "stated" ? BrainSource.Stated : BrainSource.Suggested);
-                    continue;
-                }
-
-                var known = (await _q.ResolvePersonAsync(wanted, ct)).Where(concrete)
-                    .GroupBy(c => c.Ref.Key).ToList();
-                // A concrete peer wins. Otherwise the address resolves the person only when its
-                // matches group under exactly one key; an empty list falls through to
-                // ApplyMemoryAsync.
-                var master = peer.Count > 0 ? peer
-                    : known.Count == 1 ? known[0].ToList()
-                    : (List<Candidate>) [];
-                if (master.Count == 1)
-                {
-                    ResolveStatementSubject(statement.Subject, master[0]);
-                    Record(ToContact(master[0]), master[0]);
-                    continue;
-                }
-            }
-            await ApplyMemoryAsync(statement, ct);
-        }
-    }
 
     /// <summary>
     /// An account nickname: remembered when stated, proposed otherwise, and forgotten for the
@@ -354,11 +167,10 @@ public sealed partial class TurnResolver
         if (!ask)
             return null;
 
-        return await ResolveAccountAsync(
+        return await PickAccountAsync(
             new AssistantStep(0, "SyncMail", null, null, null, false, null, [], 1.0, null, null),
             subject,
-            field,
-            ct).ConfigureAwait(false);
+            field).ConfigureAwait(false);
     }
 
     /// <summary>
@@ -391,12 +203,12 @@ public sealed partial class TurnResolver
             return (ToRecipient(precise[0].First()), true);
         var (decision, top, shortlist) = Ranking.Decide(candidates, 0.8, closeBand);
 
-        if (decision == Decision.Accept && top.Exact)
+        if (decision == Decision.Resolved && top.Exact)
             return (ToRecipient(top), true);
         // Without permission to ask, an accepted but inexact top candidate is still returned,
         // marked as not exact.
         if (!ask)
-            return decision == Decision.Accept
+            return decision == Decision.Resolved
                 ? (ToRecipient(top), false)
                 : (null, false);
         // One PickPerson question offers the close candidates and allows a new address.

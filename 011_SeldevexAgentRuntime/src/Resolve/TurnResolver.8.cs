@@ -148,13 +148,13 @@ public sealed partial class TurnResolver
             // A candidate is taken outright only when ranking decides so with the 0.9 and 0.2
             // thresholds; otherwise a stated request asks the user to pick.
             var (decision, best, others) = Ranking.Decide(ContainerCandidates(target, wanted).ToList(), 0.9, 0.2);
-            if (decision == Decision.Take)
+            if (decision == Decision.Resolved)
                 value = best!.Ref;
             else if (stated)
             {
                 // With no close alternatives, every container of the wanted kind is offered as a
                 // choice.
-                var choices = others.Count > 0 ? others : _index.ContainersOf(wanted).Select(c => ContainerToCandidate(c, 0)).ToList();
+                var choices = others.Count > 0 ? others : _index.ContainersOf(wanted, null).Select(c => ContainerToCandidate(c, 0, false)).ToList();
                 if (choices.Count is 0)
                     return;
                 value = Consume(0, field, ClarificationKind.PickContainer, target.Text ?? target.Norm ?? "", choices, false, true, false, null, target.Norm ?? target.Text).Refs.FirstOrDefault();
@@ -211,7 +211,7 @@ public sealed partial class TurnResolver
         {
             // The step passed here only serves the account lookup; its values are not used to run
             // anything.
-            var account = await ResolveAccountAsync(new AssistantStep(0, "SyncMail", null, null, null, false, null, [], confidence: 1), subject, field, ct).ConfigureAwait(false);
+            var account = await PickAccountAsync(new AssistantStep(0, "SyncMail", null, null, null, false, null, [], 1, null, null), subject, field).ConfigureAwait(false);
             if (account is not null) subjectKey = BrainSubject.Account(account.Id, account.Name);
         }
         else
@@ -243,7 +243,7 @@ public sealed partial class TurnResolver
         var group = _brain.Find(BrainEntryKind.Group).FirstOrDefault(g => ConceptMatches(g.Subject.Text!, listRef)); if (group is null) return;
         // When a contact list with the same name exists, the edit belongs to that list, not to the
         // remembered group.
-        if (_index.ContainersOf(ItemKind.ContactList).Any(c => TextMatch.Same(c.Name, listRef.Norm) || TextMatch.Same(c.Name, listRef.Text))) return;
+        if (_index.ContainersOf(ItemKind.ContactList, null).Any(c => TextMatch.Same(c.Name, listRef.Norm) || TextMatch.Same(c.Name, listRef.Text))) return;
         var members = new List<string>(); int i = 0;
         foreach (var candidate in Refs(step, "person").SelectMany(Expand))
         {

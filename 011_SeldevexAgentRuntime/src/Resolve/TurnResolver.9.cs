@@ -15,27 +15,27 @@ namespace Seldevex.Agent.Runtime.Resolve;
 
 public sealed partial class TurnResolver
 {
-    async Task<PeopleResult> ResolvePersonAsync(AssistantStep step, AssistantRef r, string field, PersonUse use, CancellationToken ct, Guid? accountId)
+    async Task<PeopleResult> ResolvePersonAsync(AssistantStep step, AssistantRef r, string field, PersonUse use, CancellationToken ct, Guid? accountId = null)
     {
         var selection = SelectionPeople(r);
         if (selection != null && selection.Count > 0)
             return new(selection, null);
         // A pronoun that does not refer to the user goes through pronoun resolution. Filters skip
         // the fallback, while other uses allow it.
-        if (r.By == AssistantStepRefBys.Pronoun && r.Kind != AssistantStepRefKinds.Self)
-            return use == PersonUse.Filter ? ResolvePronoun(step, r, field, filterFallback: false) : ResolvePronoun(step, r, field, filterFallback: true);
-        if (r.Kind == AssistantStepRefKinds.Group || r.By == AssistantStepRefBys.Set)
+        if (r.By == AssistantRefBy.Pronoun && r.Kind != AssistantRefKinds.Self)
+            return use == PersonUse.Filter ? ResolvePronoun(step, r, field, throwWhenUnbound: false) : ResolvePronoun(step, r, field, throwWhenUnbound: true);
+        if (r.Kind == AssistantRefKinds.Group || r.By == AssistantRefBy.Set)
             return await ResolveGroupAsync(step, r, field, use, ct).ConfigureAwait(false);
-        if (r.Kind == AssistantStepRefKinds.Self || r.By == AssistantStepRefBys.Self)
+        if (r.Kind == AssistantRefKinds.Self || r.By == AssistantRefBy.Self)
         {
             // The account comes from the explicit id, then the request's current account, then the
             // first known account. With none at all the result is empty.
             var account = _index.Account(accountId) ?? _index.Account(_t.Request.CurrentAccountId) ?? _index.Accounts.FirstOrDefault();
             return account == null ? PeopleResult.Empty : new([new(account.Address, account.Account.SenderName)], null);
         }
-        if (r.Kind == AssistantStepRefKinds.Org)
+        if (r.Kind == AssistantRefKinds.Org)
             return await ResolveOrgAsync(step, r, field, use, ct).ConfigureAwait(false);
-        if (r.Kind == AssistantStepRefKinds.Unknown)
+        if (r.Kind == AssistantRefKinds.Unknown)
         {
             var resolved = await ResolveUnknownAsync(step, r, field, ct).ConfigureAwait(false);
             // An unknown ref that resolves to a contact is used as a bare address with no display
@@ -50,8 +50,8 @@ public sealed partial class TurnResolver
         }
         return r.By switch
         {
-            AssistantStepRefBys.Relationship => await ResolveRelationshipAsync(step, r, field, ct).ConfigureAwait(false),
-            AssistantStepRefBys.Pronoun => ResolvePronoun(step, r, field, filterFallback: true),
+            AssistantRefBy.Relationship => await ResolveRelationshipAsync(step, r, field, ct).ConfigureAwait(false),
+            AssistantRefBy.Pronoun => ResolvePronoun(step, r, field, throwWhenUnbound: true),
             _ => await ResolveByNameAsync(step, r, field, use, ct).ConfigureAwait(false)
         };
     }
@@ -61,8 +61,8 @@ public sealed partial class TurnResolver
     {
         var selection = _t.Request.Selection;
         if (selection is not { Senders.Count: > 0 }) return null;
-        if (r.Kind is AssistantStepRefKinds.Org or AssistantStepRefKinds.Account or AssistantStepRefKinds.Container
-            or AssistantStepRefKinds.Time or AssistantStepRefKinds.Content) return null;
+        if (r.Kind is AssistantRefKinds.Org or AssistantRefKinds.Account or AssistantRefKinds.Container
+            or AssistantRefKinds.Time or AssistantRefKinds.Content) return null;
         var words = TextMatch.Words(r.Norm ?? r.Text);
         var usesSelection = true;
         // The check applies to phrases of 1 to 3 words where a word is a linking part, or that
@@ -72,15 +72,15 @@ public sealed partial class TurnResolver
         {
             // A short phrase made of a linking part only keeps the selection when it is a
             // pronoun with no conversation members, or an empty group set.
-            if (r.By != AssistantStepRefBys.Pronoun ||
+            if (r.By != AssistantRefBy.Pronoun ||
                 _t.People.Any(kv => kv.Key is "to" or "cc" or "attendees" or "attendee" or "person" && kv.Value.Count > 0))
-                usesSelection = r.Kind == AssistantStepRefKinds.Group && r.By == AssistantStepRefBys.Set &&
+                usesSelection = r.Kind == AssistantRefKinds.Group && r.By == AssistantRefBy.Set &&
                                 r.Members is not { Count: > 0 };
         }
         // Otherwise only a description of "the sender" means whoever is currently selected.
         if (!usesSelection &&
-            !(r.Role == AssistantStepRefRoles.Sender &&
-              (r.By is AssistantStepRefBys.Description or AssistantStepRefBys.Relationship) &&
+            !(r.Role == AssistantRoles.Sender &&
+              (r.By is AssistantRefBy.Description or AssistantRefBy.Relationship) &&
               TextMatch.Same(r.Norm, "sender")))
             return null;
         // Duplicate senders differing only in letter case are collapsed, and the first one seen is
@@ -98,7 +98,7 @@ public sealed partial class TurnResolver
     /// <summary>
     /// Without a usable name the address doubles as the title, and the detail field is left empty.
     /// </summary>
-    static Candidate ContactCandidate(string address, string? name, double score, bool exact) =>
+    static Candidate ContactCandidate(string address, string? name, double score, bool exact = false) =>
         new(ItemRef.Contact(address), string.IsNullOrWhiteSpace(name) ? address : name!,
             string.IsNullOrWhiteSpace(name) ? null : address, null, score, exact);
 
@@ -153,7 +153,7 @@ public sealed partial class TurnResolver
                 // Only for descriptions: a contact with no name or local-part match still scores
                 // 0.6 when its domain equals the ref's domain. A domain that only partly matches
                 // is not enough.
-                if (score == 0 && r.By == AssistantStepRefBys.Description)
+                if (score == 0 && r.By == AssistantRefBy.Description)
                 {
                     var domain = r.Props?.Domain;
                     if (domain != null && TextMatch.Domain(x.Address) == TextMatch.Fold(domain))
@@ -194,7 +194,7 @@ public sealed partial class TurnResolver
     {
         // A concept description resolves directly only when exactly one sender label fits. For
         // rule senders the label's subject must also look like an address.
-        if (r.By == AssistantStepRefBys.Description && TextMatch.IsConcept(r.Norm))
+        if (r.By == AssistantRefBy.Description && TextMatch.IsConcept(r.Norm))
         {
             var matches = _brain.Find(BrainEntryKind.SenderLabel)
                 .Where(e => e.Subject.Address != null &&
@@ -215,7 +215,7 @@ public sealed partial class TurnResolver
             // Within that one person the highest-scoring entry supplies the title, so the 1.0
             // alias title wins over the 0.95 pick title.
             var m = grouped[0].OrderByDescending(c => c.Score).First();
-            if (r.By == AssistantStepRefBys.Description && r.Props?.Topic is { } topic &&
+            if (r.By == AssistantRefBy.Description && r.Props?.Topic is { } topic &&
                 TextMatch.IsConcept(topic) && !TextMatch.Quoted(m.Title, topic))
                 _t.Proposals.Add(new(Guid.NewGuid(), BrainEntryKind.PersonRelation,
                     BrainSubject.Contact(m.Ref.Id, m.Title), TextMatch.Fold(topic!), SaidAs(r)));
@@ -225,7 +225,7 @@ public sealed partial class TurnResolver
         // Decide gets 0.8 and 0.25 as thresholds. Its outcome is either Use, None, or the set of
         // matching candidates passed to the clarification.
         var (decision, best, matching) = Ranking.Decide(candidates, 0.8, 0.25);
-        if (decision == Decision.Use)
+        if (decision == Decision.Resolved)
         {
             // A used match that was not exact is proposed as an alias for the phrase, so the same
             // wording resolves directly next time. Keys shorter than 2 characters are not learned.
@@ -236,7 +236,7 @@ public sealed partial class TurnResolver
                     _t.Proposals.Add(new(Guid.NewGuid(), BrainEntryKind.PersonAlias,
                         BrainSubject.Contact(best.Ref.Id, best.Title), key, SaidAs(r)));
             }
-            else if (r.By == AssistantStepRefBys.Description && r.Props?.Topic is { } topic &&
+            else if (r.By == AssistantRefBy.Description && r.Props?.Topic is { } topic &&
                      TextMatch.IsConcept(topic) && !TextMatch.Quoted(best.Title, topic))
                 _t.Proposals.Add(new(Guid.NewGuid(), BrainEntryKind.PersonRelation,
                     BrainSubject.Contact(best.Ref.Id, best.Title), TextMatch.Fold(topic!), SaidAs(r)));
@@ -250,7 +250,7 @@ public sealed partial class TurnResolver
         // Asks the user to pick from the matching candidates. Creating a new contact is allowed,
         // and the first match is suggested.
         var consumed = Consume(step.N, field, ClarificationKind.PickPerson, SaidAs(r), matching,
-            others: false, offerCreate: true, suggestNew: true, suggest: matching.FirstOrDefault(), topic: r.Norm ?? r.Text);
+            many: false, searchable: true, newAddress: true, suggested: matching.FirstOrDefault(), filter: r.Norm ?? r.Text);
         return LearnPersonPick(r, consumed, BrainEntryKind.Pick);
     }
 
@@ -317,7 +317,7 @@ public sealed partial class TurnResolver
                 if (string.IsNullOrWhiteSpace(content)) continue;
                 var folded = TextMatch.Fold(restored);
                 if (!TextMatch.IsConcept(folded)) continue;
-                var probe = r with { By = AssistantStepRefBys.Name, Norm = content, Text = content };
+                var probe = r with { By = AssistantRefBy.Name, Norm = content, Text = content };
                 // Runs the async name search synchronously, blocking this thread until it
                 // finishes.
                 var named = NameCandidatesAsync(probe, ct).GetAwaiter().GetResult()
@@ -338,8 +338,8 @@ public sealed partial class TurnResolver
         var senders = matches.Select(f => ContactCandidate(f.Subject.Address!, f.Subject.Name, 1, exact: true)).ToList();
         // Ask which person the relation means; a new address is offered when nothing was learned.
         var consumed = Consume(step.N, field, ClarificationKind.PickPerson, SaidAs(r), senders,
-            others: false, offerCreate: matches.Count == 0, suggestNew: matches.Count == 0,
-            suggest: null, topic: matches.Count == 0 ? r.Norm : null);
+            many: false, searchable: matches.Count == 0, newAddress: matches.Count == 0,
+            suggested: null, filter: matches.Count == 0 ? r.Norm : null);
         return Task.FromResult(LearnPersonPick(r, consumed, BrainEntryKind.PersonRelation, relation));
     }
 }

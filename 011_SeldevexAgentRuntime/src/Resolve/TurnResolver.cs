@@ -2,121 +2,35 @@ using System.Text.Json;
 using System.Text.Json.Nodes;
 using Seldevex.Agent.Runtime.Brain;
 using Seldevex.Agent.Runtime.Clarify;
-using Seldevex.Agent.Runtime.Conversation;
-using Seldevex.Agent.Runtime.Guard;
 using Seldevex.Agent.Runtime.Plan;
 using Seldevex.Agent.Runtime.Ports;
 using Seldevex.Agent.Runtime.Reading;
-using Seldevex.Agent.Runtime.Registry;
 using Seldevex.Agent.Runtime.Session;
 using Seldevex.Mail.Api.Contracts.Assistant;
 
 namespace Seldevex.Agent.Runtime.Resolve;
-public sealed partial class TurnResolver(
-    AssistantReading reading,
-    DomainIndex index,
-    TurnState turn,
-    IAgentDomainQueries queries,
-    IAgentClock clock,
-    AgentBrain brain,
-    ConversationContext context)
+public sealed partial class TurnResolver
 {
-    private readonly TurnState _t = turn;
-    private readonly DomainIndex _index = index;
-    private readonly AgentBrain _brain = brain;
-    private readonly IAgentDomainQueries _q = queries;
-    private readonly IAgentClock _clock = clock;
-    private readonly ConversationContext _ctx = context;
+    private readonly TurnState _t;
+    private readonly DomainIndex _index;
+    private readonly AgentBrain _brain;
+    private readonly IAgentDomainQueries _q;
+    private readonly IAgentClock _clock;
+    private readonly ConversationContext _ctx;
 
-    private readonly Dictionary<int, AccountScope> _scopes = [];
-    private readonly HashSet<string> _asAccount = new(StringComparer.OrdinalIgnoreCase);
-    private readonly Dictionary<string, bool> _exists = [];
-    private readonly Dictionary<string, AgentEventSummary> _eventByTitle = [];
-    private readonly List<DraftStep> _draft = [];
+    private readonly Dictionary<int, AccountScope> _scopes;
+    private readonly HashSet<string> _asAccount;
+    private readonly Dictionary<string, bool> _exists;
+    private readonly Dictionary<string, AgentEventSummary> _eventByTitle;
+    private readonly List<DraftStep> _draft;
     private AssistantReading _merged;
     private readonly HashSet<int> _previousItemsSteps;
-    private readonly Dictionary<string, AssistantRef> _synthetic = [];
-    private readonly Dictionary<int, ResolvedStep> _resolved = [];
-    private readonly HashSet<int> _switchedRisky = [];
-    private readonly Dictionary<int, List<StepArgs>> _extraArgs = [];
+    private readonly Dictionary<string, AssistantRef> _synthetic;
+    private readonly Dictionary<int, ResolvedStep> _resolved;
+    private readonly HashSet<int> _switchedRisky;
+    private readonly Dictionary<int, List<StepArgs>> _extraArgs;
 
     private int _lastN;
-
-    /// <summary>
-    /// Picks the action to run for one step, rescoring with the brain or asking the user when
-    /// candidates compete; a "cancel" top result always yields AgentAction.None.
-    /// </summary>
-    private async Task<(AgentAction Action, AssistantStep Step)> ChooseActionAsync(
-        AssistantStep step, CancellationToken ct)
-    {
-        // Outgoing actions that do not start a fresh outgoing item skip candidate building; only
-        // the brain's ranking is used.
-        if (ConversationGuard.IsOutgoing(step.Action) && !StartsFreshOutgoing(step))
-        {
-            var rescored = await _brain.RescoreAsync(_t.Raw, step, SuggestedAction(step), step.Conf, context: _ctx.Brief(), ct: ct);
-            if (rescored.Count == 0)
-                return Ask(step, NoOpinion(step), default!);
-
-            var top = rescored[0];
-            if (top.Name == "cancel")
-                return (AgentAction.None, step);
-            // The brain overrides only if it agrees with the parsed action or scores at least 0.7;
-            // e.g. a 0.69 switch is put to the user instead.
-            if (top.Name == step.Action || top.Conf >= 0.7)
-                return (top.Action, CanonicalizeCompletion(Rewrite(step, SuggestedAction(step), top.Action) ?? step));
-
-            return Ask(step, NoOpinion(step), default!);
-        }
-
-        var candidates = BuildCandidates(step, SuggestedAction(step));
-        // With several candidates, a step that starts a fresh outgoing item takes the creation
-        // found for it rather than weighing alternatives.
-        if (candidates.Count > 1 && StartsFreshOutgoing(step) && FindOutgoingCreation(step) is { } started)
-            return (started.Action, CanonicalizeCompletion(started.Step));
-
-        if (candidates.Count == 1)
-            return Take(step, candidates[0]);
-
-        if (candidates.Count == 0)
-            return Ask(step, NoOpinion(step), default!);
-
-        // If the reading listed alternatives that did not all survive as candidates and the
-        // primary action is not first, the choice is put to the user rather than rescored.
-        if (step.Action != candidates[0].Action
-            && step.Alt is { Count: > 0 } priorAlts
-            && priorAlts
-                .Select(a => Enum.TryParse<AgentAction>(a.Action, out var parsed) && candidates.Any(c => c.Action == parsed))
-                .Any(known => !known))
-        {
-            return Ask(step, NoOpinion(step), candidates.First(c => c.Primary));
-        }
-
-        var ranked = await _brain.RescoreAsync(_t.Raw, step, SuggestedAction(step), step.Conf, context: _ctx.Brief(), ct: ct);
-        if (ranked.Count == 0)
-            return Ask(step, NoOpinion(step), candidates.First(c => c.Primary));
-
-        var winner = ranked[0];
-        if (winner.Name == "cancel")
-            return (AgentAction.None, step);
-
-        // Candidates the brain did not name are dropped; the rest are sorted ascending by brain
-        // confidence, so byName[^1] is the best.
-        var byName = candidates.Where(c => ranked.Any(r => r.Name == c.Action.ToString())).ToList();
-        byName.Sort((a, b) => ranked.First(r => r.Name == a.Action.ToString()).Conf
-            .CompareTo(ranked.First(r => r.Name == b.Action.ToString()).Conf));
-
-        // winner is ranked[0], which may name an action that is not a candidate; at 0.7 or more
-        // the top-scored surviving candidate is taken anyway.
-        if (winner.Conf >= 0.7)
-            return Take(step, byName[^1]);
-
-        // Create-versus-update ties, or fewer than two ranked candidates, are asked about without
-        // surfacing the brain's suggestion.
-        if (byName.Count < 2 || IsCreateUpdatePair(byName[^1].Action, byName[^2].Action))
-            return Ask(step, byName.ToCandidates(this), byName[^1]);
-
-        return Ask(step, byName.ToCandidates(this), byName[^1], SurfaceSuggest(winner));
-    }
 
     /// <summary>
     /// Records steps that switched away from the primary reading to a destructive or outgoing
@@ -181,11 +95,14 @@ public sealed partial class TurnResolver(
         if (action == "ReopenTask")
             args.Add(new AssistantArg("completed", null, null, "true"));
 
-        var completion = step with { Action = action, Args = args };
         // Confidence never drops on rewrite: the higher of the step's and the chosen alternative's
         // is kept.
-        completion.Conf = Math.Max(step.Conf, coercion?.Conf ?? 0);
-        completion.Alt = step.Alt?.Where(a => a.Action != action).ToList();
+        var completion = step with
+        {
+            Action = action, Args = args,
+            Conf = Math.Max(step.Conf, coercion?.Conf ?? 0),
+            Alt = step.Alt?.Where(a => a.Action != action).ToList()
+        };
         return completion;
     }
 
@@ -194,7 +111,7 @@ public sealed partial class TurnResolver(
         // When a later step takes its input from this one, the reading's alternatives are ignored
         // and only equivalent actions are added.
         var priorFocused = R.Steps.Any(s => s.From?.Step == step.N);
-        var candidates = new List<ActionCandidate> { new(action, step, step.Conf, Primary: true, Options: true) };
+        var candidates = new List<ActionCandidate> { new(action, step, step.Conf, Primary: true, FromReader: true) };
         foreach (var o in priorFocused ? [] : step.Alt ?? [])
         {
             if (!Enum.TryParse<AgentAction>(o.Action, out var alt)
@@ -203,7 +120,7 @@ public sealed partial class TurnResolver(
             // Alternatives that cannot be reshaped to the new action are skipped; duplicates keep
             // the first candidate seen.
             if (Rewrite(step, action, alt) is { } reshaped)
-                candidates.Add(new(alt, reshaped, o.Conf, Primary: false, Options: true));
+                candidates.Add(new(alt, reshaped, o.Conf, Primary: false, FromReader: true));
         }
 
         // Equivalent actions get Options false and the step's own confidence, as the reading never
@@ -212,7 +129,7 @@ public sealed partial class TurnResolver(
         {
             if (candidates.Any(c => c.Action == family)) continue;
             if (Rewrite(step, action, family) is { } reshaped)
-                candidates.Add(new(family, reshaped, step.Conf, Primary: false, Options: false));
+                candidates.Add(new(family, reshaped, step.Conf, Primary: false, FromReader: false));
         }
 
         return candidates;

@@ -32,6 +32,8 @@ public enum AgentMessageKind
     Undone,
     Answer,
     Unavailable,
+    CannotResolve,
+    QuestionNeedsLanguageModel,
 }
 
 public enum AgentFollowUpKind

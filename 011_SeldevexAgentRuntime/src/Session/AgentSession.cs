@@ -189,7 +189,7 @@ public sealed class AgentSession(
             if (answer.Cancelled) { _turn = null; return AgentTurn.Nothing.Instance; }
             // Filed under the step that asked, then resolution runs again from the start with
             // every answer so far.
-            _turn.Answers[pending.StepId] = answer;
+            _turn.Answers[pending.Path] = answer;
             _turn.Pending = null;
             return await RunAsync(ct).ConfigureAwait(false);
         }
@@ -445,7 +445,7 @@ public sealed class AgentSession(
             : null;
         return new AssistantReadRequest(
             request.Text,
-            request.Input == AgentInputKind.Spoken ? AssistantInputKind.Spoken : AssistantInputKind.Written,
+            request.Input == AgentInputKind.Spoken ? AssistantInputKind.Spoken : AssistantInputKind.Typed,
             new AssistantClock(now, _clock.TimeZoneId, _clock.WeekStart, _clock.WorkDayStart, _clock.WorkDayEnd),
             new AssistantLocale(_clock.UiCulture, _clock.ExpectedLanguages.Count == 0 ? null : _clock.ExpectedLanguages.ToList()),
             selection,

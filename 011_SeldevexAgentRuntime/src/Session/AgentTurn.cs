@@ -1,6 +1,4 @@
 using Seldevex.Agent.Runtime.Clarify;
-using Seldevex.Agent.Runtime.Compile;
-using Seldevex.Agent.Runtime.Execution;
 using Seldevex.Agent.Runtime.Plan;
 
 namespace Seldevex.Agent.Runtime.Session;
