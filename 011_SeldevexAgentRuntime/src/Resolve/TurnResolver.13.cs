@@ -145,8 +145,8 @@ public sealed partial class TurnResolver
             ItemType = item?.Props?.ItemType,
             Flags = flags,
             SenderKind = senderKind,
-            From = period.From,
-            To = period.To,
+            From = period.Start,
+            To = period.End,
             Limit = limit,
             Order = step.Scope == "superlative:oldest" ? ResultOrder.Oldest : ResultOrder.Newest,
             Negated = step.Neg // "except"

@@ -69,7 +69,7 @@ public sealed partial class TurnResolver
 			return ContainerOk(step, "destination", ItemKind.Folder, action == AgentAction.MoveToFolder).And(ContainerOk(step, "category", ItemKind.Category)).And(ContainerOk(step, "folder", ItemKind.Folder));
 		case "folder":
 			// With an active selection and no folder named, the selection itself is the target.
-			if (_t.Request.Selection?.Kind == AssistantSelectionKind.Selection && !Refs(step, "folder").Any())
+			if (_t.Request.Selection?.Kind == AssistantSelectionKind.Folder && !Refs(step, "folder").Any())
 			{
 				return Evidence.Plausible;
 			}

@@ -47,7 +47,7 @@ public sealed partial class TurnResolver
             var last = _ctx.Turns(Now).LastOrDefault(t => t.Outcome is not null);
             var touched = last?.Outcome?.Steps.SelectMany(s => s.Touched).ToList() ?? [];
             resolved.Add(touched.Count == 0
-                ? new ResolvedStep(1, AgentAction.Undo, StepTarget.None.Instance, new StepArgs.SystemArgs(null), null, null, RiskLevel.None, false)
+                ? new ResolvedStep(1, AgentAction.Undo, StepTarget.None.Instance, new StepArgs.SystemArgs(null), null, null, RiskLevel.None, false, null, null)
                 : new ResolvedStep(1, AgentAction.Undo, new StepTarget.MailItems(touched), StepArgs.NoArgs.Instance, null, null, RiskLevel.None, false, null, touched.Count));
         }
 

@@ -107,7 +107,7 @@ public sealed partial class TurnResolver
         {
             case "mails":
             {
-                var queryTask = ResolveMailQueryAsync(step, action, r, scope, ct).ConfigureAwait(false);
+                var queryTask = ResolveMailQueryAsync(step, action, scope, r, ct).ConfigureAwait(false);
                 var query = await queryTask;
                 Guid? account = scope.One ?? (query.FolderIds.Count > 0
                     ? _index.Containers.FirstOrDefault(c => c.Id == query.FolderIds[0])?.AccountId

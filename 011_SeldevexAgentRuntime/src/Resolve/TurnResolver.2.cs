@@ -58,7 +58,7 @@ public sealed partial class TurnResolver
                 if (!Cross("folder", containerLike?.Id ?? container?.Id ?? step.RefId("folder")))
                 {
                     // Without a folder to carry, only a selection of mail messages still gives the step something to act on.
-                    if (_t.Request.Selection?.Kind != ApiAssistantSelectionKind.MailMessages) return null;
+                    if (_t.Request.Selection?.Kind != ApiAssistantSelectionKind.Message) return null;
                 }
                 Cross("newName", newName?.Id);
                 break;

@@ -88,7 +88,8 @@ public sealed partial class TurnResolver
         if (Ref(m.Subject) is not { } subject)
             return;
         var field = $"memory[{R.Memory.IndexOf(m)}]";
-        var saidAs = m.Text ?? _t.Request.Text;
+        var saidAs = m.SaidAs ?? _t.Request.Text;
+        var stated = m.Basis == "stated";
 
         if (!m.Polarity && m.Value is null && m.Object is null && subject.Kind is "person" or "unknown")
         {
@@ -99,16 +100,16 @@ public sealed partial class TurnResolver
         switch (m.Predicate)
         {
             case "group":
-                await ResolveGroupStatementAsync(m, subject, field, m.Stated, saidAs, ct).ConfigureAwait(false);
+                await ResolveGroupStatementAsync(m, subject, field, stated, saidAs, ct).ConfigureAwait(false);
                 return;
             case "default":
-                await ResolveDefaultStatementAsync(m, subject, field, m.Stated, saidAs, ct).ConfigureAwait(false);
+                await ResolveDefaultStatementAsync(m, subject, field, stated, saidAs, ct).ConfigureAwait(false);
                 return;
             case "preference":
-                await ResolvePreferenceStatementAsync(m, subject, field, m.Stated, saidAs, ct).ConfigureAwait(false);
+                await ResolvePreferenceStatementAsync(m, subject, field, stated, saidAs, ct).ConfigureAwait(false);
                 return;
             case "nickname" when subject.Kind is "account" or "self":
-                await ResolveAccountNicknameAsync(m, subject, field, m.Stated, saidAs, ct).ConfigureAwait(false);
+                await ResolveAccountNicknameAsync(m, subject, field, stated, saidAs, ct).ConfigureAwait(false);
                 return;
         }
 
@@ -121,11 +122,11 @@ public sealed partial class TurnResolver
             case "nickname":
             case "relationship":
             {
-                var (person, exact) = await ResolveStatementPersonAsync(field, subject, ct, m.Stated).ConfigureAwait(false);
+                var (person, exact) = await ResolveStatementPersonAsync(field, subject, ct, stated).ConfigureAwait(false);
                 if (person is null)
                     return;
                 var kind = m.Predicate == "nickname" ? BrainEntryKind.PersonAlias : BrainEntryKind.PersonRelation;
-                Memorize(kind, BrainSubject.Contact(person.Address, person.Name), concept, m, m.Stated && exact, saidAs);
+                Memorize(kind, BrainSubject.Contact(person.Address, person.Name), concept, m, stated && exact, saidAs);
                 return;
             }
             case "synonym":
@@ -133,7 +134,7 @@ public sealed partial class TurnResolver
                 var (decision, best, _) = Ranking.Decide(ContainerCandidates(subject with { Kind = "container" }).ToList(), 0.9, 0.2);
                 if (decision != Decision.Resolved || Find(best!.Ref) is not { } container)
                     return;
-                Memorize(BrainEntryKind.ContainerSynonym, BrainSubject.Container(container.Kind, container.AccountId, container.Id, container.Name), concept, m, m.Stated, saidAs);
+                Memorize(BrainEntryKind.ContainerSynonym, BrainSubject.Container(container.Kind, container.AccountId, container.Id, container.Name), concept, m, stated, saidAs);
                 return;
             }
             case "label":
@@ -143,12 +144,12 @@ public sealed partial class TurnResolver
                 {
                     var org = await ResolveOrgFilterAsync(step, subject, field, ct).ConfigureAwait(false);
                     foreach (var sender in org.Addresses.Concat(org.Domains))
-                        Memorize(BrainEntryKind.SenderLabel, BrainSubject.Org(sender, null!), concept, m, m.Stated, saidAs);
+                        Memorize(BrainEntryKind.SenderLabel, BrainSubject.Org(sender, null!), concept, m, stated, saidAs);
                     return;
                 }
-                var (person, exact) = await ResolveStatementPersonAsync(field, subject, ct, m.Stated).ConfigureAwait(false);
+                var (person, exact) = await ResolveStatementPersonAsync(field, subject, ct, stated).ConfigureAwait(false);
                 if (person is not null)
-                    Memorize(BrainEntryKind.SenderLabel, BrainSubject.Contact(person.Address, person.Name), concept, m, m.Stated && exact, saidAs);
+                    Memorize(BrainEntryKind.SenderLabel, BrainSubject.Contact(person.Address, person.Name), concept, m, stated && exact, saidAs);
                 return;
             }
         }

@@ -95,7 +95,7 @@ public sealed class AgentSession(
             // preferences (design/17).
             if (reading.Steps.Count > 0
                 && reading.Steps.All(s => s.Cond is not null)
-                && (reading.Memory?.Any(m => m.Stated
+                && (reading.Memory?.Any(m => m.Basis == "stated"
                     && m.Predicate is "default" or "preference") ?? false))
             {
                 // Steps are dropped and only defaults and preferences are kept, so synonyms or
@@ -119,9 +119,9 @@ public sealed class AgentSession(
                 && reading.Kind == "command"
                 && request.Selection is null
                 && (reading.Memory?.Any(
-                        m => m.Stated
+                        m => m.Basis == "stated"
                           && m.Predicate is "synonym" or "label" or "nickname" or "relationship" or "group"
-                          && TextMatch.Key(m.Text) == TextMatch.Key(request.Text))
+                          && TextMatch.Key(m.SaidAs) == TextMatch.Key(request.Text))
                     ?? false)
                 && reading.Steps.All(s => s.Cond is null && !AssistantActionCatalog.IsFind(s.Action)))
             {
@@ -296,7 +296,7 @@ public sealed class AgentSession(
                 // to be reported on.
                 foreach (BrainProposal p in turn.Proposals) _proposals.Queue(p);
                 _turn = null;
-                AgentTurn message = Finish(turn, new AgentTurn.Message(kind, turn.Reading.Memory?.FirstOrDefault()?.Text));
+                AgentTurn message = Finish(turn, new AgentTurn.Message(kind, turn.Reading.Memory?.FirstOrDefault()?.SaidAs));
                 await _proposals.ShowAsync(_prompter, ct).ConfigureAwait(false);
                 return message;
             }
