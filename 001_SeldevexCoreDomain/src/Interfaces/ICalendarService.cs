@@ -39,4 +39,11 @@ public interface ICalendarService
     Task DeleteAttachmentsAsync(Guid calendarItemId);
 
     Task InsertOrReplaceAttachmentsAsync(IEnumerable<CalendarAttachment> attachments);
+
+    // Used by 002 (CalDavSynchronizationEngine):
+    Task MarkAttachmentDownloadedAsync(Guid attachmentId, string localFilePath);
+
+    Task SaveRemindersAsync(Guid calendarItemId, List<Reminder> reminders);
+
+    Task UpdateCalendarItemAsync(CalendarItem calendarItem, List<CalendarEventAttendee> attendees);
 }

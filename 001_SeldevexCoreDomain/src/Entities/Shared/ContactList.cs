@@ -6,7 +6,7 @@ namespace Seldevex.Core.Domain.Entities.Shared;
 public class ContactList
 {
     public Guid Id { get; set; }
-    public Guid MailAccountId { get; set; }
+    public Guid? MailAccountId { get; set; }
     public Guid? AddressBookId { get; set; }
     public string Name { get; set; }
     public List<Guid> MemberIds { get; set; } = new();
