@@ -1,0 +1,7 @@
+namespace Seldevex.Core.Domain.Interfaces;
+
+public interface IPlatformCapabilities
+{
+    bool PushRelay { get; }
+    bool OAuthLoopbackRedirect { get; }
+}
