@@ -95,7 +95,7 @@ public sealed class AgentSession(
             // preferences (design/17).
             if (reading.Steps.Count > 0
                 && reading.Steps.All(s => s.Cond is not null)
-                && (reading.Memory?.Any(m => m.Stated
+                && (reading.Memory?.Any(m => m.Basis == "stated"
                     && m.Predicate is "default" or "preference") ?? false))
             {
                 // Steps are dropped and only defaults and preferences are kept, so synonyms or
@@ -119,9 +119,9 @@ public sealed class AgentSession(
                 && reading.Kind == "command"
                 && request.Selection is null
                 && (reading.Memory?.Any(
-                        m => m.Stated
+                        m => m.Basis == "stated"
                           && m.Predicate is "synonym" or "label" or "nickname" or "relationship" or "group"
-                          && TextMatch.Key(m.Text) == TextMatch.Key(request.Text))
+                          && TextMatch.Key(m.SaidAs) == TextMatch.Key(request.Text))
                     ?? false)
                 && reading.Steps.All(s => s.Cond is null && !AssistantActionCatalog.IsFind(s.Action)))
             {
@@ -189,7 +189,7 @@ public sealed class AgentSession(
             if (answer.Cancelled) { _turn = null; return AgentTurn.Nothing.Instance; }
             // Filed under the step that asked, then resolution runs again from the start with
             // every answer so far.
-            _turn.Answers[pending.StepId] = answer;
+            _turn.Answers[pending.Path] = answer;
             _turn.Pending = null;
             return await RunAsync(ct).ConfigureAwait(false);
         }
@@ -296,7 +296,7 @@ public sealed class AgentSession(
                 // to be reported on.
                 foreach (BrainProposal p in turn.Proposals) _proposals.Queue(p);
                 _turn = null;
-                AgentTurn message = Finish(turn, new AgentTurn.Message(kind, turn.Reading.Memory?.FirstOrDefault()?.Text));
+                AgentTurn message = Finish(turn, new AgentTurn.Message(kind, turn.Reading.Memory?.FirstOrDefault()?.SaidAs));
                 await _proposals.ShowAsync(_prompter, ct).ConfigureAwait(false);
                 return message;
             }
@@ -445,7 +445,7 @@ public sealed class AgentSession(
             : null;
         return new AssistantReadRequest(
             request.Text,
-            request.Input == AgentInputKind.Spoken ? AssistantInputKind.Spoken : AssistantInputKind.Written,
+            request.Input == AgentInputKind.Spoken ? AssistantInputKind.Spoken : AssistantInputKind.Typed,
             new AssistantClock(now, _clock.TimeZoneId, _clock.WeekStart, _clock.WorkDayStart, _clock.WorkDayEnd),
             new AssistantLocale(_clock.UiCulture, _clock.ExpectedLanguages.Count == 0 ? null : _clock.ExpectedLanguages.ToList()),
             selection,
