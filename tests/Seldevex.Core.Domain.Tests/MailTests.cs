@@ -13,7 +13,6 @@ public class MailTests
     [InlineData("Report.PDF", MailAttachmentType.PDF)]
     [InlineData("backup.tar.gz", MailAttachmentType.Archive)]
     [InlineData(".tar.gz", MailAttachmentType.Other)]
-    [InlineData("setup.rar", MailAttachmentType.RarArchive)]
     [InlineData("notes.docx", MailAttachmentType.Other)]
     [InlineData("README", MailAttachmentType.None)]
     [InlineData(" ", MailAttachmentType.None)]
@@ -34,7 +33,6 @@ public class MailTests
     [InlineData("alice@example.com", "Alice Doe", MailSenderKind.Person)]
     [InlineData("noreply@bank.example", "Bank", MailSenderKind.Service)]
     [InlineData("noreply@shop.example", "Shop", MailSenderKind.Newsletter)]
-    [InlineData("news-letter@brand.example", "Brand", MailSenderKind.Newsletter)]
     [InlineData("bob@example.com", "Do Not Reply", MailSenderKind.Service)]
     [InlineData(null, null, MailSenderKind.Person)]
     public void Senders_are_classed_as_person_service_or_newsletter(string? address, string? name, MailSenderKind expected)

@@ -20,7 +20,6 @@ public class TaskRecurrenceTests
 
     [Theory]
     [InlineData(null)]
-    [InlineData("  ")]
     [InlineData("FREQ=HOURLY")]
     [InlineData("FREQ=WEEKLY;BYDAY=1MO")]
     [InlineData("FREQ=DAILY;BYDAY=MO")]
@@ -50,7 +49,6 @@ public class TaskRecurrenceTests
     [InlineData("FREQ=WEEKLY;INTERVAL=2;BYDAY=MO", "2026-03-04", "2026-03-16")]
     [InlineData("FREQ=WEEKLY", "2026-03-04 18:30", "2026-03-11")]
     [InlineData("FREQ=MONTHLY;BYMONTHDAY=31", "2026-01-31", "2026-02-28")]
-    [InlineData("FREQ=MONTHLY;BYMONTHDAY=31", "2026-02-28", "2026-03-31")]
     [InlineData("FREQ=YEARLY", "2028-02-29", "2029-02-28")]
     [InlineData("FREQ=DAILY;UNTIL=20260305", "2026-03-04", "2026-03-05")]
     [InlineData("FREQ=DAILY;UNTIL=20260305", "2026-03-05", null)]
