@@ -2,6 +2,8 @@
 using Seldevex.Example;
 
 Part003.Run();
+Part001.Run();
 await Part005.RunAsync();
 await Part006.RunAsync();
 await Part008.RunAsync();
+await Part011.RunAsync();
