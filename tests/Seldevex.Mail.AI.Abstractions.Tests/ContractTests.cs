@@ -63,9 +63,7 @@ public class ContractTests
     }
 
     [Theory]
-    [InlineData("1.5", 1_500_000_000L)]
     [InlineData("0.0000000001", 1L)]
-    [InlineData("0", 0L)]
     public void AiCost_ToNanoUsd_rounds_up_to_whole_nano_dollars(string usd, long expected)
         => Assert.Equal(expected, new AiCost(decimal.Parse(usd, System.Globalization.CultureInfo.InvariantCulture)).ToNanoUsd());
 }

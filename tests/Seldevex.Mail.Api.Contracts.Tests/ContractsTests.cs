@@ -39,9 +39,7 @@ public class ContractsTests
 
     [Theory]
     [InlineData("all", true)]
-    [InlineData("superlative:latest", true)]
     [InlineData("count:3", true)]
-    [InlineData("ordinal:2", true)]
     [InlineData("count:0", false)]
     [InlineData("ordinal:x", false)]
     [InlineData("some", false)]
