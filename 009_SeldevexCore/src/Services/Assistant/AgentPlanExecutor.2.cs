@@ -208,7 +208,7 @@ public sealed partial class AgentPlanExecutor : IAgentPlanExecutor
     };
 
     private static StepOutcome NothingMatched(ResolvedStep step, string template)
-        => new(step.N, StepStatus.NoMatch, Array.Empty<ItemRef>(), string.Format(CultureInfo.CurrentCulture, template, Gloss(step)));
+        => new(step.N, StepStatus.NothingMatched, Array.Empty<ItemRef>(), string.Format(CultureInfo.CurrentCulture, template, Gloss(step)));
 
     /// <summary>
     /// Strips "**" emphasis marks so a gloss reads as plain text; an empty gloss falls back to the

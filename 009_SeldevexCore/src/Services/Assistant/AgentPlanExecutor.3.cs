@@ -6,7 +6,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using Microsoft.Extensions.DependencyInjection;
 using Seldevex.Agent.Runtime.Plan;
-using Seldevex.Agent.Runtime.Plan.StepArgs;
+using static Seldevex.Agent.Runtime.Plan.StepArgs;
 using Seldevex.Agent.Runtime.Ports;
 using Seldevex.Core.Domain;
 using Seldevex.Core.Domain.Entities.Calendar;
@@ -69,7 +69,7 @@ public sealed partial class AgentPlanExecutor : IAgentPlanExecutor
 
         // Actions that write to the event leave out read-only calendars. ShowEvents and
         // JoinMeeting do not write, so they skip this check.
-        if (action is AgentAction.DeleteEvents or AgentAction.MoveEvents or AgentAction.ChangeEvents or AgentAction.RespondToInvitation or AgentAction.SetReminder)
+        if (action is AgentAction.DeleteEvent or AgentAction.UpdateEvent or AgentAction.SetEventShowAs or AgentAction.RespondToEvent or AgentAction.SetEventReminder)
         {
             var editable = matching.Where(target => target.Event.AssignedCalendar?.IsReadOnly != true).ToList();
             // The issue is set only when read-only calendars removed every candidate. A later
@@ -81,7 +81,7 @@ public sealed partial class AgentPlanExecutor : IAgentPlanExecutor
 
         // Responding is only meant for invitations from someone else, so events the person
         // organizes are left out.
-        if (action == AgentAction.RespondToInvitation && matching.Count > 0)
+        if (action == AgentAction.RespondToEvent && matching.Count > 0)
         {
             var invited = matching.Where(target => !target.IsOrganizer).ToList();
             if (invited.Count == 0)
@@ -100,7 +100,7 @@ public sealed partial class AgentPlanExecutor : IAgentPlanExecutor
         return matching;
     }
 
-    private static ItemRef Ref(EventTarget target) => new(ItemKind.CalendarEvent, target.Account.Id, target.Event.Id.ToString());
+    private static ItemRef Ref(EventTarget target) => new(ItemKind.Event, target.Account.Id, target.Event.Id.ToString());
 
     private static List<ItemRef> Refs(IEnumerable<EventTarget> targets) => targets.Select(Ref).ToList();
 
@@ -159,7 +159,7 @@ public sealed partial class AgentPlanExecutor : IAgentPlanExecutor
 
         switch (step.Action)
         {
-            case AgentAction.ShowEvents:
+            case AgentAction.FindEvents:
             {
                 // The earliest one is the point; a multi-day block has no single moment to open
                 // at.
@@ -173,7 +173,7 @@ public sealed partial class AgentPlanExecutor : IAgentPlanExecutor
                     : Done(step, Refs(targets), string.Format(CultureInfo.CurrentCulture, Translator.VoiceResult_TasksFound, EventsText(targets.Count), string.Join(", ", targets.Take(5).Select(target => EventTitle(target.Event) + " (" + When(target.Event) + ")")) + (targets.Count > 5 ? string.Format(CultureInfo.CurrentCulture, Translator.VoiceResult_AndMore, targets.Count - 5) : "")));
             }
 
-            case AgentAction.DeleteEvents:
+            case AgentAction.DeleteEvent:
                 // Events are handled one by one and the step stops at the first refusal. Events
                 // already deleted stay deleted, and the failure does not say how many were.
                 foreach (var target in targets)
@@ -189,10 +189,10 @@ public sealed partial class AgentPlanExecutor : IAgentPlanExecutor
                     ? string.Format(CultureInfo.CurrentCulture, Translator.VoiceResult_EventDeleted, EventTitle(targets[0].Event))
                     : string.Format(CultureInfo.CurrentCulture, Translator.VoiceResult_Deleted, EventsText(targets.Count)));
 
-            case AgentAction.MoveEvents:
+            case AgentAction.UpdateEvent:
                 return await UpdateEventsAsync(step, change, targets, run, ct).ConfigureAwait(false);
 
-            case AgentAction.ChangeEvents:
+            case AgentAction.SetEventShowAs:
             {
                 var showAs = ParseShowAs(change?.ShowAs);
                 // A missing or unreadable availability value fails the whole step before any event
@@ -210,7 +210,7 @@ public sealed partial class AgentPlanExecutor : IAgentPlanExecutor
                 return Done(step, Refs(targets), string.Format(CultureInfo.CurrentCulture, Translator.VoiceResult_EventShowAs, EventName(targets), ShowAsName(showAs.Value)));
             }
 
-            case AgentAction.RespondToInvitation:
+            case AgentAction.RespondToEvent:
             {
                 // With no response given, the invitation is accepted. Any word outside the decline
                 // and tentative lists also counts as accepting.
@@ -244,7 +244,7 @@ public sealed partial class AgentPlanExecutor : IAgentPlanExecutor
                 return Done(step, Refs(targets), string.Format(CultureInfo.CurrentCulture, verb, EventName(targets)));
             }
 
-            case AgentAction.SetReminder:
+            case AgentAction.SetEventReminder:
             {
                 // Zero minutes is allowed and means a reminder at start time; a negative or
                 // missing value fails the step.

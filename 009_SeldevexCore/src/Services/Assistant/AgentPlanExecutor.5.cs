@@ -7,7 +7,7 @@ using System.Threading.Tasks;
 using MimeKit;
 using Serilog;
 using Seldevex.Agent.Runtime.Plan;
-using Seldevex.Agent.Runtime.Plan.StepArgs;
+using static Seldevex.Agent.Runtime.Plan.StepArgs;
 using Seldevex.Agent.Runtime.Ports;
 using Seldevex.Core.Domain;
 using Seldevex.Core.Domain.Entities.Mail;
@@ -32,7 +32,7 @@ public sealed partial class AgentPlanExecutor : IAgentPlanExecutor
     {
         var mails = new List<MailCopy>();
 
-        foreach (var item in items.Where(item => item.Kind == ItemKind.MailItem || item.Kind == ItemKind.Draft))
+        foreach (var item in items.Where(item => item.Kind == ItemKind.Mail || item.Kind == ItemKind.Draft))
         {
             ct.ThrowIfCancellationRequested();
 
@@ -110,7 +110,7 @@ public sealed partial class AgentPlanExecutor : IAgentPlanExecutor
             .Where(mail => MatchesSenderKind(mail, query.SenderKind));
 
         // A needs-reply query is answered by the drafts themselves.
-        if (query.Flags.HasFlag(MailStateFlags.NeedsReply))
+        if (query.Flags.HasFlag(MailStateFlags.Draft))
             filtered = filtered.Where(mail => mail.IsDraft);
 
         // Ordering is redone here because results from several accounts and folders are merged and
@@ -140,7 +140,7 @@ public sealed partial class AgentPlanExecutor : IAgentPlanExecutor
 
         // Order-status and needs-reply requests are answered by drafts, so only the draft folders
         // are searched, whatever folder the request named.
-        if (action == AgentAction.OrderStatus || query.Flags.HasFlag(MailStateFlags.NeedsReply))
+        if (query.Flags.HasFlag(MailStateFlags.Draft))
             return folders.Where(folder => folder.SpecialFolderType == SpecialFolderType.Draft).Cast<IMailItemFolder>().ToList();
 
         if (query.FolderIds.Count > 0)
@@ -175,7 +175,7 @@ public sealed partial class AgentPlanExecutor : IAgentPlanExecutor
             SearchQuery = Clean(query.Text),
             ReceivedAfterUtc = query.From is DateTime from ? ToUtc(from) : null,
             ReceivedBeforeUtc = query.To is DateTime to ? ToUtc(to) : null,
-            RequireAttachments = query.Flags.HasFlag(MailStateFlags.HasAttachment),
+            RequireAttachments = query.Flags.HasFlag(MailStateFlags.HasAttachments),
             ReadStatus = query.Flags.HasFlag(MailStateFlags.Unread)
                 ? MailReadStatusFilter.Unread
                 : query.Flags.HasFlag(MailStateFlags.Read)
@@ -183,7 +183,7 @@ public sealed partial class AgentPlanExecutor : IAgentPlanExecutor
                     : MailReadStatusFilter.All,
             RequireFlagged = query.Flags.HasFlag(MailStateFlags.Flagged),
             // "Moving draft X" must find the draft even though drafts are excluded from ordinary lists.
-            ExcludeDrafts = action != AgentAction.OrderStatus && !query.Flags.HasFlag(MailStateFlags.NeedsReply),
+            ExcludeDrafts = !query.Flags.HasFlag(MailStateFlags.Draft),
             ItemsPerPage = 200
         };
 
@@ -290,7 +290,7 @@ public sealed partial class AgentPlanExecutor : IAgentPlanExecutor
         => kind == SenderKind.Any || MailSenderClassifier.Matches(ToDeviceSenderKind(MailSearchCriteria.Empty.SenderKind, kind), mail.FromAddress, mail.FromName);
 
     private static ItemRef Ref(MailCopy mail)
-        => new(mail.IsDraft ? ItemKind.Draft : ItemKind.MailItem, mail.AssignedAccount?.Id, mail.UniqueId.ToString());
+        => new(mail.IsDraft ? ItemKind.Draft : ItemKind.Mail, mail.AssignedAccount?.Id, mail.UniqueId.ToString());
 
     private static List<ItemRef> Refs(IEnumerable<MailCopy> mails) => mails.Select(Ref).ToList();
 

@@ -34,7 +34,7 @@ namespace Seldevex.Core.Services.Assistant
             var change = step.Args as TaskChangeArgs;
             switch (step.Action)
             {
-                case AgentAction.FindOneTask:
+                case AgentAction.FindTasks:
                     {
                         // At most five titles are read out. With eight matches, five are listed
                         // and the remaining three are reported through the "and more" text.

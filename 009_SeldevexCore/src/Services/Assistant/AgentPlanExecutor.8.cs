@@ -52,7 +52,7 @@ public sealed partial class AgentPlanExecutor : IAgentPlanExecutor
     private async Task<StepOutcome> RunTaskListStepAsync(ResolvedStep step, PlanRun run, CancellationToken ct)
     {
         // ---- create ----
-        if (step.Action == AgentAction.AddFolder)
+        if (step.Action == AgentAction.CreateTaskList)
         {
             string? title = (step.Args as StepArgs.FolderArgs)?.Name?.Trim();
             if (string.IsNullOrWhiteSpace(title))
@@ -105,7 +105,7 @@ public sealed partial class AgentPlanExecutor : IAgentPlanExecutor
 
         switch (step.Action)
         {
-            case AgentAction.RenameFolder:
+            case AgentAction.RenameTaskList:
                 // NewName is preferred, and Name is the fallback when the plan put the new title
                 // there; both are trimmed so whitespace-only titles fail.
                 string? title = ((step.Args as StepArgs.FolderArgs)?.NewName ?? (step.Args as StepArgs.FolderArgs)?.Name)?.Trim();
@@ -126,7 +126,7 @@ public sealed partial class AgentPlanExecutor : IAgentPlanExecutor
                 // left untouched because only the clone changed.
                 return Done(step, new(ItemRef.TaskList(existingList.MailAccountId, existingList.Id)), string.Format(CultureInfo.CurrentCulture, Translator.VoiceResult_Renamed, Plain(existingList.Title ?? string.Empty), Plain(title)));
 
-            case AgentAction.DeleteFolder:
+            case AgentAction.DeleteTaskList:
                 // The default list and shared collections cannot be deleted.
                 if (existingList.IsOutlookDefaultList)
                     return Failed(step, string.Format(CultureInfo.CurrentCulture, Translator.VoiceIssue_DefaultTaskList, Plain(existingList.Title ?? string.Empty)));

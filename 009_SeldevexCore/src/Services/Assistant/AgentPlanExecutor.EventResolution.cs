@@ -6,7 +6,7 @@ using System.Threading.Tasks;
 using Itenso.TimePeriod;
 using Serilog;
 using Seldevex.Agent.Runtime.Plan;
-using Seldevex.Agent.Runtime.Plan.StepArgs;
+using static Seldevex.Agent.Runtime.Plan.StepArgs;
 using Seldevex.Core.Domain.Entities.Calendar;
 using Seldevex.Core.Domain.Entities.Shared;
 using Seldevex.Core.Domain.Interfaces;
@@ -28,7 +28,7 @@ public sealed partial class AgentPlanExecutor
         List<EventTarget> targets;
         var change = step.Args as EventChangeArgs;
         // Cancelling is never widened to the series, even when the change asks for it.
-        var isSeries = change is not null && change.Series && step.Action != AgentAction.CancelEvent;
+        var isSeries = change is not null && change.Series && step.Action != AgentAction.DeleteEvent;
 
         switch (step.Target)
         {
@@ -219,7 +219,7 @@ public sealed partial class AgentPlanExecutor
         // limit counts series rather than occurrences.
         if (series) rows = rows.DistinctBy(row => row.Item.RecurringCalendarItemId ?? row.Item.Id).ToList();
 
-        if (action is AgentAction.JoinEvent)
+        if (action is AgentAction.JoinMeeting)
         {
             // Join only narrows to events with a meeting link when at least one has one; otherwise
             // every match is kept.

@@ -271,12 +271,11 @@ public sealed partial class AgentPlanExecutor
         }
 
         // Reopening only needs completed tasks and completing only needs open ones, whatever
-        // IncludeCompleted says; a summary of lists counts every task.
+        // IncludeCompleted says.
         found = action switch
         {
-            AgentAction.TaskReopen => found.Where(task => task.IsCompleted),
-            AgentAction.TaskComplete => found.Where(task => !task.IsCompleted),
-            AgentAction.TaskListsSummary => found,
+            AgentAction.ReopenTask => found.Where(task => task.IsCompleted),
+            AgentAction.CompleteTask => found.Where(task => !task.IsCompleted),
             _ => query.IncludeCompleted ? found : found.Where(task => !task.IsCompleted)
         };
 
@@ -305,7 +304,7 @@ public sealed partial class AgentPlanExecutor
     {
         issue = null;
 
-        if (action == AgentAction.TaskList)
+        if (action == AgentAction.FindTasks)
         {
             // Showing is enough; a list that cannot be changed is still shown.
             return targets.ToList();

@@ -151,7 +151,7 @@ namespace Seldevex.Core.Services.Assistant
 			// A source step with no recorded outcome does not block. That covers a step number not
 			// in the plan, or one that sorts later. Only a recorded non-OK status (failed, skipped
 			// or cancelled) skips this step.
-			if (!run.Outcomes.TryGetValue(n, out var outcome) || outcome.Status == StepStatus.OK)
+			if (!run.Outcomes.TryGetValue(n, out var outcome) || outcome.Status == StepStatus.Done)
 				return null;
 
 			// When the FromStep part is anything other than "items", the result pointed at is
@@ -177,7 +177,7 @@ namespace Seldevex.Core.Services.Assistant
 		{
 			return step.Action switch
 			{
-				AgentAction.Search => OpenSearchAsync(step, run, ct),
+				AgentAction.SearchMail => OpenSearchAsync(step, run, ct),
 				AgentAction.MarkRead => RunMailOperationAsync(step, run, MailOperation.MarkAsRead, Translator.VoiceResult_MarkedRead, ct),
 				AgentAction.MarkUnread => RunMailOperationAsync(step, run, MailOperation.MarkAsUnread, Translator.VoiceResult_MarkedUnread, ct),
 				AgentAction.Flag => RunMailOperationAsync(step, run, MailOperation.SetFlag, Translator.VoiceResult_Flagged, ct),
@@ -192,53 +192,53 @@ namespace Seldevex.Core.Services.Assistant
 				AgentAction.MoveToOther => MoveToInboxTabAsync(step, run, focused: false, ct),
 				AgentAction.Pin => PinMailsAsync(step, run, pin: true, ct),
 				AgentAction.Unpin => PinMailsAsync(step, run, pin: false, ct),
-				AgentAction.TagCategory => CategorizeMailsAsync(step, run, tag: true, ct),
-				AgentAction.UntagCategory => CategorizeMailsAsync(step, run, tag: false, ct),
-				AgentAction.SummarizeMails => SummarizeAsync(step, run, ct),
-				AgentAction.TranslateMails => TranslateAsync(step, run, ct),
-				AgentAction.AnalyzeMails => AnalyzeMailsAsync(step, run, ct),
+				AgentAction.Categorize => CategorizeMailsAsync(step, run, tag: true, ct),
+				AgentAction.Uncategorize => CategorizeMailsAsync(step, run, tag: false, ct),
+				AgentAction.Summarize => SummarizeAsync(step, run, ct),
+				AgentAction.Translate => TranslateAsync(step, run, ct),
+				AgentAction.AnalyzeMail => AnalyzeMailsAsync(step, run, ct),
 				AgentAction.CopyCode => CopyCodeAsync(step, run, ct),
-				AgentAction.MarkUnsubscribe => UnsubscribeAsync(step, run, ct),
+				AgentAction.Unsubscribe => UnsubscribeAsync(step, run, ct),
 				// step.Target names a draft: send it, going through the normal pre-send confirmation.
-				AgentAction.OpenDraft => SendDraftsAsync(step, run, ct),
-				AgentAction.DraftMail => CreateDraftAsync(step, run, ct),
-				AgentAction.ReplyToMail => CreateReplyDraftAsync(step, run, ct),
+				AgentAction.SendDrafts => SendDraftsAsync(step, run, ct),
+				AgentAction.CreateDraft => CreateDraftAsync(step, run, ct),
+				AgentAction.CreateReplyDraft => CreateReplyDraftAsync(step, run, ct),
 				AgentAction.CreateEvent => CreateEventAsync(step, run, ct),
-				AgentAction.CheckEvents
-					or AgentAction.RescheduleEvent
-					or AgentAction.CancelEvent
+				AgentAction.FindEvents
+					or AgentAction.UpdateEvent
 					or AgentAction.DeleteEvent
-					or AgentAction.AcceptEvent
-					or AgentAction.DeclineEvent
-					or AgentAction.TentativelyAcceptEvent => RunEventStepAsync(step, run, ct),
+					or AgentAction.RespondToEvent
+					or AgentAction.SetEventShowAs
+					or AgentAction.SetEventReminder
+					or AgentAction.JoinMeeting => RunEventStepAsync(step, run, ct),
 				AgentAction.CreateTask => CreateTaskAsync(step, run, ct),
-				AgentAction.MarkTaskDone
-					or AgentAction.MarkTaskNotDone
+				AgentAction.FindTasks
+					or AgentAction.CompleteTask
+					or AgentAction.ReopenTask
 					or AgentAction.DeleteTask
-					or AgentAction.RenameTask
-					or AgentAction.SetTaskDueDate
-					or AgentAction.MoveTask => RunTaskStepAsync(step, run, ct),
+					or AgentAction.UpdateTask
+					or AgentAction.AddTaskStep => RunTaskStepAsync(step, run, ct),
 				AgentAction.CreateTaskList
 					or AgentAction.RenameTaskList
 					or AgentAction.DeleteTaskList => RunTaskListStepAsync(step, run, ct),
 				AgentAction.CreateContact => CreateContactAsync(step, run, ct),
 				AgentAction.FindContacts
-					or AgentAction.UpdateContact
+					or AgentAction.CategorizeContact
 					or AgentAction.DeleteContact
-					or AgentAction.AddContactToGroup
-					or AgentAction.RemoveContactFromGroup
+					or AgentAction.AddContactToList
+					or AgentAction.RemoveContactFromList
 					or AgentAction.FavoriteContact
 					or AgentAction.UnfavoriteContact => RunContactStepAsync(step, run, ct),
 				AgentAction.RenameFolder
 					or AgentAction.DeleteFolder
-					or AgentAction.MarkAllRead
-					or AgentAction.EnablePin
-					or AgentAction.DisablePin
+					or AgentAction.MarkFolderRead
+					or AgentAction.PinFolder
+					or AgentAction.UnpinFolder
 					or AgentAction.CreateFolder
-					or AgentAction.EnableNotification
-					or AgentAction.DisableNotification => RunFolderStepAsync(step, run, ct),
+					or AgentAction.EmptyFolder
+					or AgentAction.SyncFolder => RunFolderStepAsync(step, run, ct),
 				AgentAction.Undo => UndoAsync(step, run, ct),
-				AgentAction.SyncNow => SyncMailAsync(step, run, ct),
+				AgentAction.SyncMail => SyncMailAsync(step, run, ct),
 				AgentAction.CreateMailRule => CreateMailRuleAsync(step, ct),
 				AgentAction.ChangeSetting => ChangeSettingAsync(step),
 				AgentAction.OpenView => OpenViewAsync(step),
@@ -255,18 +255,18 @@ namespace Seldevex.Core.Services.Assistant
 		{
 			return action switch
 			{
-				AgentAction.CheckEvents or AgentAction.RescheduleEvent or AgentAction.CancelEvent or AgentAction.DeleteEvent
-					or AgentAction.AcceptEvent or AgentAction.DeclineEvent or AgentAction.TentativelyAcceptEvent => ItemKind.Event,
-				AgentAction.MarkTaskDone or AgentAction.MarkTaskNotDone or AgentAction.DeleteTask
-					or AgentAction.RenameTask or AgentAction.SetTaskDueDate or AgentAction.MoveTask => ItemKind.Task,
-				AgentAction.FindContacts or AgentAction.UpdateContact or AgentAction.DeleteContact or AgentAction.AddContactToGroup
-					or AgentAction.RemoveContactFromGroup or AgentAction.FavoriteContact or AgentAction.UnfavoriteContact => ItemKind.Contact,
-				AgentAction.RenameFolder or AgentAction.DeleteFolder or AgentAction.MarkAllRead or AgentAction.EnablePin
-					or AgentAction.DisablePin or AgentAction.EnableNotification or AgentAction.DisableNotification => ItemKind.Folder,
+				AgentAction.FindEvents or AgentAction.UpdateEvent or AgentAction.DeleteEvent or AgentAction.RespondToEvent
+					or AgentAction.SetEventShowAs or AgentAction.SetEventReminder or AgentAction.JoinMeeting => ItemKind.Event,
+				AgentAction.FindTasks or AgentAction.CompleteTask or AgentAction.ReopenTask or AgentAction.DeleteTask
+					or AgentAction.UpdateTask or AgentAction.AddTaskStep => ItemKind.Task,
+				AgentAction.FindContacts or AgentAction.CategorizeContact or AgentAction.DeleteContact or AgentAction.AddContactToList
+					or AgentAction.RemoveContactFromList or AgentAction.FavoriteContact or AgentAction.UnfavoriteContact => ItemKind.Contact,
+				AgentAction.RenameFolder or AgentAction.DeleteFolder or AgentAction.MarkFolderRead or AgentAction.PinFolder
+					or AgentAction.UnpinFolder or AgentAction.EmptyFolder or AgentAction.SyncFolder => ItemKind.Folder,
 				AgentAction.RenameTaskList or AgentAction.DeleteTaskList => ItemKind.TaskList,
 				// Creating steps make a new item rather than acting on an existing one; sync has no items to point at.
-				AgentAction.DraftMail or AgentAction.CreateEvent or AgentAction.CreateTask or AgentAction.CreateTaskList
-				or AgentAction.CreateContact or AgentAction.CreateFolder or AgentAction.SyncNow => null,
+				AgentAction.CreateDraft or AgentAction.CreateEvent or AgentAction.CreateTask or AgentAction.CreateTaskList
+				or AgentAction.CreateContact or AgentAction.CreateFolder or AgentAction.SyncMail => null,
 				_ => ItemKind.Mail
 			};
 		}

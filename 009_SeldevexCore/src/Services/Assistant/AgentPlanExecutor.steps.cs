@@ -7,7 +7,7 @@ using System.Threading.Tasks;
 using Microsoft.Extensions.DependencyInjection;
 using MimeKit;
 using Seldevex.Agent.Runtime.Plan;
-using Seldevex.Agent.Runtime.Plan.StepArgs;
+using static Seldevex.Agent.Runtime.Plan.StepArgs;
 using Seldevex.Agent.Runtime.Ports;
 using Seldevex.Core.Domain;
 using Seldevex.Core.Domain.Entities.Mail;

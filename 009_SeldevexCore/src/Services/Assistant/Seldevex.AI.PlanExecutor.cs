@@ -205,7 +205,7 @@ public sealed partial class AgentPlanExecutor : IAgentPlanExecutor
 
         switch (step.Action)
         {
-            case AgentAction.ListContacts:
+            case AgentAction.FindContacts:
                 // At most ListedItems (5) contacts are named; an address is shown in angle
                 // brackets only when it differs from the title, which already falls back to the
                 // address when there is no name.

@@ -1,0 +1,5 @@
+namespace Seldevex.Core.Integration.Processors;
+
+public interface ICalDavChangeProcessor
+{
+}

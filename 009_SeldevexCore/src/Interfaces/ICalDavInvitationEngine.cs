@@ -1,0 +1,5 @@
+namespace Seldevex.Core.Interfaces;
+
+public interface ICalDavInvitationEngine
+{
+}

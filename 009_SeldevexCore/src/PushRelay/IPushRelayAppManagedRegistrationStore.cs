@@ -1,0 +1,5 @@
+namespace Seldevex.Core.PushRelay;
+
+public interface IPushRelayAppManagedRegistrationStore
+{
+}

@@ -1,0 +1,5 @@
+namespace Seldevex.Services.Interfaces;
+
+public interface IMailProviderRegistry
+{
+}

@@ -1,0 +1,5 @@
+namespace Seldevex.Core.Services;
+
+public interface IFolderService
+{
+}

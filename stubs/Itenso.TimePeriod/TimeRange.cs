@@ -1,0 +1,26 @@
+// Stand-in for Itenso.TimePeriod.TimeRange of the TimePeriodLibrary.NET package, which is not served here.
+// It holds only the members that Seldevex.Core and its callers use: a start/end pair, optionally read-only.
+using System;
+
+namespace Itenso.TimePeriod;
+
+public class TimeRange
+{
+    public TimeRange(DateTime start, DateTime end) : this(start, end, false)
+    {
+    }
+
+    public TimeRange(DateTime start, DateTime end, bool isReadOnly)
+    {
+        // Like the library, the earlier moment becomes the start whichever order they are given in.
+        Start = start <= end ? start : end;
+        End = start <= end ? end : start;
+        IsReadOnly = isReadOnly;
+    }
+
+    public DateTime Start { get; }
+
+    public DateTime End { get; }
+
+    public bool IsReadOnly { get; }
+}
