@@ -7,7 +7,7 @@ namespace Seldevex.Core.PushRelay;
 /// Persisted shape of a push subscription; serialized through AppManagedRegistrationJsonContext as
 /// camel-case JSON, so renaming a property changes its JSON key.
 /// </summary>
-internal sealed class AppManagedRegistrationRecord
+public sealed class AppManagedRegistrationRecord
 {
     public string Provider { get; set; } = string.Empty;
 

@@ -556,7 +556,7 @@ public sealed class MailInvitationService : IMailInvitationService
 
         var source = account.GetEffectiveCalendarIntegrationSource();
 
-        if (source == AccountIntegrationSource.Internal)
+        if (source == AccountIntegrationSource.Local)
         {
             return CalendarMode.Local;
         }
@@ -664,9 +664,9 @@ public sealed class MailInvitationService : IMailInvitationService
 
         var operation = response switch
         {
-            AttendeeStatus.Accepted => CalendarSynchronizerOperation.AcceptInvitation,
-            AttendeeStatus.Tentative => CalendarSynchronizerOperation.TentativeInvitation,
-            _ => CalendarSynchronizerOperation.DeclineInvitation
+            AttendeeStatus.Accepted => CalendarSynchronizerOperation.AcceptEvent,
+            AttendeeStatus.Tentative => CalendarSynchronizerOperation.TentativelyAcceptEvent,
+            _ => CalendarSynchronizerOperation.DeclineEvent
         };
 
         // A blank comment is sent as no comment at all. Otherwise it is trimmed.

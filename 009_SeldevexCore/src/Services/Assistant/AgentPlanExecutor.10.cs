@@ -126,14 +126,14 @@ public sealed partial class AgentPlanExecutor : IAgentPlanExecutor
         var criteria = new MailSearchCriteria(Query: Clean(query.Text),
             Mode: SearchMode.Boolean,
             Scope: query.FolderIds.Count > 0 ? MailSearchScope.CurrentFolder : MailSearchScope.AllFolders,
-            Reach: MailSearchReach.LocalDevice,
+            Reach: MailSearchReach.DownloadedOnly,
             FromText: Clean(singleAddress),
             ToText: string.Empty,
             DateFrom: query.From is { } from ? ToUtc(from) : null,
             DateTo: query.To is { } to ? ToUtc(to) : null,
             HasAttachements: query.Flags.HasFlag(MailStateFlags.HasAttachment),
             ReadStatus: query.Flags.HasFlag(MailStateFlags.Unread) ? MailReadStatusFilter.Unread
-                : query.Flags.HasFlag(MailStateFlags.Read) ? MailReadStatusFilter.Read : MailReadStatusFilter.Any,
+                : query.Flags.HasFlag(MailStateFlags.Read) ? MailReadStatusFilter.Read : MailReadStatusFilter.All,
             FlaggedOnly: query.Flags.HasFlag(MailStateFlags.Flagged),
             FolderIds: folders.Select(folder => folder.Id).ToList(),
             AccountIds: accountIds)

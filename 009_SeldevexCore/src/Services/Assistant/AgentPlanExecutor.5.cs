@@ -115,7 +115,7 @@ public sealed partial class AgentPlanExecutor : IAgentPlanExecutor
 
         // Ordering is redone here because results from several accounts and folders are merged and
         // the provider's own ordering only holds within one fetch.
-        IEnumerable<MailCopy> ordered = query.Order == ResultOrder.OldestFirst
+        IEnumerable<MailCopy> ordered = query.Order == ResultOrder.Oldest
             ? filtered.OrderBy(mail => mail.CreationDate)
             : filtered.OrderByDescending(mail => mail.CreationDate);
 

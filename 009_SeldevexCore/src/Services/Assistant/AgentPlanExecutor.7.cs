@@ -58,8 +58,8 @@ namespace Seldevex.Core.Services.Assistant
                         {
                             task.IsCompleted = completing;
                             // The completion time is set in UTC when completing and cleared when
-                            // reopening, so a reopened task never keeps a stale CompletedDate.
-                            task.CompletedDate = completing ? DateTime.UtcNow : null;
+                            // reopening, so a reopened task never keeps a stale completion time.
+                            task.CompletedAtUtc = completing ? DateTime.UtcNow : null;
                         }).ConfigureAwait(false);
                         return Done(step, Refs(scoped),
                             string.Format(CultureInfo.CurrentCulture,
@@ -81,7 +81,7 @@ namespace Seldevex.Core.Services.Assistant
                             new TaskStepActionRequest(target.Task, new AccountTaskStep
                             {
                                 Title = text,
-                                Position = target.Task.Steps?.Count ?? 0
+                                Order = target.Task.Steps?.Count ?? 0
                             }, TaskSynchronizerOperation.CreateTaskStep)
                             { Trace = new RequestTrace(TraceSource, Guid.NewGuid()) }).ToList();
                         await QueueTaskRequestsAsync(requests).ConfigureAwait(false);
