@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using Seldevex.Core.Domain.Entities.Shared;
+using Seldevex.Core.Domain.Enums;
 using Seldevex.Core.Domain.Models.Contacts;
 
 namespace Seldevex.Core.Services;
@@ -24,4 +25,6 @@ public interface IContactService
 public interface IContactQueryService
 {
     Task<AccountContact> GetContactAsync(Guid contactId);
+
+    Task<ContactList> GetContactListAsync(Guid contactListId);
 }

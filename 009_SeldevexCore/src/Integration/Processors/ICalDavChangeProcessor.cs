@@ -23,7 +23,7 @@ public interface ICalDavChangeProcessor
 
     Task<IReadOnlyList<CalendarIcsShadow>> GetCalendarIcsShadowsAsync(Guid accountId, Guid calendarId);
 
-    Task<MailInvitationCalendarMapping> GetMailInvitationCalendarMappingAsync(Guid accountId, Guid mailCopyId);
+    Task<MailInvitationCalendarMapping> GetMailInvitationCalendarMappingAsync(Guid accountId, string mailCopyId);
 
     Task UpsertMailInvitationCalendarMappingAsync(MailInvitationCalendarMapping mapping);
 }

@@ -131,7 +131,7 @@ public sealed partial class AgentPlanExecutor : IAgentPlanExecutor
             ToText: string.Empty,
             DateFrom: query.From is { } from ? ToUtc(from) : null,
             DateTo: query.To is { } to ? ToUtc(to) : null,
-            HasAttachements: query.Flags.HasFlag(MailStateFlags.HasAttachment),
+            HasAttachements: query.Flags.HasFlag(MailStateFlags.HasAttachments),
             ReadStatus: query.Flags.HasFlag(MailStateFlags.Unread) ? MailReadStatusFilter.Unread
                 : query.Flags.HasFlag(MailStateFlags.Read) ? MailReadStatusFilter.Read : MailReadStatusFilter.All,
             FlaggedOnly: query.Flags.HasFlag(MailStateFlags.Flagged),

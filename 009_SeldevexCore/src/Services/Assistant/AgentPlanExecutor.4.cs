@@ -337,7 +337,7 @@ public sealed partial class AgentPlanExecutor : IAgentPlanExecutor
 
         if (step.Action == AgentAction.CreateFolder)
         {
-            return await CreateFolderAsync(step, args, run).ConfigureAwait(false);
+            return await CreateFolderAsync(run, step, args).ConfigureAwait(false);
         }
 
         if (step.Target is not StepTarget.Folder location)

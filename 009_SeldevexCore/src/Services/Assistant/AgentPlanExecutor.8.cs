@@ -89,7 +89,7 @@ public sealed partial class AgentPlanExecutor : IAgentPlanExecutor
                 Trace = new RequestTrace(TraceSource, Guid.NewGuid()),
             }]).ConfigureAwait(false);
 
-            return Done(step, new(ItemRef.TaskList(account.Id, list.Id)), string.Format(CultureInfo.CurrentCulture, Translator.VoiceResult_TaskListCreated, Plain(list.Title)));
+            return Done(step, new[] { ItemRef.TaskList(account.Id, list.Id) }, string.Format(CultureInfo.CurrentCulture, Translator.VoiceResult_TaskListCreated, Plain(list.Title)));
         }
 
         // ---- rename or delete: resolution already settled the target ----
@@ -124,7 +124,7 @@ public sealed partial class AgentPlanExecutor : IAgentPlanExecutor
 
                 // The result message reads the old title from the stored list, which the rename
                 // left untouched because only the clone changed.
-                return Done(step, new(ItemRef.TaskList(existingList.MailAccountId, existingList.Id)), string.Format(CultureInfo.CurrentCulture, Translator.VoiceResult_Renamed, Plain(existingList.Title ?? string.Empty), Plain(title)));
+                return Done(step, new[] { ItemRef.TaskList(existingList.MailAccountId, existingList.Id) }, string.Format(CultureInfo.CurrentCulture, Translator.VoiceResult_Renamed, Plain(existingList.Title ?? string.Empty), Plain(title)));
 
             case AgentAction.DeleteTaskList:
                 // The default list and shared collections cannot be deleted.
@@ -141,7 +141,7 @@ public sealed partial class AgentPlanExecutor : IAgentPlanExecutor
                     Trace = new RequestTrace(TraceSource, Guid.NewGuid()),
                 }]).ConfigureAwait(false);
 
-                return Done(step, new(ItemRef.TaskList(existingList.MailAccountId, existingList.Id)), string.Format(CultureInfo.CurrentCulture, Translator.VoiceResult_Deleted, Plain(existingList.Title ?? string.Empty)));
+                return Done(step, new[] { ItemRef.TaskList(existingList.MailAccountId, existingList.Id) }, string.Format(CultureInfo.CurrentCulture, Translator.VoiceResult_Deleted, Plain(existingList.Title ?? string.Empty)));
 
             // Only rename and delete reach this switch; any other action with a task-list target
             // fails here.
@@ -159,7 +159,7 @@ public sealed partial class AgentPlanExecutor : IAgentPlanExecutor
         AccountIntegrationSource.Native when account.IsTaskAccessGranted => account.ProviderType switch
         {
             MailProviderType.Outlook => TaskSourceKind.Outlook,
-            MailProviderType.Google => TaskSourceKind.Google,
+            MailProviderType.Gmail => TaskSourceKind.Google,
             _ => TaskSourceKind.Local,
         },
         _ => TaskSourceKind.Local,

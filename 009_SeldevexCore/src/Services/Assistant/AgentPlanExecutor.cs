@@ -14,6 +14,7 @@ using Seldevex.Core.Domain.Enums;
 using Seldevex.Core.Domain.Interfaces;
 using Seldevex.Core.Domain.Models.AppLock;
 using Seldevex.Core.Domain.Models.Contacts;
+using Seldevex.Services.Interfaces;
 
 namespace Seldevex.Core.Services.Assistant
 {
@@ -177,7 +178,7 @@ namespace Seldevex.Core.Services.Assistant
 		{
 			return step.Action switch
 			{
-				AgentAction.SearchMail => OpenSearchAsync(step, run, ct),
+				AgentAction.SearchMail => ResolveAndOpenMailAsync(step, run, ct),
 				AgentAction.MarkRead => RunMailOperationAsync(step, run, MailOperation.MarkAsRead, Translator.VoiceResult_MarkedRead, ct),
 				AgentAction.MarkUnread => RunMailOperationAsync(step, run, MailOperation.MarkAsUnread, Translator.VoiceResult_MarkedUnread, ct),
 				AgentAction.Flag => RunMailOperationAsync(step, run, MailOperation.SetFlag, Translator.VoiceResult_Flagged, ct),
@@ -187,13 +188,13 @@ namespace Seldevex.Core.Services.Assistant
 				AgentAction.Delete => RunMailOperationAsync(step, run, MailOperation.SoftDelete, Translator.VoiceResult_Deleted, ct),
 				AgentAction.MoveToFolder => MoveToFolderAsync(step, run, ct),
 				AgentAction.MarkJunk => RunMailOperationAsync(step, run, MailOperation.MoveToJunk, Translator.VoiceResult_MarkedJunk, ct),
-				AgentAction.MarkNotJunk => RunMailOperationAsync(step, run, MailOperation.NotJunk, Translator.VoiceResult_MarkedNotJunk, ct),
+				AgentAction.MarkNotJunk => RunMailOperationAsync(step, run, MailOperation.MarkAsNotJunk, Translator.VoiceResult_MarkedNotJunk, ct),
 				AgentAction.MoveToFocused => MoveToInboxTabAsync(step, run, focused: true, ct),
 				AgentAction.MoveToOther => MoveToInboxTabAsync(step, run, focused: false, ct),
 				AgentAction.Pin => PinMailsAsync(step, run, pin: true, ct),
 				AgentAction.Unpin => PinMailsAsync(step, run, pin: false, ct),
-				AgentAction.Categorize => CategorizeMailsAsync(step, run, tag: true, ct),
-				AgentAction.Uncategorize => CategorizeMailsAsync(step, run, tag: false, ct),
+				AgentAction.Categorize => CategorizeMailsAsync(step, run, assign: true, ct),
+				AgentAction.Uncategorize => CategorizeMailsAsync(step, run, assign: false, ct),
 				AgentAction.Summarize => SummarizeAsync(step, run, ct),
 				AgentAction.Translate => TranslateAsync(step, run, ct),
 				AgentAction.AnalyzeMail => AnalyzeMailsAsync(step, run, ct),

@@ -68,7 +68,7 @@ public sealed partial class AgentPlanExecutor : IAgentPlanExecutor
         switch (step.Target)
         {
             case StepTarget.Contacts contactTarget:
-                contacts = await FindContactsAsync(contactTarget.Query, ct).ConfigureAwait(false);
+                contacts = await LoadContactsAsync(contactTarget.Query, ct).ConfigureAwait(false);
                 break;
             case StepTarget.ContactItems items:
                 contacts = await LoadContactsAsync(items.Items, ct).ConfigureAwait(false);

@@ -157,7 +157,7 @@ public static class MailInvitationReader
         "ACCEPTED" => AttendeeStatus.Accepted,
         "TENTATIVE" => AttendeeStatus.Tentative,
         "DECLINED" => AttendeeStatus.Declined,
-        _ => AttendeeStatus.NeedsAction
+        _ => AttendeeStatus.NotResponded
     };
 
     /// <summary>

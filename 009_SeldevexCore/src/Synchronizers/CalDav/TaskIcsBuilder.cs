@@ -7,6 +7,7 @@ using Ical.Net;
 using Ical.Net.CalendarComponents;
 using Ical.Net.DataTypes;
 using Ical.Net.Serialization;
+using Calendar = Ical.Net.Calendar;
 using Seldevex.Core.Domain.Enums;
 
 namespace Seldevex.Core.Synchronizers.CalDav;
