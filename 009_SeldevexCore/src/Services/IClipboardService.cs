@@ -1,11 +1,10 @@
 using System.Threading;
 using System.Threading.Tasks;
+using Seldevex.Core.Domain.Models.Platform;
 
 namespace Seldevex.Core.Services;
 
 public interface IClipboardService
 {
-    Task<ClipboardResult> CopyTextAsync(string text, CancellationToken cancellationToken = default);
+    Task<PlatformOperationResult> CopyTextAsync(string text, CancellationToken cancellationToken = default);
 }
-
-public sealed record ClipboardResult(bool IsSuccess, string ErrorMessage = null);
