@@ -40,13 +40,15 @@ public class PushRelayTests
         var account = Guid.NewGuid();
         new PushRelayAppManagedRegistrationStore(configuration).Save(account, new AppManagedRegistrationRecord { Provider = "graph", ExternalId = null, ClientState = "s1", Format = 2 });
 
+        // A null ExternalId is left out of the stored JSON, so it reads back as the record's default.
+        Assert.DoesNotContain("externalId", (string)Assert.Single(configuration.Values).Value);
+
         var store = new PushRelayAppManagedRegistrationStore(configuration);
         store.MarkRenewalDue(account);
         var record = store.Load(account);
 
         Assert.NotNull(record);
-        Assert.Equal(("graph", null, "s1", 2, true), (record.Provider, record.ExternalId, record.ClientState, record.Format, record.RenewalDue));
-        Assert.DoesNotContain("externalId", (string)Assert.Single(configuration.Values).Value);
+        Assert.Equal(("graph", "", "s1", 2, true), (record.Provider, record.ExternalId, record.ClientState, record.Format, record.RenewalDue));
 
         store.Forget(account);
         Assert.Null(store.Load(account));

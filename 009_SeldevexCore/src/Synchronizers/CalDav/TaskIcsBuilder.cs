@@ -78,11 +78,14 @@ public static class TaskIcsBuilder
 
             if (content.ReminderUtc is { } reminder)
             {
+                var trigger = new Trigger { DateTime = new CalDateTime(DateTime.SpecifyKind(reminder, DateTimeKind.Utc), "UTC") };
+                // An absolute trigger must say so (VALUE=DATE-TIME), or the serializer writes it empty.
+                trigger.Parameters.Set("VALUE", "DATE-TIME");
                 todo.Alarms.Add(new Alarm
                 {
                     Action = AlarmAction.Display,
                     Description = content.Title ?? string.Empty,
-                    Trigger = new Trigger { DateTime = new CalDateTime(DateTime.SpecifyKind(reminder, DateTimeKind.Utc), "UTC") }
+                    Trigger = trigger
                 });
             }
         }
