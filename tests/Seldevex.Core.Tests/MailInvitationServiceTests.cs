@@ -1,4 +1,5 @@
 using MimeKit;
+using Seldevex.Core.Domain.Entities.Calendar;
 using Seldevex.Core.Domain.Entities.Mail;
 using Seldevex.Core.Domain.Entities.Shared;
 using Seldevex.Core.Domain.Enums;

@@ -356,9 +356,9 @@ public sealed partial class AgentPlanExecutor : IAgentPlanExecutor
     }
 
     /// <summary>
-    /// Copy and delete count as folder-changing here too, so they are split off and limited to one
+    /// Deleting counts as folder-changing here too, so they are split off and limited to one
     /// per request like the moves.
     /// </summary>
     private static bool IsFolderChanging(MailFilterActionType type) =>
-        type is MailFilterActionType.MoveToFolder or MailFilterActionType.MoveToArchive or MailFilterActionType.MoveToJunk or MailFilterActionType.MoveToTrash or MailFilterActionType.CopyToFolder or MailFilterActionType.Delete;
+        type is MailFilterActionType.MoveToFolder or MailFilterActionType.Archive or MailFilterActionType.AlwaysMoveToJunk or MailFilterActionType.Delete or MailFilterActionType.PermanentlyDelete;
 }

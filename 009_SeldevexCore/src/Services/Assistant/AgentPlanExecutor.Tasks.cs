@@ -26,7 +26,7 @@ public sealed partial class AgentPlanExecutor
     /// </summary>
     private async Task<(string? Folder, bool Missing)> RuleTargetAsync(Guid accountId, MailRuleAction action)
     {
-        if (action.Type == MailFilterActionType.IgnoreAlwaysMoveToFolder)
+        if (action.Type == MailFilterActionType.MoveToFolder)
         {
             var folder = action.TargetFolderId == null
                 ? null
@@ -39,10 +39,10 @@ public sealed partial class AgentPlanExecutor
 
         SpecialFolderType? special = action.Type switch
         {
-            MailFilterActionType.MoveToArchiveFolder => SpecialFolderType.Archive,
-            MailFilterActionType.MoveToDeletedFolder => SpecialFolderType.Deleted,
-            MailFilterActionType.MoveToInboxFolder => SpecialFolderType.Inbox,
-            MailFilterActionType.MoveToJunkFolder => SpecialFolderType.Junk,
+            MailFilterActionType.Archive => SpecialFolderType.Archive,
+            MailFilterActionType.Delete => SpecialFolderType.Deleted,
+            MailFilterActionType.AlwaysMoveToInbox => SpecialFolderType.Inbox,
+            MailFilterActionType.AlwaysMoveToJunk => SpecialFolderType.Junk,
             _ => null
         };
 
