@@ -182,6 +182,8 @@ internal sealed class FixedPreferences : IPreferencesService
     public bool IsVoiceAutoConfirmEnabled { get; set; }
     public bool AreCalendarRemindersEnabled { get; set; }
     public bool AreTaskRemindersEnabled { get; set; }
+    public SyncMethod SyncMethod { get; set; }
+    public event EventHandler<string> PreferenceChanged { add { } remove { } }
 }
 
 internal sealed class InMemoryMailService : IMailService

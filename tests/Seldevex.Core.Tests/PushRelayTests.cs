@@ -31,6 +31,9 @@ public class PushRelayTests
             Calls++;
             return Fail ? throw new HttpRequestException("relay down") : Task.FromResult(new PushRelayWellKnown("1", 1, [], null!, [], "topic", "notify", "lifecycle"));
         }
+
+        public Task<PushRelayDeviceEventList> ListDeviceEventsAsync(Guid deviceId, Guid? since, int limit, bool unacked, CancellationToken cancellationToken = default)
+            => throw new NotSupportedException();
     }
 
     [Fact]

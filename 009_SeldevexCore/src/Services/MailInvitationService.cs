@@ -563,7 +563,7 @@ public sealed class MailInvitationService : IMailInvitationService
 
         // CalDAV needs all four: provider source, DAV support, granted calendar access and CalDAV
         // mode on the server settings.
-        if (source == AccountIntegrationSource.Provider &&
+        if (source == AccountIntegrationSource.ProtocolBased &&
             traits.SupportsDavIntegration &&
             account.IsCalendarAccessGranted &&
             account.ServerInformation?.CalendarSupportMode == ImapCalendarSupportMode.CalDav)

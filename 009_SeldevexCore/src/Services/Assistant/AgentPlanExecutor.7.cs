@@ -11,7 +11,6 @@ using Seldevex.Core.Domain;
 using Seldevex.Core.Domain.Entities.Shared;
 using Seldevex.Core.Domain.Enums;
 using Seldevex.Core.Domain.Interfaces;
-using Seldevex.Core.Domain.Models.Requests;
 using Seldevex.Core.Requests;
 using Seldevex.Core.Requests.Tasks;
 
@@ -82,7 +81,7 @@ namespace Seldevex.Core.Services.Assistant
                             {
                                 Title = text,
                                 Order = target.Task.Steps?.Count ?? 0
-                            }, TaskSynchronizerOperation.CreateTaskStep)
+                            }, TaskSynchronizerOperation.CreateStep)
                             { Trace = new RequestTrace(TraceSource, Guid.NewGuid()) }).ToList();
                         await QueueTaskRequestsAsync(requests).ConfigureAwait(false);
                         return Done(step, Refs(scoped),

@@ -13,7 +13,6 @@ using Seldevex.Core.Domain.Entities.Shared;
 using Seldevex.Core.Domain.Enums;
 using Seldevex.Core.Domain.Interfaces;
 using Seldevex.Core.Domain.Misc;
-using Seldevex.Core.Domain.Models.Requests;
 using Seldevex.Core.Requests;
 using Seldevex.Core.Requests.Tasks;
 
@@ -84,7 +83,7 @@ public sealed partial class AgentPlanExecutor : IAgentPlanExecutor
 
             // The request carries the already-built list, so the returned reference uses the same
             // Guid generated here rather than one assigned by the provider.
-            await requestDelegator.ExecuteAsync(account.Id, [new TaskActionRequest(account.Id, TaskSynchronizerOperation.CreateTaskList, list)
+            await requestDelegator.ExecuteAsync(account.Id, [new TaskActionRequest(account.Id, TaskSynchronizerOperation.CreateList, list)
             {
                 Trace = new RequestTrace(TraceSource, Guid.NewGuid()),
             }]).ConfigureAwait(false);
@@ -117,7 +116,7 @@ public sealed partial class AgentPlanExecutor : IAgentPlanExecutor
                 AccountTaskList original = RequestEntityCloner.TaskList(existingList);
                 AccountTaskList renamed = RequestEntityCloner.TaskList(existingList);
                 renamed.Title = title;
-                await requestDelegator.ExecuteAsync(existingList.MailAccountId, [new TaskActionRequest(existingList.MailAccountId, TaskSynchronizerOperation.UpdateTaskList, renamed, null, null, original)
+                await requestDelegator.ExecuteAsync(existingList.MailAccountId, [new TaskActionRequest(existingList.MailAccountId, TaskSynchronizerOperation.UpdateList, renamed, null, null, original)
                 {
                     Trace = new RequestTrace(TraceSource, Guid.NewGuid()),
                 }]).ConfigureAwait(false);
@@ -136,7 +135,7 @@ public sealed partial class AgentPlanExecutor : IAgentPlanExecutor
 
                 // The same list is passed as both the entity and the original, since a delete has
                 // no changed state to compare.
-                await requestDelegator.ExecuteAsync(existingList.MailAccountId, [new TaskActionRequest(existingList.MailAccountId, TaskSynchronizerOperation.DeleteTaskList, existingList, null, null, existingList)
+                await requestDelegator.ExecuteAsync(existingList.MailAccountId, [new TaskActionRequest(existingList.MailAccountId, TaskSynchronizerOperation.DeleteList, existingList, null, null, existingList)
                 {
                     Trace = new RequestTrace(TraceSource, Guid.NewGuid()),
                 }]).ConfigureAwait(false);
