@@ -13,8 +13,6 @@ using Seldevex.Core.Domain.Models.Accounts;
 using Seldevex.Core.Domain.Models.Calendar;
 using Seldevex.Core.Domain.Models.Connectivity;
 using Seldevex.Core.Synchronizers.CalDav;
-using Seldevex.Core.Synchronizers.Mime;
-using TimePeriodComparison = Itenso.TimePeriod.Comparison;
 
 namespace Seldevex.Providers.Dav.Synchronizers.CalDav;
 

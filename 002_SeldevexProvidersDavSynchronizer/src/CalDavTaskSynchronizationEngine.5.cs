@@ -136,7 +136,7 @@ public sealed partial class CalDavTaskSynchronizationEngine : ICalDavTaskSynchro
             // The stored step carries the uid and ETag the target confirmed, making the next
             // update conditional on this write.
             settled.RemoteVersion = KnownETag(stepWritten.ETag);
-            settled.SourceKind = TaskSourceKind.DavTask;
+            settled.SourceKind = TaskSourceKind.CalDav;
             moved.Add(settled);
         }
 
@@ -350,7 +350,7 @@ public sealed partial class CalDavTaskSynchronizationEngine : ICalDavTaskSynchro
         persistedStep.TaskId = parent.Id;
         persistedStep.RemoteId = uid;
         persistedStep.RemoteVersion = KnownETag(written.ETag);
-        persistedStep.SourceKind = TaskSourceKind.DavTask;
+        persistedStep.SourceKind = TaskSourceKind.CalDav;
 
         // A completion the server did not keep is reported locally as not completed, so the stored
         // step follows what the server confirmed.
@@ -523,7 +523,7 @@ public sealed partial class CalDavTaskSynchronizationEngine : ICalDavTaskSynchro
     private static bool IsRemoteList(AccountTaskList list)
     {
         return list != null
-               && list.SourceKind == TaskSourceKind.DavTask
+               && list.SourceKind == TaskSourceKind.CalDav
                && !string.IsNullOrWhiteSpace(list.RemoteId);
     }
 }

@@ -11,7 +11,6 @@ using Seldevex.Core.Domain.Interfaces;
 using Seldevex.Core.Domain.Models.Calendar;
 using Seldevex.Core.Domain.Models.Requests;
 using Seldevex.Core.Domain.Models.Tasks;
-using Seldevex.Core.Integration.Calendar;
 using Seldevex.Core.Requests;
 using Seldevex.Core.Synchronizers.CalDav;
 
@@ -19,7 +18,6 @@ namespace Seldevex.Providers.Dav.Synchronizers.CalDav;
 
 public sealed partial class CalDavTaskSynchronizationEngine : ICalDavTaskSynchronizationEngine
 {
-    private static readonly ILogger Logger = Log.ForContext<CalDavTaskSynchronizationEngine>();
     private static readonly string[] TaskComponents = ["VTODO"];
 
     /// <summary>

@@ -12,38 +12,6 @@ namespace Seldevex.Providers.Dav.Synchronizers.CalDav;
 
 public sealed partial class CalDavTaskSynchronizationEngine : ICalDavTaskSynchronizationEngine
 {
-    private sealed partial record TaskResourceShadow
-    {
-        /// <summary>
-        /// Items are compared by list reference, not by content, so two shadows with equal lists of
-        /// different instances are unequal.
-        /// </summary>
-        public bool Equals(TaskResourceShadow other)
-            => ReferenceEquals(this, other)
-                || other is not null
-                && EqualityContract == other.EqualityContract
-                && EqualityComparer<string>.Default.Equals(ann, other.ann)
-                && EqualityComparer<string>.Default.Equals(ano, other.ano)
-                && EqualityComparer<List<CalendarIcsShadow>>.Default.Equals(anp, other.anp);
-
-        /// <summary>
-        /// The copy shares the same Items list instance as the original.
-        /// </summary>
-        private TaskResourceShadow(TaskResourceShadow original)
-        {
-            ann = original.ann;
-            ano = original.ano;
-            anp = original.anp;
-        }
-
-        public void Deconstruct(out string ExactHref, out string ETag, out List<CalendarIcsShadow> Items)
-        {
-            ExactHref = this.ExactHref;
-            ETag = this.ETag;
-            Items = this.Items;
-        }
-    }
-
     private sealed record AppliedResource(
         CalDavTodo Todo,
         string Href,

@@ -103,8 +103,8 @@ public sealed partial class CalDavTaskSynchronizationEngine : ICalDavTaskSynchro
                 ListOutcome outcome = await SynchronizeListAsync(account, settings, list, collection,
                     options.Type, cancellationToken).ConfigureAwait(false);
 
-                downloadedEvents += outcome.DownloadedResources;
-                deletedEvents += outcome.DeletedResources;
+                downloadedEvents += outcome.Downloaded;
+                deletedEvents += outcome.Deleted;
             }
             catch (OperationCanceledException)
             {
