@@ -1,4 +1,5 @@
 using Seldevex.Core.Domain.Entities.Calendar;
+using Seldevex.Core.Domain.Models.Calendar;
 using Seldevex.Core.Synchronizers.CalDav;
 using Xunit;
 

@@ -100,10 +100,28 @@ internal sealed class InMemoryCalDavChangeProcessor(InMemoryCalendarService cale
 }
 
 /// <summary>
-/// Reads the events of a calendar resource with Ical.Net (no recurrence expansion: one event per VEVENT).
+/// Reads the events of a calendar resource with Ical.Net (no recurrence expansion: one event per VEVENT); there is no
+/// server behind it, so the protocol members are not available.
 /// </summary>
 internal sealed class IcsCalDavClient : ICalDavClient
 {
+    public Task<CalDavAccountDiscovery> DiscoverAccountAsync(CalDavConnectionSettings settings, CancellationToken cancellationToken = default) => throw new NotSupportedException();
+    public Task<IReadOnlyList<CalDavCalendar>> ListCalendarsAsync(CalDavConnectionSettings settings, IReadOnlyList<string> calendarHomeHrefs, CancellationToken cancellationToken = default) => throw new NotSupportedException();
+    public Task<string> CreateCalendarCollectionAsync(CalDavConnectionSettings settings, string calendarHomeHref, string segment, string displayName, IReadOnlyList<string> components, CancellationToken cancellationToken = default) => throw new NotSupportedException();
+    public Task UpdateCalendarCollectionAsync(CalDavConnectionSettings settings, string remoteCalendarId, string displayName, string colorHex, CancellationToken cancellationToken = default) => throw new NotSupportedException();
+    public Task DeleteCalendarCollectionAsync(CalDavConnectionSettings settings, string remoteCalendarId, CancellationToken cancellationToken = default) => throw new NotSupportedException();
+    public Task<IReadOnlyList<CalDavResource>> ListTaskResourcesAsync(CalDavConnectionSettings settings, CalDavCalendar calendar, CancellationToken cancellationToken = default) => throw new NotSupportedException();
+    public Task<CalDavSyncCollectionPage> SyncCollectionAsync(CalDavConnectionSettings settings, CalDavCalendar calendar, string syncToken, CancellationToken cancellationToken = default) => throw new NotSupportedException();
+    public Task<IReadOnlyList<CalDavResource>> MultiGetEventsAsync(CalDavConnectionSettings settings, CalDavCalendar calendar, IReadOnlyList<string> hrefs, CancellationToken cancellationToken = default) => throw new NotSupportedException();
+    public Task<CalDavResource> DownloadEventAsync(CalDavConnectionSettings settings, CalDavCalendar calendar, string href, CancellationToken cancellationToken = default) => throw new NotSupportedException();
+    public Task<CalDavResource> GetEventResourceAsync(CalDavConnectionSettings settings, string href, CancellationToken cancellationToken = default) => throw new NotSupportedException();
+    public Task<CalDavWriteResult> UpsertCalendarEventAsync(CalDavConnectionSettings settings, CalDavCalendar calendar, CalDavWriteRequest request, CancellationToken cancellationToken = default) => throw new NotSupportedException();
+    public Task DeleteCalendarEventAsync(CalDavConnectionSettings settings, string href, string eTag, CancellationToken cancellationToken = default) => throw new NotSupportedException();
+    public Task<CalDavManagedAttachmentResult> AddManagedAttachmentAsync(CalDavConnectionSettings settings, string href, string eTag, string fileName, string contentType, byte[] content, CancellationToken cancellationToken = default) => throw new NotSupportedException();
+    public Task<CalDavManagedAttachmentResult> RemoveManagedAttachmentAsync(CalDavConnectionSettings settings, string href, string eTag, string managedId, CancellationToken cancellationToken = default) => throw new NotSupportedException();
+    public Task DownloadAttachmentAsync(CalDavConnectionSettings settings, Uri attachmentUri, bool useCredentials, Stream destination, long maximumBytes, CancellationToken cancellationToken = default) => throw new NotSupportedException();
+    public IReadOnlyList<CalDavEventAttachment> ReadEventAttachments(string icsContent, string remoteEventId) => throw new NotSupportedException();
+
     public IReadOnlyList<CalDavCalendarEvent> ExpandCalendarResource(string icsContent, string exactHref, string eTag, DateTimeOffset periodStartUtc, DateTimeOffset periodEndUtc)
         => Ical.Net.Calendar.Load(icsContent)!.Events.Select(e => new CalDavCalendarEvent
         {
