@@ -109,7 +109,7 @@ public sealed partial class AgentPlanExecutor : IAgentPlanExecutor
             .Where(mail => MatchesSender(mail, query))
             .Where(mail => MatchesSenderKind(mail, query.SenderKind));
 
-        // A needs-reply query is answered by the drafts themselves.
+        // A draft query is answered by the drafts themselves.
         if (query.Flags.HasFlag(MailStateFlags.Draft))
             filtered = filtered.Where(mail => mail.IsDraft);
 
@@ -138,7 +138,7 @@ public sealed partial class AgentPlanExecutor : IAgentPlanExecutor
     {
         var folders = await folderService.GetFoldersAsync(account.Id).ConfigureAwait(false) ?? new();
 
-        // Order-status and needs-reply requests are answered by drafts, so only the draft folders
+        // Draft requests are answered by drafts, so only the draft folders
         // are searched, whatever folder the request named.
         if (query.Flags.HasFlag(MailStateFlags.Draft))
             return folders.Where(folder => folder.SpecialFolderType == SpecialFolderType.Draft).Cast<IMailItemFolder>().ToList();
