@@ -26,7 +26,10 @@ public sealed class ContactListRequest : RequestBase
     public ContactList OriginalList { get; }
     public IReadOnlyList<Guid> AddedContactIds { get; }
     public IReadOnlyList<Guid> RemovedContactIds { get; }
-    public Guid MailAccountId => List.MailAccountId;
+    /// <summary>
+    /// The list's account; a list without one is sent under Guid.Empty.
+    /// </summary>
+    public Guid MailAccountId => List.MailAccountId is Guid accountId ? accountId : Guid.Empty;
 }
 
 /// <summary>
