@@ -22,7 +22,6 @@ using Seldevex.Core.Domain.Messaging.Client.Accounts;
 using Seldevex.Services.Interfaces;
 using Seldevex.Core.Domain.Messaging.Server;
 using Seldevex.Core.Integration;
-using Seldevex.Core.Requests.Calendar;
 using Seldevex.Core.Requests.Folder;
 using Seldevex.Core.Requests.Mail;
 
