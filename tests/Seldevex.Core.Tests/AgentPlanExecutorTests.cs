@@ -1,5 +1,8 @@
 using CommunityToolkit.Mvvm.Messaging;
+using Seldevex.Agent.Runtime;
 using Seldevex.Agent.Runtime.Plan;
+using Seldevex.Agent.Runtime.Session;
+using Seldevex.Mail.Api.Contracts.Assistant;
 using Seldevex.Core.Domain.Entities.Calendar;
 using Seldevex.Core.Domain.Entities.Mail;
 using Seldevex.Core.Domain.Entities.Shared;
@@ -31,22 +34,27 @@ public class AgentPlanExecutorTests
     private readonly RecordingDelegator _delegator = new();
     private readonly RecordingHost _host = new();
     private readonly AgentPlanExecutor _executor;
-    private readonly MailCopy _unread;
+    private readonly InMemoryAccountService _accounts = new();
+    private readonly InMemoryFolderService _folders = new();
+    private readonly MailCopy _fromBob;
+    private readonly MailCopy _fromCy;
     private readonly AccountTaskList _list;
 
     public AgentPlanExecutorTests()
     {
-        var accounts = new InMemoryAccountService();
-        accounts.Accounts.Add(_account);
-        _unread = new MailCopy { Id = "m1", UniqueId = Guid.NewGuid(), Subject = "Invoice", AssignedAccount = _account };
-        _mail.Mails.Add(_unread);
+        _accounts.Accounts.Add(_account);
+        var inbox = new MailItemFolder { Id = Guid.NewGuid(), MailAccountId = _account.Id, FolderName = "Inbox", RemoteFolderId = "INBOX", SpecialFolderType = SpecialFolderType.Inbox };
+        _folders.Folders.Add(inbox);
+        _fromBob = new MailCopy { Id = "m1", UniqueId = Guid.NewGuid(), FolderId = inbox.Id, Subject = "Invoice", FromAddress = "bob@example.com", FromName = "Bob", CreationDate = new DateTime(2030, 4, 19), AssignedAccount = _account, AssignedFolder = inbox };
+        _fromCy = new MailCopy { Id = "m2", UniqueId = Guid.NewGuid(), FolderId = inbox.Id, Subject = "Lunch", FromAddress = "cy@example.com", CreationDate = new DateTime(2030, 4, 18), AssignedAccount = _account, AssignedFolder = inbox };
+        _mail.Mails.AddRange([_fromBob, _fromCy]);
         _calendar.Calendars.Add(new AccountCalendar { Id = Guid.NewGuid(), AccountId = _account.Id, IsPrimary = true });
         _list = new AccountTaskList { Id = Guid.NewGuid(), MailAccountId = _account.Id, Title = "Tasks", IsDefault = true };
         _tasks.Lists.Add(new AccountTaskList { Id = Guid.NewGuid(), MailAccountId = _account.Id, Title = "Shared", IsReadOnly = true });
         _tasks.Lists.Add(_list);
 
-        _executor = new AgentPlanExecutor(_mail, folderService: null!, _delegator, _calendar, _tasks, contactService: null!, mailCategoryService: null!,
-            mimeFileService: null!, new FixedPreferences(), accounts, synchronizationManager: null!, new StrongReferenceMessenger(),
+        _executor = new AgentPlanExecutor(_mail, _folders, _delegator, _calendar, _tasks, contactService: null!, mailCategoryService: null!,
+            mimeFileService: null!, new FixedPreferences(), _accounts, synchronizationManager: null!, new StrongReferenceMessenger(),
             new ServiceCollectionProvider(), new MailProviderRegistry(() => []))
         { Host = _host };
     }
@@ -55,16 +63,27 @@ public class AgentPlanExecutorTests
         => new(n, action, target, args, dependsOn, null, RiskLevel.Low, false, string.Empty, null);
 
     [Fact]
-    public async Task Runs_each_step_of_a_resolved_plan_and_reports_its_outcome()
+    public async Task Runs_the_plan_the_agent_session_resolved_and_reports_each_step()
     {
-        // What 011's session resolves for "mark the invoice read, remind me to pay it, and set up a call about it".
-        var plan = new ResolvedPlan(Guid.NewGuid(),
-        [
-            Step(1, AgentAction.MarkRead, new StepTarget.MailItems([new ItemRef(ItemKind.Mail, _account.Id, _unread.UniqueId.ToString())]), NoArgs.Instance),
-            Step(2, AgentAction.CreateTask, StepTarget.None.Instance, new TaskArgs(null, " Pay the invoice ", new DateTime(2030, 5, 1, 15, 0, 0), true, false, null!)),
-            Step(3, AgentAction.CreateEvent, StepTarget.None.Instance,
-                new StepArgs.EventArgs(null, "Invoice call", new DateTime(2030, 5, 2, 10, 0, 0), null, false, [new Recipient("bob@example.com", "Bob")], null!, "Agenda", null!, null!, [])),
-        ], "Mark read, add a task and an event", 1, false);
+        // "Mark Bob's mails read, remind me to pay the invoice on May 1st and set up a call about it on May 2nd at ten",
+        // as the reading layer returns it; 011's session resolves it against the app's data.
+        var runtime = new AgentRuntime(new PreReadOnly(), new AgentQueries(_accounts, _folders, _calendar, _tasks, _mail), new MemoryBrainStorage(), new Clock(new DateTime(2030, 4, 20, 9, 0, 0)));
+        await runtime.InitializeAsync(CancellationToken.None);
+        var request = new AgentRequest("mark Bob's mails read, remind me to pay the invoice on May 1st and set up a call about it on May 2nd at ten",
+            PreRead: new AssistantReading(1, AssistantReadingKinds.Command, "en", null,
+            [
+                new AssistantStep(1, "MarkRead", null, null, null, false, null, [new AssistantArg("sender", "r1")], 0.9, null, "mark mails from Bob read"),
+                new AssistantStep(2, "CreateTask", null, null, null, false, null, [new AssistantArg("title", "t2"), new AssistantArg("due", "w2")], 0.9, null, "pay the invoice"),
+                new AssistantStep(3, "CreateEvent", null, null, null, false, null, [new AssistantArg("title", "t3"), new AssistantArg("start", "w3")], 0.9, null, "invoice call"),
+            ],
+            [
+                new AssistantRef("r1", AssistantRefKinds.Person, AssistantRefBy.Name, "Bob", "bob"),
+                new AssistantRef("t2", AssistantRefKinds.Content, AssistantRefBy.Dictated, "pay the invoice", "pay the invoice", Content: new AssistantContent("dictated", "Pay the invoice")),
+                new AssistantRef("w2", AssistantRefKinds.Time, AssistantRefBy.Point, "May 1st", "may 1st", Time: new AssistantTime("2030-05-01")),
+                new AssistantRef("t3", AssistantRefKinds.Content, AssistantRefBy.Dictated, "a call about it", "a call about it", Content: new AssistantContent("dictated", "Invoice call")),
+                new AssistantRef("w3", AssistantRefKinds.Time, AssistantRefBy.Point, "May 2nd at ten", "may 2nd at ten", Time: new AssistantTime("2030-05-02T10:00")),
+            ], null, null, 0.9));
+        var plan = Assert.IsType<AgentTurn.Plan>(await runtime.OpenSession().HandleAsync(request, CancellationToken.None)).Resolved;
         var reported = new List<StepOutcome>();
 
         var outcome = await _executor.ExecuteAsync(plan, new SyncProgress<StepOutcome>(reported.Add), CancellationToken.None);
@@ -75,16 +94,18 @@ public class AgentPlanExecutorTests
 
         var markRead = Assert.Single(_delegator.MailOperations);
         Assert.Equal(MailOperation.MarkAsRead, markRead.Action);
-        Assert.Same(_unread, Assert.Single(markRead.MailItems));
+        Assert.Same(_fromBob, Assert.Single(markRead.MailItems));
+        Assert.True(_fromBob.IsRead);
+        Assert.False(_fromCy.IsRead);
 
         var created = Assert.Single(_delegator.Queued.OfType<TaskActionRequest>());
-        Assert.Equal((TaskSynchronizerOperation.CreateTask, _list.Id, "Pay the invoice", new DateTime(2030, 5, 1), true),
-            (created.Operation, created.Task.TaskListId, created.Task.Title, created.Task.DueDate, created.Task.IsImportant));
+        Assert.Equal((TaskSynchronizerOperation.CreateTask, _list.Id, "Pay the invoice", new DateTime(2030, 5, 1)),
+            (created.Operation, created.Task.TaskListId, created.Task.Title, created.Task.DueDate));
         Assert.Equal(new ItemRef(ItemKind.Task, _account.Id, created.Task.Id.ToString()), Assert.Single(outcome.Steps[1].Touched));
 
         var editor = Assert.Single(_host.OpenedEditors);
-        Assert.Equal(("Invoice call", new DateTime(2030, 5, 2, 10, 0, 0), new DateTime(2030, 5, 2, 11, 0, 0), "Agenda"), (editor.Title, editor.StartDate, editor.EndDate, editor.NotesHtml));
-        Assert.Equal(new CalendarEventAttendeeDraft("Bob", "bob@example.com"), Assert.Single(editor.Attendees));
+        Assert.Equal(("Invoice call", new DateTime(2030, 5, 2, 10, 0, 0)), (editor.Title, editor.StartDate));
+        Assert.True(editor.EndDate > editor.StartDate);
     }
 
     [Fact]
@@ -175,4 +196,14 @@ internal sealed class InMemoryTaskService : ITaskService, ITaskQueryService
     public Task<AccountTaskList> GetTaskListAsync(Guid taskListId) => Task.FromResult(Lists.FirstOrDefault(l => l.Id == taskListId));
     public Task<List<AccountTask>> GetTasksAsync(Guid accountId) => Task.FromResult(Tasks.Where(t => t.MailAccountId == accountId).ToList());
     public Task<AccountTask> GetTaskAsync(Guid taskId) => Task.FromResult(Tasks.FirstOrDefault(t => t.Id == taskId));
+}
+
+internal sealed class InMemoryFolderService : IFolderService
+{
+    public List<MailItemFolder> Folders { get; } = [];
+
+    public Task<MailItemFolder> GetFolderAsync(Guid folderId) => Task.FromResult(Folders.FirstOrDefault(f => f.Id == folderId));
+    public Task<List<MailItemFolder>> GetFoldersAsync(Guid accountId) => Task.FromResult(Folders.Where(f => f.MailAccountId == accountId).ToList());
+    public Task<List<MailItemFolder>> GetFoldersByIdsAsync(IReadOnlyList<Guid> folderIds, CancellationToken cancellationToken) => Task.FromResult(Folders.Where(f => folderIds.Contains(f.Id)).ToList());
+    public Task<MailItemFolder> GetSpecialFolderByAccountIdAsync(Guid accountId, SpecialFolderType type) => Task.FromResult(Folders.FirstOrDefault(f => f.MailAccountId == accountId && f.SpecialFolderType == type));
 }
