@@ -196,6 +196,19 @@ internal sealed class InMemoryTaskService : ITaskService, ITaskQueryService
     public Task<AccountTaskList> GetTaskListAsync(Guid taskListId) => Task.FromResult(Lists.FirstOrDefault(l => l.Id == taskListId));
     public Task<List<AccountTask>> GetTasksAsync(Guid accountId) => Task.FromResult(Tasks.Where(t => t.MailAccountId == accountId).ToList());
     public Task<AccountTask> GetTaskAsync(Guid taskId) => Task.FromResult(Tasks.FirstOrDefault(t => t.Id == taskId));
+    public Task<List<AccountTask>> GetTasksAsync(Guid accountId, Guid listId, TaskViewKind view = TaskViewKind.AllTasks) => Task.FromResult(Tasks.Where(t => t.MailAccountId == accountId && t.TaskListId == listId).ToList());
+
+    // The synchronizers' write-backs; the assistant never calls them.
+    public Task ApplyTaskTopologyDeltaAsync(Seldevex.Core.Domain.Models.Synchronization.TaskTopologyDelta delta) => throw new NotSupportedException();
+    public Task ApplyTaskHierarchyDeltaAsync(Seldevex.Core.Domain.Models.Synchronization.TaskHierarchyDelta delta) => throw new NotSupportedException();
+    public Task ApplyRemoteTaskListMetadataAsync(Guid taskListId, Guid? groupId, string colorHex) => throw new NotSupportedException();
+    public Task CommitTaskListDeltaLinkAsync(Guid taskListId, string deltaLink) => throw new NotSupportedException();
+    public Task UpsertRemoteTaskListAsync(AccountTaskList list) => throw new NotSupportedException();
+    public Task CompleteListMutationAsync(Guid taskListId, AccountTaskList list, bool isDeleted = false) => throw new NotSupportedException();
+    public Task CompleteTaskListGroupMutationAsync(Guid groupId, AccountTaskListGroup group, bool isDeleted) => throw new NotSupportedException();
+    public Task CompleteTaskListPlacementMutationAsync(Guid taskListId, AccountTaskList list) => throw new NotSupportedException();
+    public Task CompleteTaskMutationAsync(Guid taskId, AccountTask task, bool isDeleted, AccountTask originalTask, TaskSynchronizerOperation operation) => throw new NotSupportedException();
+    public Task CompleteStepMutationAsync(Guid stepId, AccountTaskStep step, bool completeNow, AccountTaskStep originalStep, TaskSynchronizerOperation operation) => throw new NotSupportedException();
 }
 
 internal sealed class InMemoryFolderService : IFolderService

@@ -20,6 +20,7 @@ internal sealed class InMemoryCalendarService : ICalendarService
     public List<AccountCalendar> Calendars { get; } = [];
     public List<CalendarItem> Items { get; } = [];
     public Dictionary<Guid, List<CalendarAttachment>> Attachments { get; } = [];
+    public Dictionary<Guid, List<Reminder>> Reminders { get; } = [];
 
     public Task<List<AccountCalendar>> GetAccountCalendarsAsync(Guid accountId) => Task.FromResult(Calendars.Where(c => c.AccountId == accountId).ToList());
     public Task<AccountCalendar> GetAccountCalendarAsync(Guid calendarId) => Task.FromResult(Calendars.FirstOrDefault(c => c.Id == calendarId));
@@ -30,9 +31,33 @@ internal sealed class InMemoryCalendarService : ICalendarService
         => Task.FromResult(Items.Where(i => i.CalendarId == calendar.Id && i.StartDate < period.End && i.EndDate > period.Start).ToList());
     public Task<List<CalendarItem>> GetRecurringChildrenAsync(Guid recurringParentId) => Task.FromResult(Items.Where(i => i.RecurringCalendarItemId == recurringParentId).ToList());
     public Task<List<CalendarEventAttendee>> GetAttendeesAsync(Guid eventTrackingId) => Task.FromResult(new List<CalendarEventAttendee>());
-    public Task<List<Reminder>> GetRemindersAsync(Guid calendarItemId) => Task.FromResult(new List<Reminder>());
+    public Task<List<Reminder>> GetRemindersAsync(Guid calendarItemId) => Task.FromResult(Reminders.GetValueOrDefault(calendarItemId)?.ToList() ?? []);
     public Task<List<CalendarAttachment>> GetAttachmentsAsync(Guid calendarItemId) => Task.FromResult(Attachments.GetValueOrDefault(calendarItemId)?.ToList() ?? []);
     public Task DeleteAttachmentsAsync(Guid calendarItemId) { Attachments[calendarItemId] = []; return Task.CompletedTask; }
+
+    public Task MarkAttachmentDownloadedAsync(Guid attachmentId, string localFilePath)
+    {
+        foreach (var row in Attachments.Values.SelectMany(rows => rows).Where(row => row.Id == attachmentId))
+        {
+            row.IsDownloaded = true;
+            row.LocalFilePath = localFilePath;
+        }
+
+        return Task.CompletedTask;
+    }
+
+    public Task SaveRemindersAsync(Guid calendarItemId, List<Reminder> reminders)
+    {
+        Reminders[calendarItemId] = reminders.ToList();
+        return Task.CompletedTask;
+    }
+
+    public Task UpdateCalendarItemAsync(CalendarItem calendarItem, List<CalendarEventAttendee> attendees)
+    {
+        Items.RemoveAll(i => i.Id == calendarItem.Id);
+        Items.Add(calendarItem);
+        return Task.CompletedTask;
+    }
     public Task InsertOrReplaceAttachmentsAsync(IEnumerable<CalendarAttachment> attachments)
     {
         foreach (var row in attachments)
