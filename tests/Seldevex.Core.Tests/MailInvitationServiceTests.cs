@@ -119,6 +119,62 @@ public class MailInvitationServiceTests
     }
 
     [Fact]
+    public async Task A_provider_account_answers_through_the_provider_and_reports_its_refusal()
+    {
+        var providerAccount = new MailAccount { Id = Guid.NewGuid(), Address = "ann@example.com", ProviderType = MailProviderType.Outlook };
+        var accounts = new InMemoryAccountService();
+        accounts.Accounts.Add(providerAccount);
+        var calendar = new InMemoryCalendarService();
+        calendar.Calendars.Add(new AccountCalendar { Id = Guid.NewGuid(), AccountId = providerAccount.Id, IsPrimary = true });
+        var item = new CalendarItem { Id = Guid.NewGuid(), CalendarId = calendar.Calendars[0].Id, RemoteEventId = "AAMk-1", Title = "Planning" };
+        calendar.Items.Add(item);
+        var store = new InMemoryCalDavChangeProcessor(calendar);
+        store.Mappings.Add(new MailInvitationCalendarMapping { AccountId = providerAccount.Id, MailCopyId = "request-1", InvitationUid = "plan-42@example.com", CalendarItemId = item.Id });
+        var delegator = new ProviderDelegator();
+        var registry = new MailProviderRegistry(() => [new ProviderModule(MailProviderType.Outlook, new() { AnswersInvitationsThroughProvider = true })]);
+        var service = new MailInvitationService(accounts, calendar, new InMemoryMailService(), store, new LocalInvitationEngine(), new IcsCalDavClient(),
+            _smtp, delegator, new FixedPreferences(), registry, new UnlockedApp());
+        var mail = new MailCopy { Id = "request-1", UniqueId = Guid.NewGuid(), AssignedAccount = providerAccount, ItemType = MailItemType.CalendarInvitation };
+
+        var state = await service.RespondAsync(mail, Invitation("REQUEST", 0), AttendeeStatus.Tentative, " maybe ");
+
+        var sent = Assert.Single(delegator.Requests);
+        Assert.Equal((CalendarSynchronizerOperation.TentativelyAcceptEvent, item.Id, "maybe"), (sent.Operation, sent.CalendarItem.Id, sent.ResponseComment));
+        Assert.Equal(AttendeeStatus.Tentative, state.CurrentResponse);
+        Assert.Empty(_smtp.Sent);
+
+        delegator.Error = new Seldevex.Core.Domain.Exceptions.ReadOnlyCalendarException();
+        var refused = await Assert.ThrowsAsync<MailInvitationException>(() => service.RespondAsync(mail, Invitation("REQUEST", 0), AttendeeStatus.Declined, null!));
+        Assert.Equal(Seldevex.Core.Domain.Translator.CalendarReadOnly_Message, refused.Message);
+    }
+
+    private sealed record ProviderModule(MailProviderType ProviderType, Seldevex.Core.Domain.Models.Accounts.MailProviderTraits Traits) : Seldevex.Services.Interfaces.IMailProviderModule;
+
+    /// <summary>
+    /// Hands calendar answers to the provider's synchronizer: keeps them, and refuses with Error when one is set.
+    /// </summary>
+    private sealed class ProviderDelegator : ISeldevexRequestDelegator
+    {
+        public List<CalendarOperationPreparationRequest> Requests { get; } = [];
+        public Exception Error { get; set; }
+
+        public Task<Seldevex.Core.Domain.Models.MailItem.SeldevexRequestDelegationResult> ExecuteAsync(CalendarOperationPreparationRequest request)
+        {
+            Requests.Add(request);
+            return Task.FromResult(new Seldevex.Core.Domain.Models.MailItem.SeldevexRequestDelegationResult { Error = Error });
+        }
+
+        public Task<Seldevex.Core.Domain.Models.MailItem.SeldevexRequestDelegationResult> ExecuteAsync(Seldevex.Core.Requests.Folder.FolderOperationPreperationRequest request) => throw new NotSupportedException();
+        public Task<Seldevex.Core.Domain.Models.MailItem.SeldevexRequestDelegationResult> ExecuteAsync(Seldevex.Core.Domain.Models.Contacts.ContactOperationPreparationRequest request) => throw new NotSupportedException();
+        public Task ExecuteAsync(IEnumerable<Seldevex.Core.Domain.Models.Contacts.ContactOperationPreparationRequest> requests) => throw new NotSupportedException();
+        public Task ExecuteAsync(Seldevex.Services.Models.MailItem.DraftPreparationRequest request) => throw new NotSupportedException();
+        public Task ExecuteAsync(Seldevex.Core.Requests.Mail.SendDraftPreparationRequest request) => throw new NotSupportedException();
+        public Task ExecuteAsync(Guid accountId, IEnumerable<Seldevex.Core.Domain.Interfaces.IRequestBase> requests) => throw new NotSupportedException();
+        public Task<Seldevex.Core.Domain.Models.MailItem.SeldevexRequestDelegationResult> ExecuteWithResultAsync(Seldevex.Core.Domain.Models.MailItem.MailOperationPreperationRequest request) => throw new NotSupportedException();
+        public Task ExecuteLocalAsync(Seldevex.Core.Requests.Contact.ApplicationLocalContactRequest request) => throw new NotSupportedException();
+    }
+
+    [Fact]
     public async Task Only_real_answers_to_a_request_are_accepted()
     {
         await Assert.ThrowsAsync<ArgumentOutOfRangeException>(() => _service.RespondAsync(Mail("r"), Invitation("REQUEST", 0), AttendeeStatus.NotResponded, null!));
