@@ -150,7 +150,7 @@ namespace Seldevex.Core.Services.Assistant
 				return null;
 
 			// A source step with no recorded outcome does not block. That covers a step number not
-			// in the plan, or one that sorts later. Only a recorded non-OK status (failed, skipped
+			// in the plan, or one that sorts later. Only a recorded status other than Done (failed, skipped
 			// or cancelled) skips this step.
 			if (!run.Outcomes.TryGetValue(n, out var outcome) || outcome.Status == StepStatus.Done)
 				return null;
