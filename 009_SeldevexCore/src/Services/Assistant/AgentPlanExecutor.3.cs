@@ -27,7 +27,7 @@ public sealed partial class AgentPlanExecutor : IAgentPlanExecutor
     private async Task<EventTarget> ToTargetAsync(CalendarItem item, Seldevex.Core.Domain.Entities.Shared.MailAccount account, PlanRun run)
     {
         var attendees = await GetAttendeesAsync(item, run).ConfigureAwait(false);
-        // An event with no organizer recorded counts as the person's own, so RespondToInvitation
+        // An event with no organizer recorded counts as the person's own, so RespondToEvent
         // filters it out as something they organize.
         var isOrganizer = string.IsNullOrWhiteSpace(item.OrganizerEmail) || SameAddress(item.OrganizerEmail, account.Address);
         // Counts only people other than the account owner; an event where the owner is the only
@@ -67,7 +67,7 @@ public sealed partial class AgentPlanExecutor : IAgentPlanExecutor
         issue = null;
         var matching = targets.ToList();
 
-        // Actions that write to the event leave out read-only calendars. ShowEvents and
+        // Actions that write to the event leave out read-only calendars. FindEvents and
         // JoinMeeting do not write, so they skip this check.
         if (action is AgentAction.DeleteEvent or AgentAction.UpdateEvent or AgentAction.SetEventShowAs or AgentAction.RespondToEvent or AgentAction.SetEventReminder)
         {

@@ -27,7 +27,7 @@ public sealed partial class AgentPlanExecutor
 
         List<EventTarget> targets;
         var change = step.Args as EventChangeArgs;
-        // Cancelling is never widened to the series, even when the change asks for it.
+        // Deleting (cancelling) is never widened to the series, even when the change asks for it.
         var isSeries = change is not null && change.Series && step.Action != AgentAction.DeleteEvent;
 
         switch (step.Target)
