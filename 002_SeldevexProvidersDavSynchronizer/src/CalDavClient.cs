@@ -13,9 +13,11 @@ using System.Xml.Linq;
 using Ical.Net;
 using Ical.Net.CalendarComponents;
 using Ical.Net.DataTypes;
+using Calendar = Ical.Net.Calendar;
 using Seldevex.Core.Domain;
 using Seldevex.Core.Domain.Entities.Calendar;
 using Seldevex.Core.Domain.Enums;
+using Seldevex.Core.Domain.Extensions;
 using Seldevex.Core.Domain.Interfaces;
 using Seldevex.Core.Domain.Models.Calendar;
 
@@ -469,7 +471,7 @@ public sealed class CalDavClient : ICalDavClient
         return results;
     }
 
-    internal const string RecurrenceSeparator = "::";
+    internal const string RecurrenceSeparator = CalDavRemoteEventIdExtensions.RecurrenceSeparator;
 
     private static CalDavCalendarEvent ToCalendarEvent(CalendarEvent source, string remoteEventId, string exactHref, string eTag, string parentUid)
     {

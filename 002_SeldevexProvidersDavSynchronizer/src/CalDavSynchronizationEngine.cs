@@ -404,7 +404,7 @@ public sealed partial class CalDavSynchronizationEngine : ICalDavSynchronization
         foreach (var (rowId, remoteId) in rows)
         {
             await CalDavAttachmentRows
-                .ReplaceAsync(_calendarService, rowId, _client.ReadEventAttachments(icsContent, remoteId))
+                .ReplaceAsync(_calendarService, rowId, _client.ReadEventAttachments(icsContent, remoteId), string.Empty, false)
                 .ConfigureAwait(false);
         }
     }

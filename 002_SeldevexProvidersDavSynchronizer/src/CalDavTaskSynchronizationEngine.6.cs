@@ -9,7 +9,6 @@ using Seldevex.Core.Domain.Entities.Shared;
 using Seldevex.Core.Domain.Enums;
 using Seldevex.Core.Domain.Interfaces;
 using Seldevex.Core.Domain.Models.Calendar;
-using Seldevex.Core.Domain.Models.Requests;
 using Seldevex.Core.Domain.Models.Tasks;
 using Seldevex.Core.Requests;
 using Seldevex.Core.Synchronizers.CalDav;
