@@ -6,10 +6,10 @@ using Seldevex.Core.Domain.Interfaces;
 namespace Seldevex.Core.Requests.Tasks;
 
 /// <summary>
-/// A change to a task or a task list, queued for the account's task synchronizer. Task and List hold the new state,
-/// OriginalTask and OriginalList the state before the change.
+/// A change to a task, a task step, a task list or a list group, queued for the account's task synchronizer. Task, Step,
+/// List and Group hold the new state, the Original* members the state before the change.
 /// </summary>
-public sealed class TaskActionRequest : RequestBase, ITaskActionRequest
+public class TaskActionRequest : RequestBase, ITaskActionRequest
 {
     public TaskActionRequest(Guid mailAccountId, TaskSynchronizerOperation operation, AccountTask newTask = null, AccountTask oldTask = null)
     {
@@ -19,10 +19,12 @@ public sealed class TaskActionRequest : RequestBase, ITaskActionRequest
         OriginalTask = oldTask;
     }
 
-    public TaskActionRequest(Guid mailAccountId, TaskSynchronizerOperation operation, AccountTaskList list, AccountTask newTask = null, AccountTask oldTask = null, AccountTaskList originalList = null)
-        : this(mailAccountId, operation, newTask, oldTask)
+    public TaskActionRequest(Guid mailAccountId, TaskSynchronizerOperation operation, AccountTaskList list, AccountTaskListGroup group = null, AccountTaskListGroup originalGroup = null, AccountTaskList originalList = null)
+        : this(mailAccountId, operation)
     {
         List = list;
+        Group = group;
+        OriginalGroup = originalGroup;
         OriginalList = originalList;
     }
 
@@ -30,10 +32,14 @@ public sealed class TaskActionRequest : RequestBase, ITaskActionRequest
     public TaskSynchronizerOperation Operation { get; }
     public AccountTask Task { get; }
     public AccountTask OriginalTask { get; }
+    public AccountTaskStep Step { get; protected init; }
+    public AccountTaskStep OriginalStep { get; protected init; }
     public AccountTaskList List { get; }
     public AccountTaskList OriginalList { get; }
+    public AccountTaskListGroup Group { get; }
+    public AccountTaskListGroup OriginalGroup { get; }
 
-    public Guid? TaskListId => List?.Id ?? Task?.TaskListId ?? OriginalTask?.TaskListId;
+    public Guid? TaskListId => List?.Id ?? OriginalList?.Id ?? Task?.TaskListId ?? OriginalTask?.TaskListId;
     public Guid? TaskId => Task?.Id ?? OriginalTask?.Id;
-    public Guid? TaskGroupId => List?.GroupId;
+    public Guid? TaskGroupId => Group?.Id ?? OriginalGroup?.Id ?? List?.GroupId;
 }
