@@ -126,6 +126,24 @@ public class AgentPlanExecutorTests
         Assert.Equal([StepStatus.Cancelled, StepStatus.Skipped], cancelled.Steps.Select(step => step.Status));
     }
 
+    [Fact]
+    public async Task Moving_an_event_keeps_its_length_and_hands_on_the_old_state_unchanged()
+    {
+        var item = new CalendarItem { Id = Guid.NewGuid(), CalendarId = _calendar.Calendars[0].Id, Title = "Review", StartDate = new DateTime(2030, 5, 2, 10, 0, 0), EndDate = new DateTime(2030, 5, 2, 10, 45, 0) };
+        _calendar.Items.Add(item);
+        var plan = new ResolvedPlan(Guid.NewGuid(),
+            [Step(1, AgentAction.UpdateEvent, new StepTarget.EventItems([new ItemRef(ItemKind.Event, _account.Id, item.Id.ToString())]), new EventChangeArgs(ShiftMinutes: 90))],
+            "Push the review back by an hour and a half", 1, false);
+
+        var outcome = await _executor.ExecuteAsync(plan, null, CancellationToken.None);
+
+        Assert.Equal(StepStatus.Done, Assert.Single(outcome.Steps).Status);
+        var update = Assert.Single(_delegator.CalendarOperations);
+        Assert.Equal(CalendarSynchronizerOperation.UpdateEvent, update.Operation);
+        Assert.Equal((new DateTime(2030, 5, 2, 11, 30, 0), new DateTime(2030, 5, 2, 12, 15, 0)), (update.CalendarItem.LocalStartDate, update.CalendarItem.LocalEndDate));
+        Assert.Equal(new DateTime(2030, 5, 2, 10, 0, 0), update.OriginalItem.StartDate);
+    }
+
     private sealed class SyncProgress<T>(Action<T> report) : IProgress<T>
     {
         public void Report(T value) => report(value);
@@ -176,7 +194,13 @@ public class AgentPlanExecutorTests
             return Task.CompletedTask;
         }
 
-        public Task<SeldevexRequestDelegationResult> ExecuteAsync(CalendarOperationPreparationRequest request) => Task.FromResult(SeldevexRequestDelegationResult.Success);
+        public List<CalendarOperationPreparationRequest> CalendarOperations { get; } = [];
+
+        public Task<SeldevexRequestDelegationResult> ExecuteAsync(CalendarOperationPreparationRequest request)
+        {
+            CalendarOperations.Add(request);
+            return Task.FromResult(SeldevexRequestDelegationResult.Success);
+        }
         public Task<SeldevexRequestDelegationResult> ExecuteAsync(FolderOperationPreperationRequest request) => Task.FromResult(SeldevexRequestDelegationResult.Success);
         public Task<SeldevexRequestDelegationResult> ExecuteAsync(ContactOperationPreparationRequest request) => Task.FromResult(SeldevexRequestDelegationResult.Success);
         public Task ExecuteAsync(IEnumerable<ContactOperationPreparationRequest> requests) => Task.CompletedTask;

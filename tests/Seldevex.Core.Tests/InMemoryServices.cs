@@ -24,7 +24,13 @@ internal sealed class InMemoryCalendarService : ICalendarService
 
     public Task<List<AccountCalendar>> GetAccountCalendarsAsync(Guid accountId) => Task.FromResult(Calendars.Where(c => c.AccountId == accountId).ToList());
     public Task<AccountCalendar> GetAccountCalendarAsync(Guid calendarId) => Task.FromResult(Calendars.FirstOrDefault(c => c.Id == calendarId));
-    public Task<CalendarItem> GetCalendarItemAsync(Guid calendarItemId) => Task.FromResult(Items.FirstOrDefault(i => i.Id == calendarItemId));
+    /// <summary>
+    /// Like a read from the app's database, each call returns its own copy.
+    /// </summary>
+    public Task<CalendarItem> GetCalendarItemAsync(Guid calendarItemId)
+        => Task.FromResult(Items.FirstOrDefault(i => i.Id == calendarItemId) is { } item ? (CalendarItem)CloneMethod.Invoke(item, null)! : null);
+
+    private static readonly System.Reflection.MethodInfo CloneMethod = typeof(object).GetMethod("MemberwiseClone", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)!;
     public Task<CalendarItem> GetCalendarItemAsync(Guid calendarId, string remoteEventId) => Task.FromResult(Items.FirstOrDefault(i => i.CalendarId == calendarId && i.RemoteEventId == remoteEventId));
     public Task<CalendarItem> GetCalendarItemTargetAsync(CalendarItemTarget target) => Task.FromResult(target.Item);
     public Task<List<CalendarItem>> GetCalendarEventsAsync(AccountCalendar calendar, TimeRange period)
