@@ -16,8 +16,8 @@ public static class VerificationCodeExtractor
     private static readonly Regex After = new(Keyword + @"\W{0,3}(?:is|was|lautet|:)?\W{0,3}" + Token + @"\b",
                                               RegexOptions.IgnoreCase | RegexOptions.CultureInvariant | RegexOptions.Compiled);
 
-    // ... or "123456 is your verification code" (the code comes first).
-    private static readonly Regex Before = new(@"\b" + Token + @"\s+(?:is\s+)?(?:your\s+)?" + Keyword,
+    // ... or "123456 is your (Contoso) verification code" (the code comes first).
+    private static readonly Regex Before = new(@"\b" + Token + @"\s+(?:is\s+)?(?:your\s+)?(?:[\w-]+\s+){0,2}?" + Keyword,
                                                RegexOptions.IgnoreCase | RegexOptions.CultureInvariant | RegexOptions.Compiled);
 
     /// <summary>
