@@ -14,7 +14,7 @@ public sealed class AttachmentDownloadTests(RadicaleFixture radicale) : IDisposa
     private readonly string _folder = Directory.CreateTempSubdirectory("seldevex-attachments-").FullName;
     private readonly InMemoryCalendarService _calendars = new();
     private readonly InMemoryIcsStore _ics = new();
-    private readonly CalDavClient _client = new(new HttpClient());
+    private readonly CalDavClient _client = new(new HttpClient(new CountingHandler()));
 
     public void Dispose() => Directory.Delete(_folder, recursive: true);
 

@@ -309,9 +309,10 @@ public sealed class DavProviderModule : IMailProviderModule
 }
 
 /// <summary>
-/// Counts the requests by method, handing them on to the network.
+/// Counts the requests by method, handing them on to the network. Radicale answers HTTP/1.0 and closes each
+/// connection after one answer, so no pooled connection is reused.
 /// </summary>
-public sealed class CountingHandler() : DelegatingHandler(new HttpClientHandler())
+public sealed class CountingHandler() : DelegatingHandler(new SocketsHttpHandler { PooledConnectionLifetime = TimeSpan.Zero })
 {
     public List<(string Method, string Path)> Requests { get; } = [];
 
