@@ -7,6 +7,7 @@ using Ical.Net;
 using Ical.Net.CalendarComponents;
 using Ical.Net.DataTypes;
 using Ical.Net.Serialization;
+using Calendar = Ical.Net.Calendar;
 using Seldevex.Core.Domain.Enums;
 
 namespace Seldevex.Core.Synchronizers.CalDav;
@@ -77,11 +78,14 @@ public static class TaskIcsBuilder
 
             if (content.ReminderUtc is { } reminder)
             {
+                var trigger = new Trigger { DateTime = new CalDateTime(DateTime.SpecifyKind(reminder, DateTimeKind.Utc), "UTC") };
+                // An absolute trigger must say so (VALUE=DATE-TIME), or the serializer writes it empty.
+                trigger.Parameters.Set("VALUE", "DATE-TIME");
                 todo.Alarms.Add(new Alarm
                 {
                     Action = AlarmAction.Display,
                     Description = content.Title ?? string.Empty,
-                    Trigger = new Trigger { DateTime = new CalDateTime(DateTime.SpecifyKind(reminder, DateTimeKind.Utc), "UTC") }
+                    Trigger = trigger
                 });
             }
         }
