@@ -158,7 +158,7 @@ public sealed class TaskSynchronizationTests(RadicaleFixture radicale)
         await engine.ExecuteRequestsAsync(Account, [new TaskActionRequest(Account.Id, TaskSynchronizerOperation.CreateTask, newTask: task)]);
         var stored = await _tasks.GetTaskAsync(task.Id);
         var step = new AccountTaskStep { Id = Guid.NewGuid(), TaskId = task.Id, MailAccountId = Account.Id, Title = "Buy paint" };
-        await engine.ExecuteRequestsAsync(Account, [new TaskActionRequest(Account.Id, TaskSynchronizerOperation.CreateStep, step)]);
+        await engine.ExecuteRequestsAsync(Account, [new TaskStepActionRequest(stored, step, TaskSynchronizerOperation.CreateStep)]);
         step = (await _tasks.GetTaskAsync(task.Id)).Steps.Single();
 
         var serverStep = await ServerTodoAsync(home.RemoteId, step.RemoteId);
@@ -170,7 +170,7 @@ public sealed class TaskSynchronizationTests(RadicaleFixture radicale)
         edited.Title = "Paint front door";
         await engine.ExecuteRequestsAsync(Account,
         [
-            new TaskActionRequest(Account.Id, TaskSynchronizerOperation.UpdateStep, doneStep, step),
+            new TaskStepActionRequest(stored, doneStep, TaskSynchronizerOperation.UpdateStep, step),
             new TaskActionRequest(Account.Id, TaskSynchronizerOperation.UpdateTask, newTask: edited, oldTask: stored)
         ]);
         Assert.True((await ServerTodoAsync(home.RemoteId, step.RemoteId))!.IsCompleted);
@@ -188,7 +188,7 @@ public sealed class TaskSynchronizationTests(RadicaleFixture radicale)
         Assert.Equal(stored.RemoteId, (await ServerTodoAsync(work.RemoteId, step.RemoteId))!.ParentUid);
 
         var movedStep = (await _tasks.GetTaskAsync(task.Id)).Steps.Single();
-        await engine.ExecuteRequestsAsync(Account, [new TaskActionRequest(Account.Id, TaskSynchronizerOperation.DeleteStep, movedStep, movedStep)]);
+        await engine.ExecuteRequestsAsync(Account, [new TaskStepActionRequest(await _tasks.GetTaskAsync(task.Id), movedStep, TaskSynchronizerOperation.DeleteStep, movedStep)]);
         Assert.Null(await ServerTodoAsync(work.RemoteId, step.RemoteId));
 
         var last = await _tasks.GetTaskAsync(task.Id);

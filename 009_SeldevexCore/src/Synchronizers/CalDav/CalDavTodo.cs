@@ -42,6 +42,11 @@ public sealed class CalDavTodoContent
     /// A step carries only its title, completion and parent.
     /// </summary>
     public bool IsStep { get; init; }
+
+    /// <summary>
+    /// The fields a write of this content sets; the others keep the server copy's values (002).
+    /// </summary>
+    public CalDavTodoFields Fields { get; init; } = CalDavTodoFields.All;
 }
 
 /// <summary>

@@ -117,6 +117,29 @@ public static class TaskIcsBuilder
     }
 
     /// <summary>
+    /// The VTODO of the text that is no RECURRENCE-ID override (the first VTODO when all are), or null (002).
+    /// </summary>
+    public static CalDavTodo? ParseMasterTodo(string content)
+    {
+        if (string.IsNullOrWhiteSpace(content))
+            return null;
+
+        Calendar calendar;
+        try
+        {
+            calendar = Calendar.Load(content);
+        }
+        catch (Exception)
+        {
+            return null;
+        }
+
+        var todos = (calendar?.Todos ?? Enumerable.Empty<Todo>()).Where(todo => !string.IsNullOrWhiteSpace(todo.Uid)).ToList();
+        var master = todos.FirstOrDefault(todo => todo.RecurrenceId is null) ?? todos.FirstOrDefault();
+        return master is null ? null : ToTodo(master);
+    }
+
+    /// <summary>
     /// Folds a content line at 75 octets (RFC 5545 3.1): CRLF followed by one space, never inside a UTF-8 sequence.
     /// </summary>
     public static string FoldLine(string line)
