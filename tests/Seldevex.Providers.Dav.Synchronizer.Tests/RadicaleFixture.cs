@@ -85,6 +85,17 @@ public sealed class RadicaleFixture : IDisposable
 
     public int Port { get; }
 
+    /// <summary>
+    /// A further user with a principal of its own, so a test sees only the collections it made.
+    /// </summary>
+    public (string User, string Password) AddUser()
+    {
+        var user = "user-" + Guid.NewGuid().ToString("N")[..8];
+        lock (_folder)
+            File.AppendAllText(Path.Combine(_folder, "users"), $"{user}:{Password}\n");
+        return (user, Password);
+    }
+
     public Uri ServiceUri => new($"http://127.0.0.1:{Port}/");
 
     public void Dispose()

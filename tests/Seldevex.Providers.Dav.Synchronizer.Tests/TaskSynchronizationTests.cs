@@ -15,6 +15,7 @@ namespace Seldevex.Providers.Dav.Synchronizer.Tests;
 [Collection(RadicaleCollection.Name)]
 public sealed class TaskSynchronizationTests(RadicaleFixture radicale)
 {
+    private readonly string _user = radicale.AddUser().User;
     private readonly CountingHandler _http = new();
     private readonly InMemoryTaskService _tasks = new();
     private readonly InMemoryIcsStore _ics = new();
@@ -23,7 +24,7 @@ public sealed class TaskSynchronizationTests(RadicaleFixture radicale)
     {
         Id = Guid.NewGuid(),
         Name = "Radicale",
-        Address = RadicaleFixture.User + "@example.test",
+        Address = "tester@example.test",
         ProviderType = MailProviderType.IMAP4,
         TaskIntegrationSource = AccountIntegrationSource.ProtocolBased,
         IsTaskAccessGranted = true
@@ -31,14 +32,14 @@ public sealed class TaskSynchronizationTests(RadicaleFixture radicale)
 
     private CalDavClient Client => new(new HttpClient(_http));
 
-    private CalDavConnectionSettings Settings => new() { ServiceUri = radicale.ServiceUri, Username = RadicaleFixture.User, Password = RadicaleFixture.Password };
+    private CalDavConnectionSettings Settings => new() { ServiceUri = radicale.ServiceUri, Username = _user, Password = RadicaleFixture.Password };
 
     private CalDavTaskSynchronizationEngine CreateEngine()
     {
         Account.ServerInformation = new CustomServerInformation
         {
             CalDavServiceUrl = radicale.ServiceUri.AbsoluteUri,
-            CalDavUsername = RadicaleFixture.User,
+            CalDavUsername = _user,
             CalDavPassword = RadicaleFixture.Password
         };
         return new CalDavTaskSynchronizationEngine(Client, _tasks, _ics, new FixedAutoDiscovery(null), new TransientCalDavStateStore(),
@@ -46,7 +47,7 @@ public sealed class TaskSynchronizationTests(RadicaleFixture radicale)
     }
 
     private async Task<string> CreateServerListAsync(string name)
-        => await Client.CreateCalendarCollectionAsync(Settings, $"/{RadicaleFixture.User}/", Guid.NewGuid().ToString("N"), name, ["VTODO"]);
+        => await Client.CreateCalendarCollectionAsync(Settings, $"/{_user}/", Guid.NewGuid().ToString("N"), name, ["VTODO"]);
 
     private Task PutTodoAsync(string collection, CalDavTodoContent content, string eTag = "")
         => Client.UpsertCalendarEventAsync(Settings, new CalDavCalendar { RemoteCalendarId = collection }, new CalDavWriteRequest
@@ -150,7 +151,7 @@ public sealed class TaskSynchronizationTests(RadicaleFixture radicale)
         renamed.Title = "House";
         await engine.ExecuteRequestsAsync(Account, [new TaskActionRequest(Account.Id, TaskSynchronizerOperation.UpdateList, renamed, originalList: home)]);
 
-        var calendars = await Client.ListCalendarsAsync(Settings, [$"/{RadicaleFixture.User}/"]);
+        var calendars = await Client.ListCalendarsAsync(Settings, [$"/{_user}/"]);
         Assert.Equal("House", calendars.Single(calendar => calendar.RemoteCalendarId == home.RemoteId).Name);
 
         var task = new AccountTask { Id = Guid.NewGuid(), MailAccountId = Account.Id, TaskListId = home.Id, SourceKind = TaskSourceKind.CalDav, Title = "Paint door" };
@@ -199,7 +200,7 @@ public sealed class TaskSynchronizationTests(RadicaleFixture radicale)
         ]);
 
         Assert.Empty(_tasks.Tasks);
-        calendars = await Client.ListCalendarsAsync(Settings, [$"/{RadicaleFixture.User}/"]);
+        calendars = await Client.ListCalendarsAsync(Settings, [$"/{_user}/"]);
         Assert.DoesNotContain(calendars, calendar => calendar.RemoteCalendarId == work.RemoteId);
         Assert.Contains(calendars, calendar => calendar.RemoteCalendarId == home.RemoteId);
     }
