@@ -556,14 +556,14 @@ public sealed class MailInvitationService : IMailInvitationService
 
         var source = account.GetEffectiveCalendarIntegrationSource();
 
-        if (source == AccountIntegrationSource.Internal)
+        if (source == AccountIntegrationSource.Local)
         {
             return CalendarMode.Local;
         }
 
         // CalDAV needs all four: provider source, DAV support, granted calendar access and CalDAV
         // mode on the server settings.
-        if (source == AccountIntegrationSource.Provider &&
+        if (source == AccountIntegrationSource.ProtocolBased &&
             traits.SupportsDavIntegration &&
             account.IsCalendarAccessGranted &&
             account.ServerInformation?.CalendarSupportMode == ImapCalendarSupportMode.CalDav)
@@ -664,9 +664,9 @@ public sealed class MailInvitationService : IMailInvitationService
 
         var operation = response switch
         {
-            AttendeeStatus.Accepted => CalendarSynchronizerOperation.AcceptInvitation,
-            AttendeeStatus.Tentative => CalendarSynchronizerOperation.TentativeInvitation,
-            _ => CalendarSynchronizerOperation.DeclineInvitation
+            AttendeeStatus.Accepted => CalendarSynchronizerOperation.AcceptEvent,
+            AttendeeStatus.Tentative => CalendarSynchronizerOperation.TentativelyAcceptEvent,
+            _ => CalendarSynchronizerOperation.DeclineEvent
         };
 
         // A blank comment is sent as no comment at all. Otherwise it is trimmed.

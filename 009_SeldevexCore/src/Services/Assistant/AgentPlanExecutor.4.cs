@@ -22,7 +22,6 @@ using Seldevex.Core.Domain.Messaging.Client.Accounts;
 using Seldevex.Services.Interfaces;
 using Seldevex.Core.Domain.Messaging.Server;
 using Seldevex.Core.Integration;
-using Seldevex.Core.Requests.Calendar;
 using Seldevex.Core.Requests.Folder;
 using Seldevex.Core.Requests.Mail;
 
@@ -337,7 +336,7 @@ public sealed partial class AgentPlanExecutor : IAgentPlanExecutor
 
         if (step.Action == AgentAction.CreateFolder)
         {
-            return await CreateFolderAsync(step, args, run).ConfigureAwait(false);
+            return await CreateFolderAsync(run, step, args).ConfigureAwait(false);
         }
 
         if (step.Target is not StepTarget.Folder location)

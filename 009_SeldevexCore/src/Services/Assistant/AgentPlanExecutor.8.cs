@@ -13,7 +13,6 @@ using Seldevex.Core.Domain.Entities.Shared;
 using Seldevex.Core.Domain.Enums;
 using Seldevex.Core.Domain.Interfaces;
 using Seldevex.Core.Domain.Misc;
-using Seldevex.Core.Domain.Models.Requests;
 using Seldevex.Core.Requests;
 using Seldevex.Core.Requests.Tasks;
 
@@ -52,7 +51,7 @@ public sealed partial class AgentPlanExecutor : IAgentPlanExecutor
     private async Task<StepOutcome> RunTaskListStepAsync(ResolvedStep step, PlanRun run, CancellationToken ct)
     {
         // ---- create ----
-        if (step.Action == AgentAction.AddFolder)
+        if (step.Action == AgentAction.CreateTaskList)
         {
             string? title = (step.Args as StepArgs.FolderArgs)?.Name?.Trim();
             if (string.IsNullOrWhiteSpace(title))
@@ -84,12 +83,12 @@ public sealed partial class AgentPlanExecutor : IAgentPlanExecutor
 
             // The request carries the already-built list, so the returned reference uses the same
             // Guid generated here rather than one assigned by the provider.
-            await requestDelegator.ExecuteAsync(account.Id, [new TaskActionRequest(account.Id, TaskSynchronizerOperation.CreateTaskList, list)
+            await requestDelegator.ExecuteAsync(account.Id, [new TaskActionRequest(account.Id, TaskSynchronizerOperation.CreateList, list)
             {
                 Trace = new RequestTrace(TraceSource, Guid.NewGuid()),
             }]).ConfigureAwait(false);
 
-            return Done(step, new(ItemRef.TaskList(account.Id, list.Id)), string.Format(CultureInfo.CurrentCulture, Translator.VoiceResult_TaskListCreated, Plain(list.Title)));
+            return Done(step, new[] { ItemRef.TaskList(account.Id, list.Id) }, string.Format(CultureInfo.CurrentCulture, Translator.VoiceResult_TaskListCreated, Plain(list.Title)));
         }
 
         // ---- rename or delete: resolution already settled the target ----
@@ -105,7 +104,7 @@ public sealed partial class AgentPlanExecutor : IAgentPlanExecutor
 
         switch (step.Action)
         {
-            case AgentAction.RenameFolder:
+            case AgentAction.RenameTaskList:
                 // NewName is preferred, and Name is the fallback when the plan put the new title
                 // there; both are trimmed so whitespace-only titles fail.
                 string? title = ((step.Args as StepArgs.FolderArgs)?.NewName ?? (step.Args as StepArgs.FolderArgs)?.Name)?.Trim();
@@ -117,16 +116,16 @@ public sealed partial class AgentPlanExecutor : IAgentPlanExecutor
                 AccountTaskList original = RequestEntityCloner.TaskList(existingList);
                 AccountTaskList renamed = RequestEntityCloner.TaskList(existingList);
                 renamed.Title = title;
-                await requestDelegator.ExecuteAsync(existingList.MailAccountId, [new TaskActionRequest(existingList.MailAccountId, TaskSynchronizerOperation.UpdateTaskList, renamed, null, null, original)
+                await requestDelegator.ExecuteAsync(existingList.MailAccountId, [new TaskActionRequest(existingList.MailAccountId, TaskSynchronizerOperation.UpdateList, renamed, null, null, original)
                 {
                     Trace = new RequestTrace(TraceSource, Guid.NewGuid()),
                 }]).ConfigureAwait(false);
 
                 // The result message reads the old title from the stored list, which the rename
                 // left untouched because only the clone changed.
-                return Done(step, new(ItemRef.TaskList(existingList.MailAccountId, existingList.Id)), string.Format(CultureInfo.CurrentCulture, Translator.VoiceResult_Renamed, Plain(existingList.Title ?? string.Empty), Plain(title)));
+                return Done(step, new[] { ItemRef.TaskList(existingList.MailAccountId, existingList.Id) }, string.Format(CultureInfo.CurrentCulture, Translator.VoiceResult_Renamed, Plain(existingList.Title ?? string.Empty), Plain(title)));
 
-            case AgentAction.DeleteFolder:
+            case AgentAction.DeleteTaskList:
                 // The default list and shared collections cannot be deleted.
                 if (existingList.IsOutlookDefaultList)
                     return Failed(step, string.Format(CultureInfo.CurrentCulture, Translator.VoiceIssue_DefaultTaskList, Plain(existingList.Title ?? string.Empty)));
@@ -136,12 +135,12 @@ public sealed partial class AgentPlanExecutor : IAgentPlanExecutor
 
                 // The same list is passed as both the entity and the original, since a delete has
                 // no changed state to compare.
-                await requestDelegator.ExecuteAsync(existingList.MailAccountId, [new TaskActionRequest(existingList.MailAccountId, TaskSynchronizerOperation.DeleteTaskList, existingList, null, null, existingList)
+                await requestDelegator.ExecuteAsync(existingList.MailAccountId, [new TaskActionRequest(existingList.MailAccountId, TaskSynchronizerOperation.DeleteList, existingList, null, null, existingList)
                 {
                     Trace = new RequestTrace(TraceSource, Guid.NewGuid()),
                 }]).ConfigureAwait(false);
 
-                return Done(step, new(ItemRef.TaskList(existingList.MailAccountId, existingList.Id)), string.Format(CultureInfo.CurrentCulture, Translator.VoiceResult_Deleted, Plain(existingList.Title ?? string.Empty)));
+                return Done(step, new[] { ItemRef.TaskList(existingList.MailAccountId, existingList.Id) }, string.Format(CultureInfo.CurrentCulture, Translator.VoiceResult_Deleted, Plain(existingList.Title ?? string.Empty)));
 
             // Only rename and delete reach this switch; any other action with a task-list target
             // fails here.
@@ -159,7 +158,7 @@ public sealed partial class AgentPlanExecutor : IAgentPlanExecutor
         AccountIntegrationSource.Native when account.IsTaskAccessGranted => account.ProviderType switch
         {
             MailProviderType.Outlook => TaskSourceKind.Outlook,
-            MailProviderType.Google => TaskSourceKind.Google,
+            MailProviderType.Gmail => TaskSourceKind.Google,
             _ => TaskSourceKind.Local,
         },
         _ => TaskSourceKind.Local,

@@ -26,7 +26,7 @@ public sealed partial class AgentPlanExecutor
     /// </summary>
     private async Task<(string? Folder, bool Missing)> RuleTargetAsync(Guid accountId, MailRuleAction action)
     {
-        if (action.Type == MailFilterActionType.IgnoreAlwaysMoveToFolder)
+        if (action.Type == MailFilterActionType.MoveToFolder)
         {
             var folder = action.TargetFolderId == null
                 ? null
@@ -39,10 +39,10 @@ public sealed partial class AgentPlanExecutor
 
         SpecialFolderType? special = action.Type switch
         {
-            MailFilterActionType.MoveToArchiveFolder => SpecialFolderType.Archive,
-            MailFilterActionType.MoveToDeletedFolder => SpecialFolderType.Deleted,
-            MailFilterActionType.MoveToInboxFolder => SpecialFolderType.Inbox,
-            MailFilterActionType.MoveToJunkFolder => SpecialFolderType.Junk,
+            MailFilterActionType.Archive => SpecialFolderType.Archive,
+            MailFilterActionType.Delete => SpecialFolderType.Deleted,
+            MailFilterActionType.AlwaysMoveToInbox => SpecialFolderType.Inbox,
+            MailFilterActionType.AlwaysMoveToJunk => SpecialFolderType.Junk,
             _ => null
         };
 
@@ -271,12 +271,11 @@ public sealed partial class AgentPlanExecutor
         }
 
         // Reopening only needs completed tasks and completing only needs open ones, whatever
-        // IncludeCompleted says; a summary of lists counts every task.
+        // IncludeCompleted says.
         found = action switch
         {
-            AgentAction.TaskReopen => found.Where(task => task.IsCompleted),
-            AgentAction.TaskComplete => found.Where(task => !task.IsCompleted),
-            AgentAction.TaskListsSummary => found,
+            AgentAction.ReopenTask => found.Where(task => task.IsCompleted),
+            AgentAction.CompleteTask => found.Where(task => !task.IsCompleted),
             _ => query.IncludeCompleted ? found : found.Where(task => !task.IsCompleted)
         };
 
@@ -305,7 +304,7 @@ public sealed partial class AgentPlanExecutor
     {
         issue = null;
 
-        if (action == AgentAction.TaskList)
+        if (action == AgentAction.FindTasks)
         {
             // Showing is enough; a list that cannot be changed is still shown.
             return targets.ToList();

@@ -68,7 +68,7 @@ public sealed partial class AgentPlanExecutor : IAgentPlanExecutor
         switch (step.Target)
         {
             case StepTarget.Contacts contactTarget:
-                contacts = await FindContactsAsync(contactTarget.Query, ct).ConfigureAwait(false);
+                contacts = await LoadContactsAsync(contactTarget.Query, ct).ConfigureAwait(false);
                 break;
             case StepTarget.ContactItems items:
                 contacts = await LoadContactsAsync(items.Items, ct).ConfigureAwait(false);
@@ -205,7 +205,7 @@ public sealed partial class AgentPlanExecutor : IAgentPlanExecutor
 
         switch (step.Action)
         {
-            case AgentAction.ListContacts:
+            case AgentAction.FindContacts:
                 // At most ListedItems (5) contacts are named; an address is shown in angle
                 // brackets only when it differs from the title, which already falls back to the
                 // address when there is no name.
