@@ -7,3 +7,4 @@ await Part005.RunAsync();
 await Part006.RunAsync();
 await Part008.RunAsync();
 await Part011.RunAsync();
+Part009.Run();
