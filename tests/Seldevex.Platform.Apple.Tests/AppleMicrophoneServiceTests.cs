@@ -48,9 +48,9 @@ public sealed class AppleMicrophoneServiceTests : IDisposable
     }
 
     [Theory]
-    [InlineData(AVAuthorizationStatus.Authorized, true, MicrophoneAccess.Authorized, MicrophoneAccess.Authorized)]
-    [InlineData(AVAuthorizationStatus.NotDetermined, true, MicrophoneAccess.Authorized, MicrophoneAccess.Authorized)]
-    [InlineData(AVAuthorizationStatus.NotDetermined, false, MicrophoneAccess.Authorized, MicrophoneAccess.Denied)]
+    [InlineData(AVAuthorizationStatus.Authorized, true, MicrophoneAccess.Allowed, MicrophoneAccess.Allowed)]
+    [InlineData(AVAuthorizationStatus.NotDetermined, true, MicrophoneAccess.Allowed, MicrophoneAccess.Allowed)]
+    [InlineData(AVAuthorizationStatus.NotDetermined, false, MicrophoneAccess.Allowed, MicrophoneAccess.Denied)]
     [InlineData(AVAuthorizationStatus.Denied, true, MicrophoneAccess.Denied, MicrophoneAccess.Denied)]
     public async Task AccessStatus_AndOpeningFollowThePermission(AVAuthorizationStatus status, bool promptAnswer, MicrophoneAccess reported, MicrophoneAccess opened)
     {
@@ -102,7 +102,7 @@ public sealed class AppleMicrophoneServiceTests : IDisposable
                 }
             }
         }, level => { lock (levels) levels.Add(level); });
-        Assert.Equal(MicrophoneAccess.Authorized, result.Access);
+        Assert.Equal(MicrophoneAccess.Allowed, result.Access);
         await twoChunks.Task.WaitAsync(TimeSpan.FromSeconds(10));
         result.Session!.Dispose();
 

@@ -105,7 +105,7 @@ namespace Seldevex.Platform.Apple.Services
                 {
                     AVAuthorizationStatus.Denied => MicrophoneAccess.Denied,
                     AVAuthorizationStatus.Restricted => MicrophoneAccess.Denied,
-                    _ => MicrophoneAccess.Authorized
+                    _ => MicrophoneAccess.Allowed
                 };
             }
             catch (Exception ex)
@@ -113,7 +113,7 @@ namespace Seldevex.Platform.Apple.Services
                 Log.Debug(ex, "Could not read the microphone access status.");
                 // If the status can't be read, access is assumed, so the UI doesn't block; opening
                 // the device still checks again.
-                return MicrophoneAccess.Authorized;
+                return MicrophoneAccess.Allowed;
             }
         }
 
@@ -410,7 +410,7 @@ namespace Seldevex.Platform.Apple.Services
                             : MicrophoneAccess.Denied);
                 }
 
-                return new MicrophoneSessionResult(MicrophoneAccess.Authorized, capture);
+                return new MicrophoneSessionResult(MicrophoneAccess.Allowed, capture);
             }
 
             [Export("captureOutput:didOutputSampleBuffer:fromConnection:")]

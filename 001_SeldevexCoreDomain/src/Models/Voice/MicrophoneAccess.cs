@@ -13,7 +13,6 @@ public enum MicrophoneAccess
     /// </summary>
     NoDevice,
     Unavailable,
-    Authorized,
     /// <summary>
     /// Failed means the capture could not be started although access was not refused.
     /// </summary>
