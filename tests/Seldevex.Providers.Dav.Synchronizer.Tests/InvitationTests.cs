@@ -37,8 +37,13 @@ public sealed class InvitationTests(RadicaleFixture radicale)
 
         """;
 
-    [Fact]
-    public async Task RespondAsync_answers_a_meeting_request_through_caldav_and_smtp()
+    private sealed record Setup(MailInvitationService Service, CalDavClient Client, CalDavConnectionSettings Settings, string Href, string Uid,
+        MailAccount Account, InMemoryCalendarService Calendars, CapturingSmtp Smtp, MimeMessage Message);
+
+    /// <summary>
+    /// A request from Olga to the account, whose event the last sync stored from Radicale.
+    /// </summary>
+    private async Task<Setup> ArrangeAsync(bool smtpFails)
     {
         var client = new CalDavClient(new HttpClient(new CountingHandler()));
         var settings = new CalDavConnectionSettings { ServiceUri = radicale.ServiceUri, Username = RadicaleFixture.User, Password = RadicaleFixture.Password };
@@ -67,7 +72,6 @@ public sealed class InvitationTests(RadicaleFixture radicale)
             }
         };
 
-        // The calendar, the event and its server copy as the last sync stored them.
         var calendars = new InMemoryCalendarService();
         var store = new InMemoryIcsStore { Calendar = calendars };
         var calendar = new AccountCalendar { Id = Guid.NewGuid(), AccountId = account.Id, Name = "Meetings", RemoteCalendarId = collection, IsPrimary = true };
@@ -76,7 +80,7 @@ public sealed class InvitationTests(RadicaleFixture radicale)
         calendars.Items.Add(item);
         await store.SaveCalendarItemIcsAsync(account.Id, calendar.Id, item.Id, uid, written.ExactHref, written.ETag, serverCopy);
 
-        var smtp = new CapturingSmtp();
+        var smtp = new CapturingSmtp(smtpFails);
         var engine = new CalDavSynchronizationEngine(client, store, calendars, new FixedAutoDiscovery(null), new DavEndpointCache(), DavProviderModule.Registry());
         var service = new MailInvitationService(
             Application.Of<IAccountService>(("GetAccountAsync", _ => Task.FromResult(account))),
@@ -97,27 +101,49 @@ public sealed class InvitationTests(RadicaleFixture radicale)
         var part = new TextPart("calendar") { Text = string.Format(Event, "METHOD:REQUEST\n", uid).Replace("\n", "\r\n") };
         part.ContentType.Parameters.Add("method", "REQUEST");
         message.Body = part;
+        return new Setup(service, client, settings, written.ExactHref, uid, account, calendars, smtp, message);
+    }
 
-        await service.RespondAsync(new MailCopy { Id = "mail-1", AssignedAccount = account }, message, AttendeeStatus.Accepted, "See you there");
+    private static async Task<string> ServerAnswerAsync(Setup setup)
+        => Calendar.Load((await setup.Client.GetEventResourceAsync(setup.Settings, setup.Href)).IcsContent)!.Events.Single()
+            .Attendees.Single(attendee => attendee.Value!.OriginalString.EndsWith("tester@example.test")).ParticipationStatus;
 
-        var onServer = Calendar.Load((await client.GetEventResourceAsync(settings, written.ExactHref)).IcsContent)!.Events.Single();
-        Assert.Equal("ACCEPTED", onServer.Attendees.Single(attendee => attendee.Value!.OriginalString.EndsWith("tester@example.test")).ParticipationStatus);
+    [Fact]
+    public async Task RespondAsync_answers_a_meeting_request_through_caldav_and_smtp()
+    {
+        var setup = await ArrangeAsync(smtpFails: false);
 
-        var reply = Assert.Single(smtp.Sent);
+        await setup.Service.RespondAsync(new MailCopy { Id = "mail-1", AssignedAccount = setup.Account }, setup.Message, AttendeeStatus.Accepted, "See you there");
+
+        Assert.Equal("ACCEPTED", await ServerAnswerAsync(setup));
+        var reply = Assert.Single(setup.Smtp.Sent);
         var replyPart = reply.BodyParts.OfType<TextPart>().Single(text => text.ContentType.IsMimeType("text", "calendar"));
         Assert.Equal("REPLY", replyPart.ContentType.Parameters["method"], ignoreCase: true);
         Assert.Contains("PARTSTAT=ACCEPTED", replyPart.Text.Replace("\r\n ", ""));
         Assert.Contains(reply.To.Mailboxes, mailbox => mailbox.Address == "olga@example.test");
-
-        Assert.Equal(CalendarItemStatus.Accepted, calendars.Items.Single(stored => stored.RemoteEventId == uid).Status);
+        Assert.Equal(CalendarItemStatus.Accepted, setup.Calendars.Items.Single(stored => stored.RemoteEventId == setup.Uid).Status);
     }
 
-    private sealed class CapturingSmtp : ISmtpTransport
+    [Fact]
+    public async Task RespondAsync_puts_the_server_copy_back_when_the_reply_cannot_be_sent()
+    {
+        var setup = await ArrangeAsync(smtpFails: true);
+
+        await Assert.ThrowsAsync<MailInvitationException>(() =>
+            setup.Service.RespondAsync(new MailCopy { Id = "mail-1", AssignedAccount = setup.Account }, setup.Message, AttendeeStatus.Declined, null!));
+
+        Assert.Equal("NEEDS-ACTION", await ServerAnswerAsync(setup));
+        Assert.NotEqual(CalendarItemStatus.Declined, setup.Calendars.Items.Single(stored => stored.RemoteEventId == setup.Uid).Status);
+    }
+
+    private sealed class CapturingSmtp(bool fails) : ISmtpTransport
     {
         public List<MimeMessage> Sent { get; } = [];
 
         public Task SendAsync(MailAccount account, MimeMessage message, CancellationToken cancellationToken = default)
         {
+            if (fails)
+                throw new IOException("The SMTP server is unreachable.");
             Sent.Add(message);
             return Task.CompletedTask;
         }
