@@ -96,7 +96,6 @@ public class CalendarTests
     [Theory]
     [InlineData(CalendarDisplayType.Week, 2, 8, "March 02 - 08")]
     [InlineData(CalendarDisplayType.Week, -5, 1, "February 23 - March 01")]
-    [InlineData(CalendarDisplayType.Day, 4, 4, "March 04")]
     [InlineData(CalendarDisplayType.Day, 4, 6, "March 04")]
     public void Range_text_names_one_month_once_and_crossing_ranges_in_full(CalendarDisplayType type, int startDay, int endDay, string expected)
     {

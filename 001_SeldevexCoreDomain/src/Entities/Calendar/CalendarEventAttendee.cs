@@ -10,5 +10,4 @@ public class CalendarEventAttendee
     public string Email { get; set; }
     public AttendeeStatus AttendenceStatus { get; set; }
     public bool IsOrganizer { get; set; }
-    public bool IsOptionalAttendee { get; set; }
 }

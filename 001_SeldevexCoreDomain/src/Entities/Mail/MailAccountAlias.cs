@@ -8,7 +8,5 @@ public class MailAccountAlias
     public Guid Id { get; set; }
     public Guid AccountId { get; set; }
     public string AliasAddress { get; set; }
-    public string ReplyToAddress { get; set; }
     public bool IsPrimary { get; set; }
-    public bool IsVerified { get; set; }
 }

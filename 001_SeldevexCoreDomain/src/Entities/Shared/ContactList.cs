@@ -9,5 +9,4 @@ public class ContactList
     public Guid? MailAccountId { get; set; }
     public Guid? AddressBookId { get; set; }
     public string Name { get; set; }
-    public List<Guid> MemberIds { get; set; } = new();
 }

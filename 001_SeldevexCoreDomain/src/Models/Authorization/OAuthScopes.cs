@@ -9,5 +9,5 @@ public static class OAuthScopes
     public static string[] Split(string? scopes)
         => string.IsNullOrWhiteSpace(scopes)
             ? []
-            : scopes.Split([' ', '\t', '\r', '\n'], StringSplitOptions.RemoveEmptyEntries);
+            : scopes.Split(' ', StringSplitOptions.RemoveEmptyEntries);
 }

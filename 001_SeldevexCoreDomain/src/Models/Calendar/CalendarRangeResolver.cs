@@ -12,8 +12,6 @@ public static class CalendarRangeResolver
 
     public static VisibleDateRange Resolve(CalendarDisplayRequest request, CalendarSettings settings, DateOnly today)
     {
-        ArgumentNullException.ThrowIfNull(settings);
-
         var anchor = request.AnchorDate;
         DateOnly WeekStart(DateOnly date) => date.AddDays(-settings.GetWeekOffset(date.DayOfWeek));
 

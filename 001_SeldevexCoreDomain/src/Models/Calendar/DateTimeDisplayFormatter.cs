@@ -5,23 +5,12 @@ namespace Seldevex.Core.Domain.Models.Calendar;
 public static class DateTimeDisplayFormatter
 {
     /// <summary>
-    /// Formats a range of days in the culture's month-day pattern. Within one month the month is
-    /// written once, on the side the pattern puts it ("March 3 - 9", "3 - 9 March").
+    /// Formats days of one month in the culture's month-day pattern, writing the month once on the
+    /// side the pattern puts it ("March 3 - 9", "3 - 9 March").
     /// </summary>
     public static string FormatMonthDayRange(DateTime start, DateTime end, CultureInfo culture)
     {
-        culture ??= CultureInfo.CurrentCulture;
         var pattern = culture.DateTimeFormat.MonthDayPattern;
-
-        if (start.Year != end.Year || start.Month != end.Month)
-        {
-            return start.ToString(pattern, culture) + " - " + end.ToString(pattern, culture);
-        }
-
-        if (start.Day == end.Day)
-        {
-            return start.ToString(pattern, culture);
-        }
 
         // "%d" is the bare day; a lone "d" would be read as the short date pattern.
         var dayFormat = pattern.Contains("dd", StringComparison.Ordinal) ? "dd" : "%d";

@@ -5,7 +5,6 @@ namespace Seldevex.Core.Domain.Models.Reader;
 /// </summary>
 public class MailRenderModel
 {
-    public string RenderHtml { get; set; }
     public UnsubscribeInfo UnsubscribeInfo { get; set; }
 }
 
