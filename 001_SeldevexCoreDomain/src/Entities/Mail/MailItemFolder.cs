@@ -7,7 +7,6 @@ public class MailItemFolder : IMailItemFolder
 {
     public Guid Id { get; set; }
     public Guid MailAccountId { get; set; }
-    public Guid? ParentId { get; set; }
     public string RemoteFolderId { get; set; }
     public string FolderName { get; set; }
     public SpecialFolderType SpecialFolderType { get; set; }
