@@ -3,5 +3,4 @@ namespace Seldevex.Core.Domain.Enums;
 public enum CalendarEventTargetType
 {
     Single,
-    Series,
 }

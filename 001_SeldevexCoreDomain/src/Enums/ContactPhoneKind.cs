@@ -3,7 +3,4 @@ namespace Seldevex.Core.Domain.Enums;
 public enum ContactPhoneKind
 {
     Mobile,
-    Home,
-    Work,
-    Other,
 }

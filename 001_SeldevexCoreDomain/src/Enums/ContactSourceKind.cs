@@ -3,6 +3,4 @@ namespace Seldevex.Core.Domain.Enums;
 public enum ContactSourceKind
 {
     LocalAddressBook,
-    ProviderContacts,
-    CardDav,
 }

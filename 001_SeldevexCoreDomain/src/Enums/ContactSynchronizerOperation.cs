@@ -3,7 +3,6 @@ namespace Seldevex.Core.Domain.Enums;
 public enum ContactSynchronizerOperation
 {
     CreateContact,
-    UpdateContact,
     DeleteContact,
     UpdateContactListMembers,
 }
