@@ -227,5 +227,25 @@ public sealed class TaskSynchronizationTests(RadicaleFixture radicale)
         Assert.Null((await _tasks.GetTaskAsync(task.Id)).RemoteId);
     }
 
+    [Fact]
+    public async Task ExecuteRequestsAsync_settles_local_list_work_without_the_server()
+    {
+        var engine = CreateEngine();
+        Account.ServerInformation = null!;
+        var local = new AccountTaskList { Id = Guid.NewGuid(), MailAccountId = Account.Id, SourceKind = TaskSourceKind.Local, Title = "On device" };
+        var task = new AccountTask { Id = Guid.NewGuid(), MailAccountId = Account.Id, TaskListId = local.Id, SourceKind = TaskSourceKind.Local, Title = "Offline" };
+        _tasks.Lists.Add(local);
+
+        await engine.ExecuteRequestsAsync(Account, [new TaskActionRequest(Account.Id, TaskSynchronizerOperation.CreateTask, newTask: task)]);
+
+        Assert.Equal("Offline", Assert.Single(_tasks.Tasks).Title);
+        Assert.Empty(_http.Requests);
+        // A task for the server is refused while the account offers no CalDAV tasks.
+        var remote = new AccountTaskList { Id = Guid.NewGuid(), MailAccountId = Account.Id, SourceKind = TaskSourceKind.CalDav, Title = "Server" };
+        _tasks.Lists.Add(remote);
+        await Assert.ThrowsAsync<InvalidOperationException>(() => engine.ExecuteRequestsAsync(Account,
+            [new TaskActionRequest(Account.Id, TaskSynchronizerOperation.CreateTask, newTask: new AccountTask { Id = Guid.NewGuid(), TaskListId = remote.Id, Title = "x" })]));
+    }
+
     private static AccountTaskStep RequestEntityClonerStep(AccountTaskStep step) => Seldevex.Core.Requests.RequestEntityCloner.TaskStep(step);
 }
