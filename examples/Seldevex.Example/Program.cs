@@ -8,3 +8,4 @@ await Part006.RunAsync();
 await Part008.RunAsync();
 await Part011.RunAsync();
 Part009.Run();
+await Part002.RunAsync(Environment.GetEnvironmentVariable("SELDEVEX_RADICALE_URL"));
