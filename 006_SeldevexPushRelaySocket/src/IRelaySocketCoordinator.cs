@@ -6,6 +6,4 @@ public interface IRelaySocketCoordinator
     Task StartAsync(CancellationToken cancellationToken = default);
 
     Task StopAsync();
-
-    Task RequestReconnectAsync();
 }

@@ -1,5 +1,3 @@
-using System.Text.Json.Serialization;
-
 namespace Seldevex.Authentication;
 
 /// <summary>
@@ -7,23 +5,6 @@ namespace Seldevex.Authentication;
 /// </summary>
 public sealed class GoogleOAuthTokenResponse
 {
-    [JsonPropertyName("access_token")]
-    public string? AccessToken { get; set; }
-
-    [JsonPropertyName("expires_in")]
-    public int ExpiresIn { get; set; }
-
-    [JsonPropertyName("id_token")]
-    public string? IdToken { get; set; }
-
-    [JsonPropertyName("refresh_token")]
-    public string? RefreshToken { get; set; }
-
-    [JsonPropertyName("scope")]
-    public string? Scope { get; set; }
-
-    [JsonPropertyName("token_type")]
-    public string? TokenType { get; set; }
 }
 
 /// <summary>
@@ -31,11 +12,6 @@ public sealed class GoogleOAuthTokenResponse
 /// </summary>
 public sealed class GoogleOAuthErrorResponse
 {
-    [JsonPropertyName("error")]
-    public string? Error { get; set; }
-
-    [JsonPropertyName("error_description")]
-    public string? ErrorDescription { get; set; }
 }
 
 /// <summary>
@@ -43,15 +19,4 @@ public sealed class GoogleOAuthErrorResponse
 /// </summary>
 public sealed class StoredGoogleToken
 {
-    [JsonPropertyName("access_token")]
-    public string? AccessToken { get; set; }
-
-    [JsonPropertyName("refresh_token")]
-    public string? RefreshToken { get; set; }
-
-    [JsonPropertyName("id_token")]
-    public string? IdToken { get; set; }
-
-    [JsonPropertyName("expires_at_utc")]
-    public DateTimeOffset ExpiresAtUtc { get; set; }
 }

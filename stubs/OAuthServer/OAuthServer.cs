@@ -62,7 +62,6 @@ public sealed class OAuthServer : IAsyncDisposable
         var app = builder.Build();
 
         app.MapGet("/.well-known/oauth-authorization-server", () => Results.Json(state.Metadata()));
-        app.MapGet("/.well-known/openid-configuration", () => Results.Json(state.Metadata()));
         app.MapPost(RegisterPath, state.RegisterAsync);
         app.MapGet(AuthorizePath, state.Authorize);
         app.MapPost(TokenPath, state.TokenAsync);
@@ -126,7 +125,7 @@ public sealed class OAuthServer : IAsyncDisposable
 
     private sealed record Client(string ClientId, IReadOnlyList<string> RedirectUris);
 
-    private sealed record Grant(string ClientId, string? Scope, string? Resource, string? LoginHint);
+    private sealed record Grant(string ClientId, string? Scope, string? LoginHint);
 
     private sealed record PendingCode(Grant Grant, string RedirectUri, string CodeChallenge, DateTimeOffset ExpiresAtUtc);
 
@@ -228,7 +227,7 @@ public sealed class OAuthServer : IAsyncDisposable
                 return Redirect(redirectUri, ("error", "invalid_request"), ("error_description", "PKCE S256 is required"), ("state", state));
 
             var code = NewToken(24);
-            Codes[code] = new PendingCode(new Grant(clientId, query["scope"], query["resource"], query["login_hint"]),
+            Codes[code] = new PendingCode(new Grant(clientId, query["scope"], query["login_hint"]),
                                           redirectUri,
                                           challenge,
                                           DateTimeOffset.UtcNow + CodeLifetime);

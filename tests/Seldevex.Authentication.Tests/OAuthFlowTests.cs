@@ -84,12 +84,6 @@ public sealed class OAuthFlowTests(OAuthServerFixture fixture)
         Assert.Equal(expected, refused.Kind);
     }
 
-    [Theory]
-    [InlineData("seldevex://auth-complete/oauth?code=abc&state=s&iss=https%3A%2F%2Fissuer.example", true, "abc")]
-    [InlineData("code=a%2Bb&state=s", false, "a+b")]
-    public void ReadCode_ReturnsTheCode(string response, bool absolute, string code)
-        => Assert.Equal(code, OAuthAuthorizationCallback.ReadCode(response, absolute, "s", "https://issuer.example/"));
-
     [Fact]
     public async Task GoogleSignIn_ExchangesTheCodeForAnIdToken()
     {

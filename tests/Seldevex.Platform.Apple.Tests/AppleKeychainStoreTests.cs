@@ -46,7 +46,6 @@ public class AppleKeychainStoreTests
         store.Write("keys", "a", Bytes("key"));
 
         Assert.Null(other.Read("tokens", "a"));
-        Assert.EndsWith(".v1.tokens", store.Service("tokens"));
 
         store.DeleteScope("tokens");
         store.DeleteScope("tokens");

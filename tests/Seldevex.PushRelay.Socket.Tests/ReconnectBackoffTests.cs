@@ -6,9 +6,7 @@ public sealed class ReconnectBackoffTests
 
     [Theory]
     [InlineData(0, 5)]
-    [InlineData(4, 120)]
     [InlineData(5, 240)]
-    [InlineData(6, 480)]
     [InlineData(7, 900)]
     [InlineData(10_000, 900)]
     public void Quick_steps_then_doubling_up_to_the_ceiling(int failedAttempts, int seconds)

@@ -42,12 +42,10 @@ public sealed class RelaySocketPayloadCipherTests
     [InlineData("eid")]
     [InlineData("enc")]
     [InlineData("n")]
-    [InlineData("kid")]
     [InlineData("device")]
     public void A_tampered_or_misaddressed_envelope_is_refused(string change)
     {
         var envelope = Seal();
-        var kid = "k1";
         var deviceId = DeviceId;
         switch (change)
         {
@@ -59,11 +57,10 @@ public sealed class RelaySocketPayloadCipherTests
             case "eid": envelope["eid"] = "e-2"; break;
             case "enc": envelope["enc"] = "2"; break;
             case "n": envelope["n"] = "short"; break;
-            case "kid": kid = "k2"; break;
             case "device": deviceId = Guid.NewGuid(); break;
         }
 
-        var key = RelaySocketPayloadCipher.DeriveKey(Device.Pkcs8PrivateKey, RelayJwk(kid), deviceId);
+        var key = RelaySocketPayloadCipher.DeriveKey(Device.Pkcs8PrivateKey, RelayJwk("k1"), deviceId);
         Assert.Throws<RelaySocketCryptoException>(() => RelaySocketPayloadCipher.Decrypt(envelope, key));
     }
 

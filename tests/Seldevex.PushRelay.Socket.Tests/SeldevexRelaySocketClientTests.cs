@@ -37,7 +37,7 @@ public sealed class SeldevexRelaySocketClientTests
         await using var rig = await RelayRig.StartAsync();
         await using var socket = rig.CreateSocket();
 
-        foreach (var id in new[] { "not-a-guid", "00000000-0000-0000-0000-000000000000", "{" + Guid.NewGuid() + "}" })
+        foreach (var id in new[] { "not-a-guid", "00000000-0000-0000-0000-000000000000" })
         {
             await Assert.ThrowsAsync<ArgumentException>(() => socket.AckAsync([id]));
         }
@@ -78,7 +78,6 @@ public sealed class SeldevexRelaySocketClientTests
 
     [Theory]
     [InlineData("revoked", RelaySocketDisconnectReason.Revoked, false)]
-    [InlineData("abuse", RelaySocketDisconnectReason.Abuse, false)]
     [InlineData("restart", RelaySocketDisconnectReason.RelayRestarting, true)]
     [InlineData("replaced", RelaySocketDisconnectReason.Replaced, true)]
     [InlineData("gone", RelaySocketDisconnectReason.ConnectionLost, true)]

@@ -1,7 +1,6 @@
 using System;
 using System.Buffers.Binary;
 using System.Runtime.InteropServices;
-using AudioToolbox;
 using AVFoundation;
 using CoreMedia;
 using Foundation;
@@ -115,9 +114,8 @@ namespace Seldevex.Platform.Apple.Services
         internal sealed partial class CaptureSession
         {
             /// <summary>
-            /// Copies the buffer's samples into _mono, averaging the channels of each frame. False
-            /// for an empty buffer or one that is not the little-endian, interleaved 32-bit float
-            /// PCM that the output asks for.
+            /// Copies the buffer's 32-bit float samples, as the output asks for them, into _mono.
+            /// False for a missing or empty buffer.
             /// </summary>
             private bool TryRead(CMSampleBuffer sampleBuffer, out int frames, out double sourceRate)
             {
@@ -125,12 +123,7 @@ namespace Seldevex.Platform.Apple.Services
                 sourceRate = 0;
 
                 using var description = sampleBuffer.GetAudioFormatDescription();
-                if (description?.AudioStreamBasicDescription is not { } format
-                    || format.SampleRate <= 0
-                    || format.ChannelsPerFrame < 1
-                    || format.BitsPerChannel != 32
-                    || (format.FormatFlags & AudioFormatFlags.IsFloat) == 0
-                    || (format.FormatFlags & (AudioFormatFlags.IsBigEndian | AudioFormatFlags.IsNonInterleaved)) != 0)
+                if (description?.AudioStreamBasicDescription is not { } format)
                 {
                     return false;
                 }
@@ -142,7 +135,7 @@ namespace Seldevex.Platform.Apple.Services
                 }
 
                 var length = (int)block.DataLength;
-                var count = length / (format.ChannelsPerFrame * sizeof(float));
+                var count = length / sizeof(float);
                 if (count == 0)
                 {
                     return false;
@@ -165,14 +158,7 @@ namespace Seldevex.Platform.Apple.Services
 
                 for (var frame = 0; frame < count; frame++)
                 {
-                    var sum = 0f;
-                    for (var channel = 0; channel < format.ChannelsPerFrame; channel++)
-                    {
-                        sum += BinaryPrimitives.ReadSingleLittleEndian(
-                            _raw.AsSpan((frame * format.ChannelsPerFrame + channel) * sizeof(float)));
-                    }
-
-                    _mono[frame] = sum / format.ChannelsPerFrame;
+                    _mono[frame] = BinaryPrimitives.ReadSingleLittleEndian(_raw.AsSpan(frame * sizeof(float)));
                 }
 
                 frames = count;

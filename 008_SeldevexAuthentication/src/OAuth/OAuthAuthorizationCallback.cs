@@ -11,25 +11,12 @@ public static class OAuthAuthorizationCallback
     /// Returns the authorization code, or throws <see cref="OAuthSignInException"/> when the
     /// response does not belong to this sign-in or carries an OAuth error.
     /// </summary>
-    /// <param name="response">The query of the redirect, without '?', or the whole redirect URI
-    /// when <paramref name="isAbsoluteRedirect"/> is set.</param>
+    /// <param name="response">The query of the redirect, without '?'.</param>
     /// <param name="issuer">The issuer the sign-in was started with; when given, an <c>iss</c>
     /// parameter in the response must name it.</param>
     public static string ReadCode(string response, bool isAbsoluteRedirect, string expectedState, string? issuer)
     {
         var query = response ?? string.Empty;
-        if (isAbsoluteRedirect)
-        {
-            if (!Uri.TryCreate(query, UriKind.Absolute, out var redirect))
-            {
-                throw new OAuthSignInException(OAuthSignInFailureKind.InvalidResponse,
-                                               "The sign-in redirect is not a valid address.",
-                                               null);
-            }
-
-            query = redirect.Query;
-        }
-
         if (query.StartsWith('?')) query = query[1..];
 
         string? state = null;

@@ -22,7 +22,4 @@ public sealed class OAuthIssuerDiscoveryService(IKnownImapProviderCatalog catalo
                                                 IOAuthProtocolClient protocolClient,
                                                 bool allowLoopbackRedirect) : IOAuthIssuerDiscoveryService
 {
-    private readonly IKnownImapProviderCatalog _catalog = catalog;
-    private readonly IOAuthProtocolClient _protocolClient = protocolClient;
-    private readonly bool _allowLoopbackRedirect = allowLoopbackRedirect;
 }

@@ -23,10 +23,6 @@ public sealed class OAuthTokenService : IOAuthTokenService
 
     private readonly IOAuthProtocolClient _protocolClient;
     private readonly IOAuthTokenStore _tokenStore;
-    private readonly Func<IOAuthBrowserBroker?> _browserBroker;
-    private readonly Func<IExternalLauncher?> _launcher;
-    private readonly Func<IExternalBrowserAuthenticationPresenter?> _presenter;
-    private readonly bool _allowLoopbackRedirect;
 
     // One refresh at a time: a refresh token may be rotated by the server, so two refreshes with
     // the same one would make the second fail.
@@ -41,10 +37,6 @@ public sealed class OAuthTokenService : IOAuthTokenService
     {
         _protocolClient = protocolClient;
         _tokenStore = tokenStore;
-        _browserBroker = browserBroker;
-        _launcher = launcher;
-        _presenter = presenter;
-        _allowLoopbackRedirect = allowLoopbackRedirect;
     }
 
     /// <summary>

@@ -8,13 +8,11 @@ namespace AVFoundation;
 
 public enum AVMediaTypes
 {
-    Video,
     Audio,
 }
 
 public enum AVAuthorizationMediaType
 {
-    Video,
     Audio,
 }
 
@@ -30,15 +28,11 @@ public enum AVCaptureDeviceType
 {
     BuiltInMicrophone,
     ExternalUnknown,
-    External,
-    Microphone,
 }
 
 public enum AVCaptureDevicePosition
 {
     Unspecified = 0,
-    Back = 1,
-    Front = 2,
 }
 
 public class AVCaptureDevice : NSObject

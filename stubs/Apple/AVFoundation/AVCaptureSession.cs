@@ -1,7 +1,7 @@
 // Stand-in for AVFoundation's capture session, device input, audio data output and AudioSettings.
 // A running session reads its input device's samples in buffers of 1024 frames, lays them out as
-// the output's AudioSettings ask (32-bit float or 16-bit integer PCM, interleaved, the requested
-// channel count and byte order) at the device's own sample rate, and hands each CMSampleBuffer to
+// the output's AudioSettings ask (32-bit float little-endian PCM, interleaved, the requested
+// channel count) at the device's own sample rate, and hands each CMSampleBuffer to
 // the output's delegate on the delegate's queue. A session runs only while microphone access is
 // authorized.
 using System.Buffers.Binary;
@@ -163,19 +163,13 @@ public class AVCaptureSession : NSObject
 
     private static AudioStreamBasicDescription Describe(AudioSettings? settings, double deviceRate)
     {
-        var isFloat = settings?.LinearPcmFloat ?? true;
-        var bits = isFloat ? 32 : 16;
+        const int bits = 32;
         var channels = settings?.NumberChannels ?? 1;
-        var flags = (isFloat ? AudioFormatFlags.IsFloat : AudioFormatFlags.IsSignedInteger) | AudioFormatFlags.IsPacked;
-        if (settings?.LinearPcmBigEndian == true)
-        {
-            flags |= AudioFormatFlags.IsBigEndian;
-        }
         return new AudioStreamBasicDescription
         {
             SampleRate = deviceRate,
             Format = AudioFormatType.LinearPCM,
-            FormatFlags = flags,
+            FormatFlags = AudioFormatFlags.IsFloat | AudioFormatFlags.IsPacked,
             BytesPerPacket = bits / 8 * channels,
             FramesPerPacket = 1,
             BytesPerFrame = bits / 8 * channels,
@@ -187,25 +181,13 @@ public class AVCaptureSession : NSObject
     private static byte[] Encode(ReadOnlySpan<float> mono, AudioStreamBasicDescription format)
     {
         var bytes = new byte[mono.Length * format.BytesPerFrame];
-        var bigEndian = (format.FormatFlags & AudioFormatFlags.IsBigEndian) != 0;
-        var isFloat = (format.FormatFlags & AudioFormatFlags.IsFloat) != 0;
         var width = format.BitsPerChannel / 8;
         for (var frame = 0; frame < mono.Length; frame++)
         {
             for (var channel = 0; channel < format.ChannelsPerFrame; channel++)
             {
                 var slot = bytes.AsSpan(frame * format.BytesPerFrame + channel * width, width);
-                if (isFloat)
-                {
-                    if (bigEndian) BinaryPrimitives.WriteSingleBigEndian(slot, mono[frame]);
-                    else BinaryPrimitives.WriteSingleLittleEndian(slot, mono[frame]);
-                }
-                else
-                {
-                    var value = (short)Math.Clamp(mono[frame] * short.MaxValue, short.MinValue, short.MaxValue);
-                    if (bigEndian) BinaryPrimitives.WriteInt16BigEndian(slot, value);
-                    else BinaryPrimitives.WriteInt16LittleEndian(slot, value);
-                }
+                BinaryPrimitives.WriteSingleLittleEndian(slot, mono[frame]);
             }
         }
         return bytes;

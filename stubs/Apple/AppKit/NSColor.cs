@@ -1,5 +1,5 @@
 // Stand-in for AppKit's NSColor, NSShadow and NSBezierPath. Colors hold their name and
-// components; shadows and paths hold what is set on them. There is no graphics context here, so
+// components; shadows hold what is set on them. There is no graphics context here, so
 // setting a color or filling/stroking a path draws nothing.
 using CoreGraphics;
 using Foundation;
@@ -10,22 +10,19 @@ public class NSColor : NSObject
 {
     private NSColor(string name, double red, double green, double blue, double alpha)
     {
-        Name = name;
-        Red = red;
-        Green = green;
-        Blue = blue;
-        Alpha = alpha;
+        _name = name;
+        _red = red;
+        _green = green;
+        _blue = blue;
     }
 
-    public string Name { get; }
+    private readonly string _name;
 
-    public double Red { get; }
+    private readonly double _red;
 
-    public double Green { get; }
+    private readonly double _green;
 
-    public double Blue { get; }
-
-    public double Alpha { get; }
+    private readonly double _blue;
 
     public static NSColor Black { get; } = new("blackColor", 0, 0, 0, 1);
 
@@ -33,7 +30,7 @@ public class NSColor : NSObject
 
     public static NSColor Separator { get; } = new("separatorColor", 0, 0, 0, 0.1);
 
-    public NSColor ColorWithAlphaComponent(double alpha) => new(Name, Red, Green, Blue, alpha);
+    public NSColor ColorWithAlphaComponent(double alpha) => new(_name, _red, _green, _blue, alpha);
 
     public void SetFill()
     {
@@ -55,21 +52,12 @@ public class NSShadow : NSObject
 
 public class NSBezierPath : NSObject
 {
-    private NSBezierPath(CGRect rect, double xRadius, double yRadius)
+    private NSBezierPath()
     {
-        Bounds = rect;
-        XRadius = xRadius;
-        YRadius = yRadius;
     }
 
-    public CGRect Bounds { get; }
-
-    public double XRadius { get; }
-
-    public double YRadius { get; }
-
     public static NSBezierPath FromRoundedRect(CGRect rect, double xRadius, double yRadius)
-        => new(rect, xRadius, yRadius);
+        => new();
 
     public void Fill()
     {

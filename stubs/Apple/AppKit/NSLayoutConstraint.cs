@@ -7,9 +7,6 @@ namespace AppKit;
 
 public enum NSLayoutAttribute
 {
-    NoAttribute = 0,
-    Left = 1,
-    Right = 2,
     Top = 3,
     Bottom = 4,
     Leading = 5,
@@ -75,14 +72,8 @@ public class NSLayoutConstraint : NSObject
         get => _owner is not null;
         set
         {
-            if (value == Active)
+            if (!value || Active)
             {
-                return;
-            }
-            if (!value)
-            {
-                _owner!.RemoveConstraint(this);
-                _owner = null;
                 return;
             }
             for (var ancestor = FirstItem; ancestor is not null; ancestor = ancestor.Superview)

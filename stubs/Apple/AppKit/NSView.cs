@@ -21,8 +21,6 @@ public class NSView : NSObject
 
     public NSView? Superview { get; private set; }
 
-    public NSView[] Subviews => [.. _subviews];
-
     public NSLayoutConstraint[] Constraints => [.. _constraints];
 
     public bool TranslatesAutoresizingMaskIntoConstraints { get; set; } = true;
@@ -59,8 +57,6 @@ public class NSView : NSObject
     }
 
     internal void AddConstraint(NSLayoutConstraint constraint) => _constraints.Add(constraint);
-
-    internal void RemoveConstraint(NSLayoutConstraint constraint) => _constraints.Remove(constraint);
 
     internal bool IsDescendantOf(NSView view)
     {

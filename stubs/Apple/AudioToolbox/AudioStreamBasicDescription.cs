@@ -13,10 +13,7 @@ public enum AudioFormatType : uint
 public enum AudioFormatFlags : uint
 {
     IsFloat = 1 << 0,
-    IsBigEndian = 1 << 1,
-    IsSignedInteger = 1 << 2,
     IsPacked = 1 << 3,
-    IsNonInterleaved = 1 << 5,
 }
 
 [StructLayout(LayoutKind.Sequential)]

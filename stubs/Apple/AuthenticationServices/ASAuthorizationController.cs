@@ -16,11 +16,8 @@ public enum ASAuthorizationScope
 
 public enum ASAuthorizationError : long
 {
-    Unknown = 1000,
     Canceled = 1001,
-    InvalidResponse = 1002,
     NotHandled = 1003,
-    Failed = 1004,
 }
 
 public static class ASAuthorizationErrorExtensions
@@ -101,10 +98,7 @@ public class ASAuthorizationController : NSObject
 
     public ASAuthorizationController(ASAuthorizationRequest[] authorizationRequests)
     {
-        AuthorizationRequests = authorizationRequests;
     }
-
-    public ASAuthorizationRequest[] AuthorizationRequests { get; }
 
     public ASAuthorizationControllerDelegate? Delegate { get; set; }
 

@@ -12,8 +12,6 @@ public delegate void ASWebAuthenticationSessionCompletionHandler(NSUrl? callback
 public enum ASWebAuthenticationSessionErrorCode : long
 {
     CanceledLogin = 1,
-    PresentationContextNotProvided = 2,
-    PresentationContextInvalid = 3,
 }
 
 public static class ASWebAuthenticationSessionErrorCodeExtensions

@@ -11,10 +11,7 @@ public class DispatchQueue : NSObject
 
     public DispatchQueue(string label)
     {
-        Label = label;
     }
-
-    public string Label { get; }
 
     public void DispatchAsync(Action action)
     {

@@ -10,7 +10,6 @@ public enum CMBlockBufferError
     None = 0,
     BadOffsetParameter = -12703,
     BadLengthParameter = -12704,
-    BadPointerParameter = -12705,
 }
 
 public class CMAudioFormatDescription : NSObject
@@ -59,8 +58,6 @@ public class CMSampleBuffer : NSObject
         _format = format;
         _data = data;
     }
-
-    public nint NumSamples => _format.BytesPerFrame == 0 ? 0 : _data.Length / _format.BytesPerFrame;
 
     public CMAudioFormatDescription? GetAudioFormatDescription()
         => Handle == IntPtr.Zero ? null : new CMAudioFormatDescription(_format);

@@ -10,33 +10,20 @@ public enum SecStatusCode
 {
     Success = 0,
     Param = -50,
-    AuthFailed = -25293,
-    NoSuchKeychain = -25294,
     InteractionNotAllowed = -25308,
     DuplicateItem = -25299,
     ItemNotFound = -25300,
-    MissingEntitlement = -34018,
 }
 
 public enum SecKind
 {
-    InternetPassword,
     GenericPassword,
-    Certificate,
-    Key,
-    Identity,
 }
 
 public enum SecAccessible
 {
-    Invalid = -1,
-    WhenUnlocked,
-    AfterFirstUnlock,
-    Always,
-    WhenUnlockedThisDeviceOnly,
-    AfterFirstUnlockThisDeviceOnly,
-    AlwaysThisDeviceOnly,
-    WhenPasscodeSetThisDeviceOnly,
+    WhenUnlocked = 0,
+    WhenUnlockedThisDeviceOnly = 3,
 }
 
 public class SecRecord : NSObject
