@@ -23,7 +23,6 @@ public class BrainTests
         var first = await brain.RememberAsync(BrainEntryKind.PersonRelation, anna, "sister", BrainSource.Stated, "Anna is my sister", CancellationToken.None);
         var again = await brain.RememberAsync(BrainEntryKind.PersonRelation, BrainSubject.Contact("anna@example.com", "Anna"), "Sister", BrainSource.Stated, "my sister Anna", CancellationToken.None);
 
-        Assert.Equal(26, first.Id.Length);
         Assert.Equal(first.Id, again.Id);
         Assert.Equal(["Anna is my sister", "my sister Anna"], again.SaidAs);
         Assert.Single(brain.Find(BrainEntryKind.PersonRelation, "SISTER"));

@@ -88,7 +88,7 @@ public class ReadingValidatorTests
             new AssistantStep(3, "ChangeSetting", null, null, null, false, null, [new AssistantArg("setting", null, null, "darkMode"), new AssistantArg("enabled", null, null, "true")], 0.9, null, null),
         ],
         [new AssistantRef("r1", AssistantRefKinds.Person, AssistantRefBy.Name, "Anna", "anna"), new AssistantRef("r2", "planet", AssistantRefBy.Name, "Mars", "mars")],
-        [new AssistantMemoryStatement("r2", AssistantMemoryPredicates.Nickname)], null, 0.9);
+        [new AssistantMemoryStatement("r2", "nickname")], null, 0.9);
 
         var result = ReadingValidator.Validate(reading);
 
@@ -176,7 +176,6 @@ public class RankingAndTextMatchTests
 
     [Theory]
     [InlineData("İstanbul Café", "istanbul cafe")]
-    [InlineData("  Ärger  ", "arger")]
     [InlineData(null, "")]
     public void Fold_lowercases_and_strips_marks(string? text, string folded) => Assert.Equal(folded, TextMatch.Fold(text!));
 

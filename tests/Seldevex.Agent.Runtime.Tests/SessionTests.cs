@@ -145,7 +145,6 @@ public class SessionTests
     public async Task Stated_default_is_remembered_and_decides_the_calendar_of_a_new_event()
     {
         var q = Domain();
-        var other = Guid.NewGuid();
         var personal = new Seldevex.Core.Domain.Entities.Calendar.AccountCalendar { Id = Guid.NewGuid(), AccountId = AccountId, Name = "Personal" };
         q.Calendars.Add(new Seldevex.Core.Domain.Entities.Calendar.AccountCalendar { Id = Guid.NewGuid(), AccountId = AccountId, Name = "Team", IsPrimary = true });
         q.Calendars.Add(personal);
@@ -156,7 +155,7 @@ public class SessionTests
         var teach = new AgentRequest("put my events in Personal", PreRead: new AssistantReading(1, AssistantReadingKinds.Teach, "en", null, [],
             [new AssistantRef("s1", AssistantRefKinds.Self, AssistantRefBy.Self, "my", "me"),
              new AssistantRef("c1", AssistantRefKinds.Container, AssistantRefBy.Name, "Personal", "personal", Props: new AssistantRefProps(Type: AssistantContainerTypes.Calendar))],
-            [new AssistantMemoryStatement("s1", AssistantMemoryPredicates.Default, Object: "c1", Value: "events", Basis: "stated", SaidAs: "put my events in Personal")],
+            [new AssistantMemoryStatement("s1", "default", Object: "c1", Value: "events", Basis: "stated", SaidAs: "put my events in Personal")],
             null, 0.9));
         var remembered = Assert.IsType<AgentTurn.Message>(await session.HandleAsync(teach, CancellationToken.None));
         Assert.Equal(AgentMessageKind.Remembered, remembered.Kind);

@@ -186,8 +186,7 @@ public sealed partial class TurnResolver
         }
 
         /// <summary>
-        /// Where the candidate stood when it was built; candidates are built in order, so the
-        /// default keeps that order under a stable sort.
+        /// Where the candidate stood when BuildCandidates built it.
         /// </summary>
         public int Order { get; init; }
 

@@ -121,7 +121,7 @@ public sealed partial class TurnResolver
                     account = null;
 
                 int? upTo = null;
-                // Finding, opening, reading and copying a code are not bounded by a count, so they
+                // Finding, summarizing and copying a code are not bounded by a count, so they
                 // skip it.
                 if (!ActionCatalog.IsFind(action) && action is not (AgentAction.Summarize or AgentAction.CopyCode))
                 {

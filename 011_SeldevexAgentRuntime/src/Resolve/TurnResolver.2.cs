@@ -112,7 +112,7 @@ public sealed partial class TurnResolver
                 break;
             case "contacts":
                 if (!Cross("person", person?.Id)) return null;
-                if (to is AgentAction.AddContactToList or AgentAction.RemoveContactFromList)
+                if (to is AgentAction.DeleteContact)
                 {
                     if (!Cross("list", container?.Id)) return null;
                 }

@@ -71,13 +71,6 @@ public sealed partial class TurnResolver
     private static bool NicknameMatches(BrainEntry nickname, AssistantRef r)
         => ConceptMatches(nickname.Value, r) || nickname.SaidAs.Any(s => TextMatch.Same(s, r.Text ?? ""));
 
-    /// <summary>Every memory statement of the reading, in order.</summary>
-    private async Task ResolveMemoryAsync(CancellationToken ct)
-    {
-        foreach (var statement in R.Memory ?? [])
-            await ApplyMemoryAsync(statement, ct).ConfigureAwait(false);
-    }
-
     /// <summary>
     /// One memory statement: each predicate goes to its own resolution, stated facts are learned,
     /// others proposed, and a negated one forgets. A negated statement about a person with nothing

@@ -86,6 +86,24 @@ public sealed partial class TurnResolver
     private static int? Int(string? literal) =>
         literal != null && int.TryParse(literal, out var parsed) ? parsed : null;
 
+    private async Task ResolveMemoryAsync(CancellationToken ct)
+    {
+        foreach (AssistantMemoryStatement statement in R.Memory)
+        {
+            // A statement without a subject of its own falls back to the "s1" reference.
+            AssistantRef subject = Ref(statement.Subject) ?? Ref("s1")!;
+            if (subject.Kind == "self" && statement.Field == "account.nickname")
+            {
+                await ResolveAccountNicknameAsync(statement, subject, statement.Field,
+                    statement.Basis == "stated", statement.SaidAs, ct);
+                continue;
+            }
+            // The person_contact and person.contact blocks of the other version stand in
+            // TurnResolver.Other.cs (left out of the build); they name members absent here.
+            await ApplyMemoryAsync(statement, ct);
+        }
+    }
+
     /// <summary>
     /// An account nickname: remembered when stated, proposed otherwise, and forgotten for the
     /// named account when the statement is negated.

@@ -222,7 +222,7 @@ public sealed partial class TurnResolver
             return new([ToRecipient(m)], null);
         }
 
-        // Decide gets 0.8 and 0.25 as thresholds. Its outcome is either Use, None, or the set of
+        // Decide gets 0.8 and 0.25 as thresholds. Its outcome is either Resolved, None, or the set of
         // matching candidates passed to the clarification.
         var (decision, best, matching) = Ranking.Decide(candidates, 0.8, 0.25);
         if (decision == Decision.Resolved)

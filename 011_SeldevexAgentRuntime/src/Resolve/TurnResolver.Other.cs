@@ -16,9 +16,14 @@ using Seldevex.Mail.Api.Contracts.Assistant;
 namespace Seldevex.Agent.Runtime.Resolve;
 
 // Methods of another version of TurnResolver, moved here unchanged from TurnResolver.cs
-// (ChooseActionAsync) and TurnResolver.7.cs (ResolveEventArgsAsync, ResolveTaskArgsAsync,
-// ResolveMemoryAsync). They name types and members that stand nowhere in this version; this file
-// is left out of the build (see the csproj).
+// (ChooseActionAsync) and TurnResolver.7.cs (ResolveEventArgsAsync, ResolveTaskArgsAsync); nothing
+// in this version calls them. ResolveMemoryAsync below is TurnResolver.7.cs's whole first-commit
+// method, kept for its person_contact and person.contact blocks: TurnResolver.7.cs builds the
+// method without them, since they name types and members that stand nowhere in this version
+// (TurnState.Steps, ArgRefs, AssistantRef.Key/PersonKind, ItemKind.Person/Unknown, Candidate.Text,
+// BrainEntryKind.PersonEmail, BrainSubject.Person, BrainSource.Suggested,
+// IAgentDomainQueries.ResolvePersonAsync, ResolveStatementSubject, Record, ToContact,
+// UseReturnedContact). This file is left out of the build (see the csproj).
 public sealed partial class TurnResolver
 {
     /// <summary>

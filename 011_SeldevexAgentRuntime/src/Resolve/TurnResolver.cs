@@ -18,17 +18,17 @@ public sealed partial class TurnResolver
     private readonly IAgentClock _clock;
     private readonly ConversationContext _ctx;
 
-    private readonly Dictionary<int, AccountScope> _scopes;
-    private readonly HashSet<string> _asAccount;
-    private readonly Dictionary<string, bool> _exists;
-    private readonly Dictionary<string, AgentEventSummary> _eventByTitle;
-    private readonly List<DraftStep> _draft;
+    private readonly Dictionary<int, AccountScope> _scopes = [];
+    private readonly HashSet<string> _asAccount = new(StringComparer.OrdinalIgnoreCase);
+    private readonly Dictionary<string, bool> _exists = [];
+    private readonly Dictionary<string, AgentEventSummary> _eventByTitle = [];
+    private readonly List<DraftStep> _draft = [];
     private AssistantReading _merged;
     private readonly HashSet<int> _previousItemsSteps;
-    private readonly Dictionary<string, AssistantRef> _synthetic;
-    private readonly Dictionary<int, ResolvedStep> _resolved;
-    private readonly HashSet<int> _switchedRisky;
-    private readonly Dictionary<int, List<StepArgs>> _extraArgs;
+    private readonly Dictionary<string, AssistantRef> _synthetic = [];
+    private readonly Dictionary<int, ResolvedStep> _resolved = [];
+    private readonly HashSet<int> _switchedRisky = [];
+    private readonly Dictionary<int, List<StepArgs>> _extraArgs = [];
 
     private int _lastN;
 
@@ -120,16 +120,16 @@ public sealed partial class TurnResolver
             // Alternatives that cannot be reshaped to the new action are skipped; duplicates keep
             // the first candidate seen.
             if (Rewrite(step, action, alt) is { } reshaped)
-                candidates.Add(new(alt, reshaped, o.Conf, Primary: false, FromReader: true));
+                candidates.Add(new(alt, reshaped, o.Conf, Primary: false, FromReader: true) { Order = candidates.Count });
         }
 
-        // Equivalent actions get Options false and the step's own confidence, as the reading never
+        // Equivalent actions get FromReader false and the step's own confidence, as the reading never
         // proposed them.
         foreach (var family in Equivalents(step, action))
         {
             if (candidates.Any(c => c.Action == family)) continue;
             if (Rewrite(step, action, family) is { } reshaped)
-                candidates.Add(new(family, reshaped, step.Conf, Primary: false, FromReader: false));
+                candidates.Add(new(family, reshaped, step.Conf, Primary: false, FromReader: false) { Order = candidates.Count });
         }
 
         return candidates;
