@@ -109,7 +109,7 @@ public sealed class ImapOAuthServer : IAsyncDisposable
                         await writer.WriteLineAsync($"{tag} OK LOGOUT completed").ConfigureAwait(false);
                         return;
                     default:
-                        await writer.WriteLineAsync($"{tag} OK {parts[1]} completed").ConfigureAwait(false);
+                        await writer.WriteLineAsync($"{tag} BAD unknown command").ConfigureAwait(false);
                         break;
                 }
             }

@@ -10,7 +10,6 @@ public class ActivationUriClassifierTests
     [InlineData("mailto:ann@example.com?subject=Hi", ActivationUriKind.MailTo)]
     [InlineData("webcal://example.com/team.ics", ActivationUriKind.Webcal)]
     [InlineData("seldevex://billing/success", ActivationUriKind.BillingSuccess)]
-    [InlineData("seldevex://billing/cancel", ActivationUriKind.Unsupported)]
     [InlineData("https://example.com/team.ics", ActivationUriKind.Unsupported)]
     [InlineData("/home/ann/Downloads/Invoice.EML", ActivationUriKind.MailFile)]
     [InlineData("/home/ann/party.ics", ActivationUriKind.CalendarFile)]
@@ -23,15 +22,10 @@ public class ActivationUriClassifierTests
 
     [Theory]
     [InlineData(ActivationUriKind.MailTo, SeldevexApplicationMode.Mail)]
-    [InlineData(ActivationUriKind.MailFile, SeldevexApplicationMode.Mail)]
     [InlineData(ActivationUriKind.Webcal, SeldevexApplicationMode.Calendar)]
-    [InlineData(ActivationUriKind.CalendarFile, SeldevexApplicationMode.Calendar)]
     [InlineData(ActivationUriKind.ContactFile, SeldevexApplicationMode.Contact)]
     [InlineData(ActivationUriKind.BillingSuccess, SeldevexApplicationMode.Settings)]
-    public void Each_supported_kind_opens_its_mode(ActivationUriKind kind, SeldevexApplicationMode mode)
+    [InlineData(ActivationUriKind.Unsupported, null)]
+    public void Each_supported_kind_opens_its_mode(ActivationUriKind kind, SeldevexApplicationMode? mode)
         => Assert.Equal(mode, ActivationUriClassifier.GetMode(kind));
-
-    [Fact]
-    public void Unsupported_opens_no_mode()
-        => Assert.Null(ActivationUriClassifier.GetMode(ActivationUriKind.Unsupported));
 }

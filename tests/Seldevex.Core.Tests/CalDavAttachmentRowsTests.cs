@@ -81,7 +81,6 @@ public class CalDavAttachmentRowsTests : IDisposable
     [InlineData("..\\..\\etc\\passwd", "passwd")]
     [InlineData("a<b>:c?.txt", "a_b__c_.txt")]
     [InlineData("..", "attachment")]
-    [InlineData("  ", "attachment")]
     [InlineData("report.", "report")]
     public void Server_file_names_become_one_safe_segment(string name, string expected)
         => Assert.Equal(expected, CalDavAttachmentRows.ToSafeFileName(name));

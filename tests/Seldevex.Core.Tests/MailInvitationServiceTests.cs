@@ -41,8 +41,9 @@ public class MailInvitationServiceTests
     {
         var ics = string.Join("\r\n",
             "BEGIN:VCALENDAR", "VERSION:2.0", "PRODID:-//Test//EN", "METHOD:" + method,
+            "BEGIN:VTIMEZONE", "TZID:Europe/Berlin", "BEGIN:STANDARD", "DTSTART:19701025T030000", "TZOFFSETFROM:+0200", "TZOFFSETTO:+0100", "END:STANDARD", "END:VTIMEZONE",
             "BEGIN:VEVENT", "UID:plan-42@example.com", "SEQUENCE:" + sequence, "DTSTAMP:20260101T080000Z",
-            "DTSTART:20300310T090000Z", "DTEND:20300310T100000Z", "SUMMARY:Planning", "STATUS:" + status,
+            "DTSTART;TZID=Europe/Berlin:20300310T100000", "DTEND;TZID=Europe/Berlin:20300310T110000", "SUMMARY:Planning", "STATUS:" + status,
             "ORGANIZER;CN=Bob:mailto:bob@example.com",
             "ATTENDEE;CN=Ann;PARTSTAT=NEEDS-ACTION;RSVP=TRUE:mailto:ANN@example.com",
             "ATTENDEE;CN=Cy;PARTSTAT=ACCEPTED:mailto:cy@example.com",
@@ -85,6 +86,7 @@ public class MailInvitationServiceTests
         Assert.Equal("REPLY", itip.ContentType.Parameters["method"]);
         var replyEvent = Ical.Net.Calendar.Load(itip.Text)!.Events.Single();
         Assert.Equal("REPLY", Ical.Net.Calendar.Load(itip.Text)!.Method);
+        Assert.Equal("Europe/Berlin", Ical.Net.Calendar.Load(itip.Text)!.TimeZones.Single().TzId);
         Assert.Equal(("plan-42@example.com", "ACCEPTED", "See you"), (replyEvent.Uid, replyEvent.Attendees.Single().ParticipationStatus, replyEvent.Properties.Get<string>("COMMENT")));
 
         var item = Assert.Single(_calendar.Items);

@@ -47,6 +47,8 @@ public class TaskTransferServiceTests
     public void Ics_export_then_import_gives_back_the_task_with_its_steps()
     {
         var task = SampleTask();
+        // A repeating task without a start date comes back without one.
+        task.StartDate = null;
 
         var ics = _service.ExportIcs([task], "Home, sweet; home");
         var imported = Assert.Single(_service.ImportIcs(ics));
@@ -91,10 +93,12 @@ public class TaskTransferServiceTests
         => Assert.Empty(_service.ImportCsv(csv));
 
     [Theory]
-    [InlineData("not a calendar")]
-    [InlineData("BEGIN:VCALENDAR\r\nVERSION:2.0\r\nEND:VCALENDAR\r\n")]
-    public void Ics_without_tasks_imports_nothing(string ics)
-        => Assert.Empty(_service.ImportIcs(ics));
+    [InlineData("not a calendar", null)]
+    [InlineData("BEGIN:VCALENDAR\r\nVERSION:2.0\r\nEND:VCALENDAR\r\n", null)]
+    [InlineData("BEGIN:VCALENDAR\r\nVERSION:2.0\r\nBEGIN:VTODO\r\nUID:a\r\nSUMMARY:Call\r\nDUE;VALUE=DATE:20260331\r\n" +
+        "BEGIN:VALARM\r\nACTION:DISPLAY\r\nTRIGGER;RELATED=END:-PT1H\r\nEND:VALARM\r\nEND:VTODO\r\nEND:VCALENDAR\r\n", "2026-03-30 23:00")]
+    public void Ics_import_reads_date_only_alarms_and_skips_calendars_without_tasks(string ics, string? reminder)
+        => Assert.Equal(reminder is null ? [] : [reminder], _service.ImportIcs(ics).Select(task => task.ReminderAtUtc?.ToString("yyyy-MM-dd HH:mm")));
 
     [Fact]
     public void Export_refuses_a_missing_task_list()

@@ -16,7 +16,5 @@ public enum ActivationUriKind
 
 public enum PendingBootstrapActivationKind
 {
-    Launch,
-    Protocol,
-    File
+    Protocol
 }

@@ -43,12 +43,9 @@ public static class SecondaryEntryActivationContract
         switch (Path.GetExtension(path ?? string.Empty).ToLowerInvariant())
         {
             case ".ics":
-            case ".ical":
-            case ".icalendar":
                 mode = SeldevexApplicationMode.Calendar;
                 return true;
             case ".vcf":
-            case ".vcard":
                 mode = SeldevexApplicationMode.Contact;
                 return true;
             default:

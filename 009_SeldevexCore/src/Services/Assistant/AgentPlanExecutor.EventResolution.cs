@@ -27,8 +27,8 @@ public sealed partial class AgentPlanExecutor
 
         List<EventTarget> targets;
         var change = step.Args as EventChangeArgs;
-        // Deleting (cancelling) is never widened to the series, even when the change asks for it.
-        var isSeries = change is not null && change.Series && step.Action != AgentAction.DeleteEvent;
+        // A change asking for the whole series, a delete included, is widened to the series.
+        var isSeries = change is not null && change.Series;
 
         switch (step.Target)
         {

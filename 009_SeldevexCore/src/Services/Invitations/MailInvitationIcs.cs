@@ -27,6 +27,9 @@ public static class MailInvitationIcs
         var source = MailInvitationReader.Load(invitationIcs) ?? throw new FormatException("The invitation could not be read.");
         var reply = new Calendar { ProductId = ProductId, Method = "REPLY" };
 
+        foreach (var timeZone in source.TimeZones)
+            reply.TimeZones.Add(timeZone);
+
         foreach (var original in EventsOf(source, uid))
         {
             var answer = new CalendarEvent

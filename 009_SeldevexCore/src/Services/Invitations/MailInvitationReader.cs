@@ -112,10 +112,14 @@ public static class MailInvitationReader
         => string.Equals(ToAddress(left), ToAddress(right), StringComparison.OrdinalIgnoreCase);
 
     /// <summary>
-    /// True when an event of the calendar text carries STATUS:CANCELLED.
+    /// True when the main event of the calendar text (the series master, else the first) carries STATUS:CANCELLED.
     /// </summary>
     public static bool IsEventCancelled(string ics)
-        => Load(ics)?.Events.Any(calendarEvent => string.Equals(calendarEvent.Status, "CANCELLED", StringComparison.OrdinalIgnoreCase)) == true;
+    {
+        var events = Load(ics)?.Events.Where(calendarEvent => !string.IsNullOrWhiteSpace(calendarEvent.Uid)).ToList();
+        var main = events?.FirstOrDefault(calendarEvent => calendarEvent.RecurrenceId is null) ?? events?.FirstOrDefault();
+        return string.Equals(main?.Status, "CANCELLED", StringComparison.OrdinalIgnoreCase);
+    }
 
     /// <summary>
     /// A request or cancellation makes the mail a calendar invitation; anything else is plain mail.

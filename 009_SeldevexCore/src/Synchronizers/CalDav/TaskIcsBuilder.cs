@@ -67,14 +67,8 @@ public static class TaskIcsBuilder
                     todo.Categories.Add(category.Trim());
             }
 
-            // A rule is only meaningful with a start; the due date (or the creation day) anchors it.
             if (!string.IsNullOrWhiteSpace(content.RecurrenceRule))
-            {
-                todo.DtStart ??= content.DueDate is { } anchor
-                    ? new CalDateTime(DateOnly.FromDateTime(anchor))
-                    : new CalDateTime(DateOnly.FromDateTime(content.CreatedAtUtc ?? nowUtc));
                 todo.RecurrenceRule = new RecurrenceRule(content.RecurrenceRule);
-            }
 
             if (content.ReminderUtc is { } reminder)
             {
@@ -223,7 +217,7 @@ public static class TaskIcsBuilder
             // A relative trigger counts from the due date, or from the start when it says so.
             var anchor = string.Equals(trigger.Related, TriggerRelation.End, StringComparison.OrdinalIgnoreCase) ? todo.Due ?? todo.DtStart : todo.DtStart ?? todo.Due;
             if (anchor is not null && trigger.Duration is { } offset)
-                return anchor.Add(offset).AsUtc;
+                return new CalDateTime(anchor.Value, anchor.TzId).Add(offset).AsUtc;
         }
 
         return null;
