@@ -131,12 +131,11 @@ public sealed class CalDavClient : ICalDavClient
                 {
                     RemoteCalendarId = response.Href,
                     Name = props.Element(Dav + "displayname")?.Value,
-                    BackgroundColorHex = NormalizeColor(props.Element(Apple + "calendar-color")?.Value),
+                    BackgroundColorHex = props.Element(Apple + "calendar-color")?.Value?.Trim(),
                     CTag = props.Element(CalendarServer + "getctag")?.Value,
                     SyncToken = syncToken,
                     // Without a component set the collection takes every component (RFC 4791 5.2.3).
                     SupportsEvents = components is null || components.Contains("VEVENT", StringComparer.OrdinalIgnoreCase),
-                    SupportsTodos = components is null || components.Contains("VTODO", StringComparer.OrdinalIgnoreCase),
                     IsReadOnly = privileges is not null
                                  && !privileges.Any(name => name == Dav + "all" || name == Dav + "write" || name == Dav + "write-content"),
                     SupportsMultiget = reports is null || reports.Contains(Cal + "calendar-multiget"),
@@ -264,7 +263,7 @@ public sealed class CalDavClient : ICalDavClient
             new XElement(Dav + "prop", new XElement(Dav + "getetag"), new XElement(Cal + "calendar-data")),
             hrefs.Select(href => new XElement(Dav + "href", Resolve(settings, href).AbsolutePath))));
 
-        var responses = await ReportAsync(settings, calendar, body, "1", cancellationToken).ConfigureAwait(false);
+        var responses = await ReportAsync(settings, calendar, body, "0", cancellationToken).ConfigureAwait(false);
         return responses
             .Select(response => response.Status is 404 or 410 || response.Properties is null
                 ? new CalDavResource { ExactHref = response.Href, IsDeleted = response.Status is 404 or 410 }
@@ -329,16 +328,16 @@ public sealed class CalDavClient : ICalDavClient
 
     public async Task<CalDavManagedAttachmentResult> AddManagedAttachmentAsync(CalDavConnectionSettings settings, string href, string eTag, string fileName, string contentType, byte[] content, CancellationToken cancellationToken = default)
     {
-        var uri = new Uri(Resolve(settings, href) + "?action=attachment-add");
+        var uri = new Uri(Resolve(settings, href).AbsoluteUri + "?action=attachment-add");
         var body = new ByteArrayContent(content ?? []);
         body.Headers.ContentType = new MediaTypeHeaderValue(string.IsNullOrWhiteSpace(contentType) ? "application/octet-stream" : contentType);
-        body.Headers.ContentDisposition = new ContentDispositionHeaderValue("attachment") { FileNameStar = fileName };
+        body.Headers.ContentDisposition = new ContentDispositionHeaderValue("attachment") { FileName = fileName, FileNameStar = fileName };
         return await PostAttachmentActionAsync(settings, uri, eTag, body, cancellationToken).ConfigureAwait(false);
     }
 
     public Task<CalDavManagedAttachmentResult> RemoveManagedAttachmentAsync(CalDavConnectionSettings settings, string href, string eTag, string managedId, CancellationToken cancellationToken = default)
     {
-        var uri = new Uri(Resolve(settings, href) + "?action=attachment-remove&managed-id=" + Uri.EscapeDataString(managedId ?? string.Empty));
+        var uri = new Uri(Resolve(settings, href).AbsoluteUri + "?action=attachment-remove&managed-id=" + Uri.EscapeDataString(managedId ?? string.Empty));
         return PostAttachmentActionAsync(settings, uri, eTag, null, cancellationToken);
     }
 
@@ -760,13 +759,6 @@ public sealed class CalDavClient : ICalDavClient
 
     private static long? ParseLong(string value)
         => long.TryParse(value?.Trim(), NumberStyles.Integer, CultureInfo.InvariantCulture, out var parsed) ? parsed : null;
-
-    private static string NormalizeColor(string value)
-    {
-        var color = value?.Trim();
-        // Apple servers publish #RRGGBBAA; the alpha byte is dropped.
-        return color is { Length: 9 } && color[0] == '#' ? color[..7] : color;
-    }
 
     private sealed record MultiStatusItem(string Href, int Status, XElement Properties, List<int> FailedStatuses);
 }

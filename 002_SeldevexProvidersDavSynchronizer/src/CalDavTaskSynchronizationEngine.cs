@@ -228,6 +228,16 @@ public sealed partial class CalDavTaskSynchronizationEngine : ICalDavTaskSynchro
                 state.DavCapabilities = discovery.DavCapabilities?.ToList() ?? new List<string>();
                 state.DefaultAlarmVEventDateTime = discovery.DefaultAlarmVEventDateTime ?? string.Empty;
                 state.DefaultAlarmVEventDate = discovery.DefaultAlarmVEventDate ?? string.Empty;
+                state.Calendars = (discovery.Calendars ?? Array.Empty<CalDavCalendar>()).Select(calendar => new CalDavCalendarState
+                {
+                    RemoteCalendarId = calendar.RemoteCalendarId,
+                    DefaultAlarmVEventDateTime = calendar.DefaultAlarmVEventDateTime,
+                    DefaultAlarmVEventDate = calendar.DefaultAlarmVEventDate,
+                    MaxResourceSize = calendar.MaxResourceSize,
+                    MaxAttendeesPerInstance = calendar.MaxAttendeesPerInstance,
+                    QuotaAvailableBytes = calendar.QuotaAvailableBytes,
+                    QuotaUsedBytes = calendar.QuotaUsedBytes
+                }).ToList();
                 state.DiscoveredAtUtc = DateTime.UtcNow;
             }, cancellationToken).ConfigureAwait(false);
         }

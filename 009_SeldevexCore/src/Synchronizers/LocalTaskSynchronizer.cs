@@ -35,35 +35,20 @@ public sealed class LocalTaskSynchronizer
                 case TaskSynchronizerOperation.CreateList:
                 case TaskSynchronizerOperation.UpdateList:
                 case TaskSynchronizerOperation.DeleteList:
-                    var list = request.List ?? request.OriginalList
-                        ?? throw new InvalidOperationException("The task-list mutation has no list snapshot.");
+                    var list = request.List ?? request.OriginalList;
                     await _taskService.CompleteListMutationAsync(list.Id, list, request.Operation == TaskSynchronizerOperation.DeleteList).ConfigureAwait(false);
-                    break;
-                case TaskSynchronizerOperation.CreateListGroup:
-                case TaskSynchronizerOperation.UpdateListGroup:
-                case TaskSynchronizerOperation.DeleteListGroup:
-                    var group = request.Group ?? request.OriginalGroup
-                        ?? throw new InvalidOperationException("The task-group mutation has no group snapshot.");
-                    await _taskService.CompleteTaskListGroupMutationAsync(group.Id, group, request.Operation == TaskSynchronizerOperation.DeleteListGroup).ConfigureAwait(false);
-                    break;
-                case TaskSynchronizerOperation.MoveTaskList:
-                    var placed = request.List ?? await _taskService.GetTaskListAsync(request.TaskListId ?? Guid.Empty).ConfigureAwait(false)
-                        ?? throw new InvalidOperationException("The task-list placement mutation has no list snapshot.");
-                    await _taskService.CompleteTaskListPlacementMutationAsync(placed.Id, placed).ConfigureAwait(false);
                     break;
                 case TaskSynchronizerOperation.CreateTask:
                 case TaskSynchronizerOperation.UpdateTask:
                 case TaskSynchronizerOperation.DeleteTask:
-                    var task = request.Task ?? request.OriginalTask
-                        ?? throw new InvalidOperationException("The task mutation has no task snapshot.");
+                    var task = request.Task ?? request.OriginalTask;
                     await _taskService.CompleteTaskMutationAsync(task.Id, task, request.Operation == TaskSynchronizerOperation.DeleteTask,
                         request.OriginalTask ?? task, request.Operation).ConfigureAwait(false);
                     break;
                 case TaskSynchronizerOperation.CreateStep:
                 case TaskSynchronizerOperation.UpdateStep:
                 case TaskSynchronizerOperation.DeleteStep:
-                    var step = request.Step ?? request.OriginalStep
-                        ?? throw new InvalidOperationException("The step mutation has no step snapshot.");
+                    var step = request.Step ?? request.OriginalStep;
                     await _taskService.CompleteStepMutationAsync(step.Id, step, request.Operation == TaskSynchronizerOperation.DeleteStep,
                         request.OriginalStep ?? step, request.Operation).ConfigureAwait(false);
                     break;

@@ -45,7 +45,6 @@ public sealed class CalDavCalendar
     public string SyncToken { get; init; }
     public bool IsReadOnly { get; init; }
     public bool SupportsEvents { get; init; }
-    public bool SupportsTodos { get; init; }
     public bool SupportsMultiget { get; init; }
     public bool SupportsSyncCollection { get; init; }
     public string DefaultAlarmVEventDateTime { get; init; }
@@ -184,7 +183,11 @@ public class DavRequestException : Exception
     /// </summary>
     public bool IsUnsupportedRequest => StatusCode is 400 or 405 or 415 or 501 || HasError("{DAV:}supported-report");
 
-    public bool HasError(string name) => Errors.Contains(name, StringComparer.OrdinalIgnoreCase);
+    /// <summary>
+    /// Matches an error by its {namespace}local name or by its local name alone.
+    /// </summary>
+    public bool HasError(string name)
+        => Errors.Any(e => string.Equals(e, name, StringComparison.OrdinalIgnoreCase) || e.EndsWith("}" + name, StringComparison.OrdinalIgnoreCase));
 }
 
 public sealed class CalDavCalendarState
