@@ -67,7 +67,7 @@ public class AgentPlanExecutorTests
     {
         // "Mark Bob's mails read, remind me to pay the invoice on May 1st and set up a call about it on May 2nd at ten",
         // as the reading layer returns it; 011's session resolves it against the app's data.
-        var runtime = new AgentRuntime(new PreReadOnly(), new AgentQueries(_accounts, _folders, _calendar, _tasks, _mail), new MemoryBrainStorage(), new Clock(new DateTime(2030, 4, 20, 9, 0, 0)));
+        var runtime = new AgentRuntime(new Agent.Runtime.Tests.NoReader(), new AgentQueries(_accounts, _folders, _calendar, _tasks, _mail), new Agent.Runtime.Tests.InMemoryBrainStorage(), new Agent.Runtime.Tests.FixedClock(new DateTime(2030, 4, 20, 9, 0, 0)));
         await runtime.InitializeAsync(CancellationToken.None);
         var request = new AgentRequest("mark Bob's mails read, remind me to pay the invoice on May 1st and set up a call about it on May 2nd at ten",
             PreRead: new AssistantReading(1, AssistantReadingKinds.Command, "en", null,

@@ -40,36 +40,3 @@ internal sealed class AgentQueries(InMemoryAccountService accounts, InMemoryFold
     public Task<IReadOnlyList<AgentTaskSummary>> FindTasksAsync(Guid? accountId, TaskQuery query, int limit, CancellationToken ct) => Task.FromResult<IReadOnlyList<AgentTaskSummary>>([]);
     public Task<IReadOnlyList<AgentBusyInterval>> GetBusyIntervalsAsync(Guid? accountId, DateTime from, DateTime to, CancellationToken ct) => Task.FromResult<IReadOnlyList<AgentBusyInterval>>([]);
 }
-
-internal sealed class MemoryBrainStorage : IAgentBrainStorage
-{
-    private byte[]? _document;
-    private readonly Dictionary<string, byte[]> _secrets = [];
-
-    public Task<byte[]?> ReadAsync(CancellationToken ct) => Task.FromResult(_document);
-    public Task WriteAsync(byte[] document, CancellationToken ct) { _document = document; return Task.CompletedTask; }
-    public Task DeleteAsync(CancellationToken ct) { _document = null; return Task.CompletedTask; }
-    public byte[]? ReadSecret(string name) => _secrets.TryGetValue(name, out var value) ? value : null;
-    public void WriteSecret(string name, byte[] value) => _secrets[name] = value;
-    public void DeleteSecret(string name) => _secrets.Remove(name);
-}
-
-internal sealed class Clock(DateTime now) : IAgentClock
-{
-    public DateTime LocalNow { get; } = now;
-    public string TimeZoneId => "UTC";
-    public DayOfWeek WeekStart => DayOfWeek.Monday;
-    public TimeOnly? WorkDayStart => new(9, 0);
-    public TimeOnly? WorkDayEnd => new(17, 0);
-    public string UiCulture => "en-US";
-    public IReadOnlyList<string> ExpectedLanguages => ["en"];
-}
-
-/// <summary>
-/// The requests of these tests come with their reading; there is no reading service.
-/// </summary>
-internal sealed class PreReadOnly : IReadingClient
-{
-    public Task<AssistantReading?> ReadAsync(AssistantReadRequest request, CancellationToken ct) => Task.FromResult<AssistantReading?>(null);
-    public Task<AssistantComposeResult?> ComposeAsync(AssistantComposeRequest request, CancellationToken ct) => Task.FromResult<AssistantComposeResult?>(null);
-}
