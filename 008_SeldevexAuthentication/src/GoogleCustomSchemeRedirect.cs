@@ -1,3 +1,5 @@
+using Seldevex.Authentication.OAuth;
+
 namespace Seldevex.Authentication;
 
 /// <summary>Parses Google's reverse-DNS redirect URI for native applications.</summary>
@@ -47,33 +49,12 @@ public static class GoogleCustomSchemeRedirect
             return GoogleCustomSchemeCallback.Failed("invalid_redirect");
         }
 
-        string? responseState = null;
-        string? code = null;
-        string? error = null;
-        string query = callbackUri.Query;
-        if (query.StartsWith('?')) query = query[1..];
-
         // Each name is unescaped with '+' read as space, and only its first occurrence counts.
         // Later duplicates and unknown names are ignored.
-        foreach (string pair in query.Split('&', StringSplitOptions.RemoveEmptyEntries))
-        {
-            int separator = pair.IndexOf('=');
-            string name = Uri.UnescapeDataString((separator < 0 ? pair : pair[..separator]).Replace('+', ' '));
-            string value = separator < 0 ? string.Empty : Uri.UnescapeDataString(pair[(separator + 1)..].Replace('+', ' '));
-
-            switch (name)
-            {
-                case "state" when responseState is null:
-                    responseState = value;
-                    break;
-                case "code" when code is null:
-                    code = value;
-                    break;
-                case "error" when error is null:
-                    error = value;
-                    break;
-            }
-        }
+        var values = OAuthAuthorizationCallback.ReadQuery(callbackUri.Query);
+        values.TryGetValue("state", out string? responseState);
+        values.TryGetValue("code", out string? code);
+        values.TryGetValue("error", out string? error);
 
         // State is checked first, so an error response with a missing or different state reports
         // invalid_state, not the provider's error.

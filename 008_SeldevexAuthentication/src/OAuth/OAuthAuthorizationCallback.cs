@@ -16,37 +16,11 @@ public static class OAuthAuthorizationCallback
     /// parameter in the response must name it.</param>
     public static string ReadCode(string response, bool isAbsoluteRedirect, string expectedState, string? issuer)
     {
-        var query = response ?? string.Empty;
-        if (query.StartsWith('?')) query = query[1..];
-
-        string? state = null;
-        string? code = null;
-        string? error = null;
-        string? responseIssuer = null;
-
-        // Each name is unescaped with '+' read as space, and only its first occurrence counts.
-        foreach (var pair in query.Split('&', StringSplitOptions.RemoveEmptyEntries))
-        {
-            var separator = pair.IndexOf('=');
-            var name = Uri.UnescapeDataString((separator < 0 ? pair : pair[..separator]).Replace('+', ' '));
-            var value = separator < 0 ? string.Empty : Uri.UnescapeDataString(pair[(separator + 1)..].Replace('+', ' '));
-
-            switch (name)
-            {
-                case "state" when state is null:
-                    state = value;
-                    break;
-                case "code" when code is null:
-                    code = value;
-                    break;
-                case "error" when error is null:
-                    error = value;
-                    break;
-                case "iss" when responseIssuer is null:
-                    responseIssuer = value;
-                    break;
-            }
-        }
+        var values = ReadQuery(response ?? string.Empty);
+        values.TryGetValue("state", out var state);
+        values.TryGetValue("code", out var code);
+        values.TryGetValue("error", out var error);
+        values.TryGetValue("iss", out var responseIssuer);
 
         // State first: a response without this sign-in's state, error responses included, is
         // not this sign-in's answer.
@@ -81,5 +55,25 @@ public static class OAuthAuthorizationCallback
         }
 
         return code;
+    }
+
+    /// <summary>
+    /// Reads the query of a redirect, with or without its '?'. Each name is unescaped with '+'
+    /// read as space, and only its first occurrence counts.
+    /// </summary>
+    internal static Dictionary<string, string> ReadQuery(string query)
+    {
+        if (query.StartsWith('?')) query = query[1..];
+
+        var values = new Dictionary<string, string>(StringComparer.Ordinal);
+        foreach (var pair in query.Split('&', StringSplitOptions.RemoveEmptyEntries))
+        {
+            var separator = pair.IndexOf('=');
+            var name = Uri.UnescapeDataString((separator < 0 ? pair : pair[..separator]).Replace('+', ' '));
+            var value = separator < 0 ? string.Empty : Uri.UnescapeDataString(pair[(separator + 1)..].Replace('+', ' '));
+            values.TryAdd(name, value);
+        }
+
+        return values;
     }
 }
