@@ -105,6 +105,22 @@ public class CalendarTests
         Assert.Equal(expected, new CalendarRangeTextFormatter().Format(range, new InvariantDateContext()));
     }
 
+    private sealed class CultureDateContext(string name) : IDateContextProvider
+    {
+        public CultureInfo Culture => CultureInfo.GetCultureInfo(name);
+        public TimeZoneInfo TimeZone => TimeZoneInfo.Utc;
+        public DateOnly GetToday() => new(2026, 3, 4);
+    }
+
+    [Theory]
+    [InlineData("de-DE", "3. - 9. März")]
+    [InlineData("ja-JP", "3月3日 - 9日")]
+    public void Range_text_keeps_what_the_culture_puts_beside_the_bare_day(string culture, string expected)
+    {
+        var range = new VisibleDateRange(CalendarDisplayType.Week, new DateOnly(2026, 3, 3), new DateOnly(2026, 3, 9), new DateOnly(2026, 3, 3));
+        Assert.Equal(expected, new CalendarRangeTextFormatter().Format(range, new CultureDateContext(culture)));
+    }
+
     [Fact]
     public void Overflow_keeps_room_for_the_more_button_only_when_something_is_hidden()
     {

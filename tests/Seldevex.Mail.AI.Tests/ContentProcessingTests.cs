@@ -136,4 +136,13 @@ public class ContentProcessingTests
     [Fact]
     public void VisibleTextExtractor_decodes_entities_and_normalizes()
         => Assert.Equal("Tom & Jerry <3", new VisibleTextExtractor().Extract("Tom &amp; Jerry &nbsp;&lt;3"));
+
+    [Fact]
+    public void A_CRLF_counts_as_one_line_break()
+    {
+        Assert.Equal("first line\nsecond line", new VisibleTextExtractor().Extract("first line\r\nsecond line"));
+        var crlf = Processor.Prepare("a@b.c", "S", new MailBodyContent(MailBodyFormat.PlainText, "one\r\ntwo"), MailContentProfile.Default);
+        var lf = Processor.Prepare("a@b.c", "S", new MailBodyContent(MailBodyFormat.PlainText, "one\ntwo"), MailContentProfile.Default);
+        Assert.Equal(lf.ContentHash, crlf.ContentHash);
+    }
 }

@@ -41,8 +41,9 @@ internal static class MailTextNormalizer
             }
 
             // Line breaks and tabs are Control characters, so they are handled here. A line break
-            // is kept as \n, a tab becomes a space, and every other unsafe character is dropped.
-            if (rune.Value is '\n' or '\r') filtered.Append('\n');
+            // is kept as it is (CRLF and CR become \n below), a tab becomes a space, and every
+            // other unsafe character is dropped.
+            if (rune.Value is '\n' or '\r') filtered.Append((char)rune.Value);
             else if (rune.Value == '\t') filtered.Append(' ');
         }
 

@@ -99,7 +99,7 @@ namespace Seldevex.Platform.Apple.Services
         {
             try
             {
-                // NotDetermined counts as Authorized here, since the prompt is only shown when a
+                // NotDetermined counts as Allowed here, since the prompt is only shown when a
                 // device is opened.
                 return AVCaptureDevice.GetAuthorizationStatus(AVAuthorizationMediaType.Audio) switch
                 {

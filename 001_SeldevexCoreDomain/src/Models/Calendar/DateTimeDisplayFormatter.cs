@@ -12,8 +12,12 @@ public static class DateTimeDisplayFormatter
     {
         var pattern = culture.DateTimeFormat.MonthDayPattern;
 
-        // "%d" is the bare day; a lone "d" would be read as the short date pattern.
-        var dayFormat = pattern.Contains("dd", StringComparison.Ordinal) ? "dd" : "%d";
+        // The bare day is the pattern's day with what stands beside it up to a space or the month
+        // ("d.", "d日"); "%d" is a lone day, which would be read as the short date pattern.
+        var dayStart = pattern.IndexOf('d');
+        var dayEnd = dayStart;
+        while (dayEnd < pattern.Length && pattern[dayEnd] is not (' ' or 'M')) dayEnd++;
+        var dayFormat = dayEnd - dayStart == 1 ? "%d" : pattern[dayStart..dayEnd];
         bool dayFirst = pattern.IndexOf('d') < pattern.IndexOf('M');
         return dayFirst
             ? start.ToString(dayFormat, culture) + " - " + end.ToString(pattern, culture)
