@@ -185,4 +185,33 @@ public class BrainSyncTests
         Assert.Equal(BrainSyncProblem.WrongPassword, two.Status.Problem);
         Assert.Equal("1", transport.Blob!.Revision);
     }
+
+    [Fact]
+    public async Task Two_devices_with_the_same_password_keep_opening_each_others_copy()
+    {
+        var transport = new InMemoryTransport();
+        var firstStorage = new InMemoryBrainStorage();
+        var first = new AgentBrain(firstStorage);
+        await first.LoadAsync(CancellationToken.None);
+        await using var one = new BrainSync(first, firstStorage, transport);
+        await one.EnableAsync("pw", CancellationToken.None);
+
+        var secondStorage = new InMemoryBrainStorage();
+        var second = new AgentBrain(secondStorage);
+        await second.LoadAsync(CancellationToken.None);
+        await second.RememberAsync(BrainEntryKind.Preference, BrainSubject.Self(), "tone=formal", BrainSource.Stated, null, CancellationToken.None);
+        await using var two = new BrainSync(second, secondStorage, transport);
+        await two.EnableAsync("pw", CancellationToken.None);
+        Assert.Equal("2", transport.Blob!.Revision);
+
+        await one.CheckAsync(CancellationToken.None);
+        Assert.Equal(BrainSyncProblem.None, one.Status.Problem);
+        Assert.Contains(first.Entries, e => e.Value == "tone=formal");
+
+        await first.RememberAsync(BrainEntryKind.Preference, BrainSubject.Self(), "length=short", BrainSource.Stated, null, CancellationToken.None);
+        await one.FlushAsync(CancellationToken.None);
+        await two.CheckAsync(CancellationToken.None);
+        Assert.Equal(BrainSyncProblem.None, two.Status.Problem);
+        Assert.Contains(second.Entries, e => e.Value == "length=short");
+    }
 }

@@ -1,3 +1,4 @@
+using Seldevex.Agent.Runtime.Brain;
 using Seldevex.Agent.Runtime.Clarify;
 using Seldevex.Agent.Runtime.Plan;
 using Seldevex.Agent.Runtime.Ports;
@@ -172,5 +173,60 @@ public class SessionTests
         Assert.Equal("Lunch", args.Title);
         Assert.Equal(new DateTime(2026, 12, 19, 12, 0, 0), args.Start);
         Assert.Equal(new DateTime(2026, 12, 19, 13, 0, 0), args.End);
+    }
+
+    private sealed class RecordingPrompter : IAgentPrompter
+    {
+        public List<BrainProposal> Shown { get; } = [];
+        public Task<bool> ProposeAsync(BrainProposal proposal, CancellationToken ct) { Shown.Add(proposal); return Task.FromResult(true); }
+    }
+
+    [Fact]
+    public async Task An_answered_proposal_is_no_longer_pending_nor_shown_again()
+    {
+        var q = Domain();
+        var home = Guid.NewGuid();
+        q.Accounts.Add(new MailAccount { Id = home, Name = "Home", Address = "me@home.example", Order = 1 });
+        q.Calendars.Add(new Seldevex.Core.Domain.Entities.Calendar.AccountCalendar { Id = Guid.NewGuid(), AccountId = AccountId, Name = "Team" });
+        q.Calendars.Add(new Seldevex.Core.Domain.Entities.Calendar.AccountCalendar { Id = Guid.NewGuid(), AccountId = home, Name = "Family" });
+        var prompter = new RecordingPrompter();
+        var runtime = new AgentRuntime(new NoReader(), q, new InMemoryBrainStorage(), new FixedClock(Now), prompter);
+        await runtime.InitializeAsync(CancellationToken.None);
+        var session = (AgentSession)runtime.OpenSession();
+
+        var create = new AgentRequest("lunch tomorrow at noon", PreRead: new AssistantReading(1, AssistantReadingKinds.Command, "en", null,
+            [new AssistantStep(1, "CreateEvent", null, null, null, false, null, [new AssistantArg("title", "t1"), new AssistantArg("start", "w1")], 0.9, null, "lunch")],
+            [new AssistantRef("t1", AssistantRefKinds.Content, AssistantRefBy.Dictated, "lunch", "lunch", Content: new AssistantContent("dictated", "Lunch")),
+             new AssistantRef("w1", AssistantRefKinds.Time, AssistantRefBy.Point, "tomorrow at noon", "tomorrow at noon", Time: new AssistantTime("2026-12-19T12:00"))],
+            null, null, 0.9));
+        var turn = await session.HandleAsync(create, CancellationToken.None);
+        while (turn is AgentTurn.Clarify clarify)
+            turn = await session.AnswerAsync(ClarificationAnswer.Pick(clarify.Clarification.Id, clarify.Clarification.Options[0].Key), CancellationToken.None);
+        var plan = Assert.IsType<AgentTurn.Plan>(turn).Resolved;
+
+        Assert.NotEmpty(session.PendingProposals);
+        foreach (var proposal in session.PendingProposals)
+            await session.AnswerProposalAsync(proposal, false, CancellationToken.None);
+        Assert.Empty(session.PendingProposals);
+
+        await session.ReportAsync(new PlanOutcome(plan.Id, [new StepOutcome(1, StepStatus.Done, [])]), CancellationToken.None);
+        Assert.Empty(prompter.Shown);
+    }
+
+    [Fact]
+    public async Task Moving_mails_to_a_missing_folder_does_not_become_adding_the_sender_to_no_list()
+    {
+        var q = Domain(new AgentContact(null, "bob@example.com", "Bob", true));
+        AddMails(q, "bob@example.com", 2);
+        var session = await OpenAsync(q);
+        var move = new AgentRequest("move Bob's mails to Narnia", PreRead: new AssistantReading(1, AssistantReadingKinds.Command, "en", null,
+            [new AssistantStep(1, "MoveToFolder", null, null, null, false, null, [new AssistantArg("sender", "r1"), new AssistantArg("destination", "c1")], 0.9, null, "move Bob's mails to Narnia")],
+            [new AssistantRef("r1", AssistantRefKinds.Person, AssistantRefBy.Name, "Bob", "bob"),
+             new AssistantRef("c1", AssistantRefKinds.Container, AssistantRefBy.Name, "Narnia", "narnia")],
+            null, null, 0.9));
+
+        var clarify = Assert.IsType<AgentTurn.Clarify>(await session.HandleAsync(move, CancellationToken.None)).Clarification;
+
+        Assert.Equal(("destination", ClarificationKind.PickContainer), (clarify.Field, clarify.Kind));
     }
 }

@@ -450,11 +450,13 @@ public sealed class BrainSync : IAsyncDisposable
 		}
 
 		BrainDocument remoteDoc;
+		byte[] key;
+		BrainKeyParameters remoteParameters;
 		try
 		{
 			var header = BrainCrypto.ReadHeader(blob.Bytes);
+			remoteParameters = header.Parameters;
 
-			byte[] key;
 			lock (_stateLock)
 				key = _state!.Parameters.SameAs(header.Parameters) ? _key! : null!;
 
@@ -497,8 +499,12 @@ public sealed class BrainSync : IAsyncDisposable
 
 		lock (_stateLock)
 		{
+			// The key and parameters that opened the server copy become this device's, so its
+			// uploads open on every device that knows the password.
+			_key = key;
+			_state!.Parameters = remoteParameters;
 			// The downloaded revision becomes the base for the next conditional write.
-			_state!.LastKnownRevision = blob.Revision;
+			_state.LastKnownRevision = blob.Revision;
 			_state.Dirty = remoteBehind;
 			_state.Problem = BrainSyncProblem.None;
 			Save();

@@ -82,6 +82,8 @@ public sealed class Proposals
 
     public async Task AnswerAsync(BrainProposal proposal, bool yes, CancellationToken ct)
     {
+        // An answered proposal is no longer pending, so it is not shown again.
+        lock (_pending) _pending.RemoveAll(p => p.Signature == proposal.Signature);
         if (yes)
         {
             await _brain.RememberAsync(proposal.Kind, proposal.Subject, proposal.Value, BrainSource.Proposal, proposal.SaidAs, ct).ConfigureAwait(false);

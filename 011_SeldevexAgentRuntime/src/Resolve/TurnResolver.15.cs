@@ -30,8 +30,8 @@ public sealed partial class TurnResolver
 		}
 		case "contacts":
 		{
-			// Deleting a contact needs the list to exist.
-			Evidence containers = ContainerOk(step, "list", ItemKind.ContactList, action == AgentAction.DeleteContact).And(ContainerOk(step, "category", ItemKind.Category));
+			// Adding a contact to a list or removing one from it needs the list to exist.
+			Evidence containers = ContainerOk(step, "list", ItemKind.ContactList, action == AgentAction.AddContactToList || action == AgentAction.RemoveContactFromList).And(ContainerOk(step, "category", ItemKind.Category));
 			Evidence exists = await ContactExistsAsync(step, thing, ct).ConfigureAwait(continueOnCapturedContext: false);
 			return containers.And(exists);
 		}

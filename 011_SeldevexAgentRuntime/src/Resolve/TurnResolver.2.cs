@@ -112,7 +112,8 @@ public sealed partial class TurnResolver
                 break;
             case "contacts":
                 if (!Cross("person", person?.Id)) return null;
-                if (to is AgentAction.DeleteContact)
+                // The contact actions whose catalog entry carries a list need one.
+                if (to is AgentAction.AddContactToList or AgentAction.RemoveContactFromList)
                 {
                     if (!Cross("list", container?.Id)) return null;
                 }
