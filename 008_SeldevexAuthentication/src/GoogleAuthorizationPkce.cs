@@ -19,13 +19,18 @@ public static class GoogleAuthorizationPkce
     public static string CreateCodeVerifier() => Base64UrlEncode(RandomNumberGenerator.GetBytes(48));
 
     /// <summary>
+    /// S256 challenge: SHA-256 of the verifier's ASCII bytes in Base64Url form. The 32-byte hash
+    /// gives 43 characters, and the 48-byte verifier gives 64.
+    /// </summary>
+    public static string CreateChallenge(string codeVerifier)
+        => Base64UrlEncode(SHA256.HashData(Encoding.ASCII.GetBytes(codeVerifier)));
+
+    /// <summary>
     /// Appends the S256 challenge for a code verifier.
     /// </summary>
     public static Uri AppendChallenge(Uri authorizationUri, string codeVerifier)
     {
-        // S256 challenge: SHA-256 of the verifier's ASCII bytes in Base64Url form. The 32-byte
-        // hash gives 43 characters, and the 48-byte verifier gives 64.
-        string challenge = Base64UrlEncode(SHA256.HashData(Encoding.ASCII.GetBytes(codeVerifier)));
+        string challenge = CreateChallenge(codeVerifier);
         // If the URI already has a query, the challenge is appended with '&'.
         string separator = string.IsNullOrEmpty(authorizationUri.Query) ? "?" : "&";
 

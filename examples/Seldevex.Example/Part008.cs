@@ -1,6 +1,5 @@
-using System.Security.Cryptography;
-using System.Text;
-using Seldevex.Authentication;
+using System.Collections.Concurrent;
+using Microsoft.Extensions.DependencyInjection;
 using Seldevex.Authentication.OAuth;
 using Seldevex.Core.Domain.Enums;
 using Seldevex.Core.Domain.Interfaces;
@@ -10,46 +9,40 @@ using Seldevex.Stubs;
 namespace Seldevex.Example;
 
 /// <summary>
-/// 008: one OAuth sign-in through the stand-in authorization server: discovery, registration,
-/// the loopback redirect (a small "browser" follows the authorization URL), code exchange, refresh
-/// and revoke.
+/// 008: the OAuth services as AddSeldevexOAuth registers them, against the stand-in authorization
+/// server: the issuer discovery of a mail host, then one sign-in (registration, loopback redirect
+/// that a small "browser" follows, code exchange) and a refresh of the stored grant.
 /// </summary>
 internal static class Part008
 {
     public static async Task RunAsync()
     {
-        await using var server = await OAuthServer.StartAsync();
-        // The server's self-signed certificate is trusted through the user's root store while it runs.
+        // The discovery probes https://host/ on the default port, so the server listens on 443
+        // (which takes root). Its self-signed certificate is trusted through the user's root
+        // store while it runs.
+        await using var server = await OAuthServer.StartAsync(port: 443);
         server.TrustForCurrentUser();
 
-        var client = new OAuthProtocolClient();
-        var metadata = await client.GetMetadataAsync(server.Issuer);
-        var endpoints = client.CreateEndpoints(server.Issuer, metadata, OAuthTrustSource.Discovered);
-        var registration = await client.RegisterClientAsync(endpoints.RegistrationEndpoint!, "openid email", preferCustomScheme: false);
-        Console.WriteLine($"008 issuer {metadata.Issuer}: client {registration.ClientId} registered with a {registration.RedirectKind} redirect");
+        var store = new Store();
+        using var provider = new ServiceCollection()
+            .AddSingleton<IOAuthTokenStore>(store)
+            .AddSingleton<IKnownImapProviderCatalog, Catalog>()
+            .AddSingleton<IExternalLauncher, Browser>()
+            .AddSeldevexOAuth()
+            .BuildServiceProvider();
 
-        var state = GoogleAuthorizationPkce.CreateState();
-        var verifier = GoogleAuthorizationPkce.CreateCodeVerifier();
-        var challenge = Convert.ToBase64String(SHA256.HashData(Encoding.ASCII.GetBytes(verifier))).TrimEnd('=').Replace('+', '-').Replace('/', '_');
+        var found = await provider.GetRequiredService<IOAuthIssuerDiscoveryService>().DiscoverAsync("localhost");
+        Console.WriteLine($"008 discovery for localhost: issuer {found.Profile!.Issuer}, scopes '{string.Join(' ', found.SupportedScopes)}', " +
+                          $"confirm issuer host: {(found.RequiresIssuerConfirmation ? found.IssuerHost : "no")}");
 
-        var received = await new OAuthLoopbackReceiver(new Browser(), null!).ReceiveAsync(
-            redirect => client.BuildAuthorizationUri(endpoints, registration.ClientId, "openid email", null!, redirect, state, challenge, "ann@example.com"),
-            state,
-            server.Issuer,
-            "Stand-in server",
-            null,
-            TimeSpan.FromSeconds(30),
-            CancellationToken.None);
-        Console.WriteLine($"008 code received on {received!.RedirectUri}");
+        var tokens = provider.GetRequiredService<IOAuthTokenService>();
+        found.Profile.Scopes = "openid email";
+        var session = await tokens.SignInAsync(found.Profile);
+        Console.WriteLine($"008 signed in: client {session.Profile.ClientId}, key {session.Key}, refresh token kept: {session.HasRefreshToken}");
 
-        var tokens = await client.ExchangeCodeAsync(endpoints.TokenEndpoint, registration.ClientId, received.Code, verifier, received.RedirectUri, null!);
-        Console.WriteLine($"008 signed in: access token {tokens.AccessToken[..8]}..., expires {tokens.ExpiresAtUtc:O}, scope '{tokens.Scope}'");
-
-        var refreshed = await client.RefreshAsync(endpoints.TokenEndpoint, registration.ClientId, tokens.RefreshToken!, null!);
-        Console.WriteLine($"008 refreshed: access token {refreshed.AccessToken[..8]}...");
-
-        await client.RevokeAsync(endpoints.RevocationEndpoint!, registration.ClientId, refreshed.RefreshToken!, "refresh_token");
-        Console.WriteLine("008 refresh token revoked");
+        var access = await tokens.GetAccessTokenAsync(session.Key);
+        var refreshed = await tokens.RefreshNowAsync(session.Key);
+        Console.WriteLine($"008 access token {access[..8]}..., refreshed {refreshed[..8]}..., expires {store.Tokens[session.Key].ExpiresAtUtc:O}");
     }
 
     /// <summary>
@@ -72,4 +65,20 @@ internal static class Part008
             return Task.FromResult(new PlatformOperationResult(PlatformOperationStatus.Success));
         }
     }
+
+    private sealed class Store : IOAuthTokenStore
+    {
+        public ConcurrentDictionary<Guid, OAuthStoredToken> Tokens { get; } = new();
+
+        public Task<OAuthStoredToken?> LoadAsync(Guid key, CancellationToken cancellationToken = default)
+            => Task.FromResult(Tokens.TryGetValue(key, out var token) ? token : null);
+
+        public Task SaveAsync(Guid key, OAuthStoredToken token, CancellationToken cancellationToken = default)
+        {
+            Tokens[key] = token;
+            return Task.CompletedTask;
+        }
+    }
+
+    private sealed class Catalog : IKnownImapProviderCatalog;
 }

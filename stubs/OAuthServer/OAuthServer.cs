@@ -48,8 +48,8 @@ public sealed class OAuthServer : IAsyncDisposable
     /// <summary>The self-signed certificate the server presents (127.0.0.1 and localhost).</summary>
     public X509Certificate2 Certificate { get; }
 
-    /// <summary>Starts a server on a free port of 127.0.0.1.</summary>
-    public static async Task<OAuthServer> StartAsync(CancellationToken cancellationToken = default)
+    /// <summary>Starts a server on 127.0.0.1, on the given port or else a free one.</summary>
+    public static async Task<OAuthServer> StartAsync(int port = 0, CancellationToken cancellationToken = default)
     {
         var certificate = CreateCertificate();
         var state = new ServerState();
@@ -57,7 +57,7 @@ public sealed class OAuthServer : IAsyncDisposable
         var builder = WebApplication.CreateSlimBuilder();
         builder.Logging.ClearProviders();
         builder.WebHost.ConfigureKestrel(options =>
-            options.Listen(IPAddress.Loopback, 0, listen => listen.UseHttps(certificate)));
+            options.Listen(IPAddress.Loopback, port, listen => listen.UseHttps(certificate)));
 
         var app = builder.Build();
 

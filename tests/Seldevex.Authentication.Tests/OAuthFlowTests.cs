@@ -1,8 +1,10 @@
 using Microsoft.Extensions.DependencyInjection;
 using Seldevex.Authentication.OAuth;
+using Seldevex.Core.Domain.Entities.Shared;
 using Seldevex.Core.Domain.Enums;
 using Seldevex.Core.Domain.Exceptions;
 using Seldevex.Core.Domain.Interfaces;
+using Seldevex.Core.Domain.Models.Authorization;
 using Seldevex.Stubs;
 
 namespace Seldevex.Authentication.Tests;
@@ -13,46 +15,90 @@ public sealed class OAuthFlowTests(OAuthServerFixture fixture)
     private readonly OAuthServer _server = fixture.Server;
     private readonly OAuthProtocolClient _client = new();
 
-    private async Task<(OAuthEndpoints Endpoints, string ClientId)> DiscoverAndRegisterAsync()
+    private AccountOAuthProfile Profile => new() { Issuer = _server.Issuer, Scopes = "openid email", TrustSource = OAuthTrustSource.Discovered };
+
+    /// <summary>The services as the application registers them, with the platform's parts added.</summary>
+    private static ServiceProvider Services(InMemoryTokenStore store, Action<IServiceCollection> platform)
     {
-        var metadata = await _client.GetMetadataAsync(_server.Issuer);
-        var endpoints = _client.CreateEndpoints(_server.Issuer, metadata, OAuthTrustSource.Discovered);
-        var registration = await _client.RegisterClientAsync(endpoints.RegistrationEndpoint!, "openid email", preferCustomScheme: false);
-        Assert.Equal(OAuthRedirectKind.Loopback, registration.RedirectKind);
-        return (endpoints, registration.ClientId);
+        var services = new ServiceCollection()
+            .AddSingleton<IOAuthTokenStore>(store)
+            .AddSingleton<IKnownImapProviderCatalog, EmptyProviderCatalog>();
+        platform(services);
+        return services.AddSeldevexOAuth().BuildServiceProvider();
     }
 
-    private static Task<OAuthLoopbackReceiver.Result?> ReceiveAsync(
-        OAuthEndpoints endpoints, string clientId, string urlState, string expectedState, string? issuer, string? challenge)
-        => new OAuthLoopbackReceiver(new BrowserLauncher(), null!)
-            .ReceiveAsync(redirect => new OAuthProtocolClient().BuildAuthorizationUri(endpoints, clientId, "openid email", null!, redirect, urlState, challenge!, "ann@example.com"),
-                          expectedState, issuer, "Stand-in", null, TimeSpan.FromSeconds(20), CancellationToken.None);
+    /// <summary>A platform without loopback redirects, whose browser sign-in goes through the broker.</summary>
+    private static Action<IServiceCollection> CustomScheme(Func<Uri, Uri> tamper) => services => services
+        .AddSingleton<IPlatformCapabilities>(new Capabilities())
+        .AddSingleton<IOAuthBrowserBroker>(new Broker(async uri => tamper(await new BrowserLauncher().FollowAsync(uri))));
 
-    private async Task<(OAuthEndpoints Endpoints, string ClientId, OAuthTokenResult Tokens)> SignInAsync()
+    [Fact]
+    public async Task SignIn_Loopback_ThenRefresh_AndRevoke_RunAgainstTheServer()
     {
-        var (endpoints, clientId) = await DiscoverAndRegisterAsync();
-        var (verifier, challenge) = Pkce.Create();
-        var received = await ReceiveAsync(endpoints, clientId, "s1", "s1", _server.Issuer, challenge);
-        var tokens = await _client.ExchangeCodeAsync(endpoints.TokenEndpoint, clientId, received!.Code, verifier, received.RedirectUri, null!);
-        return (endpoints, clientId, tokens);
+        var store = new InMemoryTokenStore();
+        using var provider = Services(store, services => services.AddSingleton<IExternalLauncher>(new BrowserLauncher()));
+        var service = provider.GetRequiredService<IOAuthTokenService>();
+
+        var session = await service.SignInAsync(Profile);
+
+        Assert.True(session.HasRefreshToken);
+        Assert.False(string.IsNullOrEmpty(session.Profile.ClientId));
+        var stored = store.Tokens[session.Key];
+        Assert.Equal("openid email", stored.Scope);
+        // A fresh token is handed out as it is; a due one is refreshed and the rotation kept.
+        Assert.Equal(stored.AccessToken, await service.GetAccessTokenAsync(session.Key));
+        var (access, refresh) = (stored.AccessToken, stored.RefreshToken);
+        stored.ExpiresAtUtc = DateTimeOffset.UtcNow.AddSeconds(30);
+        Assert.NotEqual(access, await service.GetAccessTokenAsync(session.Key));
+        Assert.NotEqual(refresh, store.Tokens[session.Key].RefreshToken);
+        Assert.True(store.Tokens[session.Key].ExpiresAtUtc > DateTimeOffset.UtcNow.AddMinutes(50));
+
+        await _client.RevokeAsync(new Uri(session.Profile.RevocationEndpoint), session.Profile.ClientId, store.Tokens[session.Key].RefreshToken!, "refresh_token");
+        await Assert.ThrowsAsync<OAuthGrantInvalidException>(() => service.RefreshNowAsync(session.Key));
+        await Assert.ThrowsAsync<OAuthGrantInvalidException>(() => service.GetAccessTokenAsync(Guid.NewGuid()));
     }
 
     [Fact]
-    public async Task SignIn_Refresh_Revoke_RunAgainstTheServer()
+    public async Task SignIn_WithoutLoopback_TakesTheCodeFromTheBrokersCallback()
     {
-        var (endpoints, clientId, tokens) = await SignInAsync();
-        Assert.False(string.IsNullOrEmpty(tokens.AccessToken));
-        Assert.True(tokens.ExpiresAtUtc > DateTimeOffset.UtcNow.AddMinutes(50));
-        Assert.Equal("openid email", tokens.Scope);
+        var store = new InMemoryTokenStore();
+        using var provider = Services(store, CustomScheme(callback => callback));
 
-        var refreshed = await _client.RefreshAsync(endpoints.TokenEndpoint, clientId, tokens.RefreshToken!, null!);
-        Assert.NotEqual(tokens.AccessToken, refreshed.AccessToken);
+        var session = await provider.GetRequiredService<IOAuthTokenService>().SignInAsync(Profile);
 
-        await _client.RevokeAsync(endpoints.RevocationEndpoint!, clientId, refreshed.RefreshToken!, "refresh_token");
-        var refused = await Assert.ThrowsAsync<OAuthProtocolException>(
-            () => _client.RefreshAsync(endpoints.TokenEndpoint, clientId, refreshed.RefreshToken!, null!));
-        Assert.Equal("invalid_grant", refused.OAuthError);
-        Assert.False(refused.IsTransient);
+        Assert.Equal(session.Profile.ClientId, store.Tokens[session.Key].ClientId);
+        Assert.False(string.IsNullOrEmpty(store.Tokens[session.Key].AccessToken));
+    }
+
+    [Theory]
+    [InlineData("state=", "state=x", OAuthSignInFailureKind.InvalidResponse)]
+    [InlineData("iss=", "iss=https%3A%2F%2Fissuer.example&was=", OAuthSignInFailureKind.InvalidResponse)]
+    [InlineData("code=", "error=access_denied&code=", OAuthSignInFailureKind.ProviderError)]
+    public async Task SignIn_CallbackNotForThisSignIn_IsRefused(string part, string replacement, OAuthSignInFailureKind expected)
+    {
+        using var provider = Services(new InMemoryTokenStore(), CustomScheme(callback => new Uri(callback.AbsoluteUri.Replace(part, replacement))));
+
+        var refused = await Assert.ThrowsAsync<OAuthSignInException>(() => provider.GetRequiredService<IOAuthTokenService>().SignInAsync(Profile));
+        Assert.Equal(expected, refused.Kind);
+    }
+
+    [Fact]
+    public async Task Discovery_FindsTheIssuerOfAMailHost_OrNothing()
+    {
+        using var provider = Services(new InMemoryTokenStore(), _ => { });
+        var discovery = provider.GetRequiredService<IOAuthIssuerDiscoveryService>();
+
+        var found = await discovery.DiscoverAsync("localhost");
+
+        Assert.Equal(_server.Issuer, found.Profile!.Issuer);
+        Assert.Equal(OAuthTrustSource.Discovered, found.Profile.TrustSource);
+        Assert.Contains("openid", found.SupportedScopes);
+        Assert.False(found.OfferedWithoutClient);
+        // The issuer 127.0.0.1 is not of localhost's registrable domain.
+        Assert.True(found.RequiresIssuerConfirmation);
+        Assert.Equal("127.0.0.1", found.IssuerHost);
+
+        Assert.Same(OAuthDiscoveryResult.NotOffered, await discovery.DiscoverAsync("not a host"));
     }
 
     [Fact]
@@ -62,26 +108,6 @@ public sealed class OAuthFlowTests(OAuthServerFixture fixture)
         var localhost = _server.Issuer.Replace("127.0.0.1", "localhost");
         var refused = await Assert.ThrowsAsync<OAuthProtocolException>(() => _client.GetMetadataAsync(localhost));
         Assert.Equal("issuer_mismatch", refused.OAuthError);
-    }
-
-    [Theory]
-    [InlineData("state", OAuthSignInFailureKind.InvalidResponse)]
-    [InlineData("issuer", OAuthSignInFailureKind.InvalidResponse)]
-    [InlineData("error", OAuthSignInFailureKind.ProviderError)]
-    public async Task Callback_NotForThisSignIn_IsRefused(string fault, OAuthSignInFailureKind expected)
-    {
-        var (endpoints, clientId) = await DiscoverAndRegisterAsync();
-        var (_, challenge) = Pkce.Create();
-
-        var refused = await Assert.ThrowsAsync<OAuthSignInException>(() => ReceiveAsync(
-            endpoints,
-            clientId,
-            "s3",
-            fault == "state" ? "other-state" : "s3",
-            fault == "issuer" ? "https://issuer.example" : _server.Issuer,
-            // Without a PKCE challenge the server answers with error=invalid_request.
-            fault == "error" ? null : challenge));
-        Assert.Equal(expected, refused.Kind);
     }
 
     [Fact]
@@ -108,36 +134,6 @@ public sealed class OAuthFlowTests(OAuthServerFixture fixture)
     }
 
     [Fact]
-    public async Task TokenService_RefreshesADueToken_AndKeepsIt()
-    {
-        var (endpoints, clientId, tokens) = await SignInAsync();
-        var store = new InMemoryTokenStore();
-        var key = Guid.NewGuid();
-        store.Tokens[key] = new OAuthStoredToken
-        {
-            TokenEndpoint = endpoints.TokenEndpoint.AbsoluteUri,
-            ClientId = clientId,
-            AccessToken = tokens.AccessToken,
-            RefreshToken = tokens.RefreshToken,
-            ExpiresAtUtc = DateTimeOffset.UtcNow.AddSeconds(30),
-        };
-        var service = new OAuthTokenService(_client, store, () => null, () => null, () => null, true);
-
-        var access = await service.GetAccessTokenAsync(key);
-        Assert.NotEqual(tokens.AccessToken, access);
-        Assert.NotEqual(tokens.RefreshToken, store.Tokens[key].RefreshToken);
-        Assert.True(store.Tokens[key].ExpiresAtUtc > DateTimeOffset.UtcNow.AddMinutes(50));
-
-        // Not due any more: the kept token is handed out as it is.
-        Assert.Equal(access, await service.GetAccessTokenAsync(key));
-
-        // A refresh token the server no longer knows is an invalid grant.
-        store.Tokens[key].RefreshToken = tokens.RefreshToken;
-        await Assert.ThrowsAsync<OAuthGrantInvalidException>(() => service.RefreshNowAsync(key));
-        await Assert.ThrowsAsync<OAuthGrantInvalidException>(() => service.GetAccessTokenAsync(Guid.NewGuid()));
-    }
-
-    [Fact]
     public async Task TokenService_UnreachableIssuer_IsTransient()
     {
         var store = new InMemoryTokenStore();
@@ -160,24 +156,16 @@ public sealed class OAuthFlowTests(OAuthServerFixture fixture)
         await Assert.ThrowsAsync<OAuthTransientException>(() => service.GetAccessTokenAsync(key));
     }
 
-    [Fact]
-    public void AddSeldevexOAuth_ResolvesItsServices()
-    {
-        using var provider = new ServiceCollection()
-            .AddSingleton<IOAuthTokenStore, InMemoryTokenStore>()
-            .AddSingleton<IKnownImapProviderCatalog, EmptyProviderCatalog>()
-            .AddSeldevexOAuth()
-            .BuildServiceProvider();
-
-        Assert.IsType<OAuthProtocolClient>(provider.GetRequiredService<IOAuthProtocolClient>());
-        Assert.IsType<OAuthTokenService>(provider.GetRequiredService<IOAuthTokenService>());
-        Assert.IsType<OAuthIssuerDiscoveryService>(provider.GetRequiredService<IOAuthIssuerDiscoveryService>());
-    }
-
-    private sealed class Broker(Func<Uri, Task<Uri>> browse) : ISeldevexAccountBrowserAuthBroker
+    private sealed class Broker(Func<Uri, Task<Uri>> browse) : IOAuthBrowserBroker
     {
         public Task<Uri> AuthorizeAsync(Uri authorizationUri, string callbackScheme, CancellationToken cancellationToken)
             => browse(authorizationUri);
+    }
+
+    private sealed class Capabilities : IPlatformCapabilities
+    {
+        public bool PushRelay => false;
+        public bool OAuthLoopbackRedirect => false;
     }
 
     private sealed class RoutingHandler(Func<Uri, Uri> route) : DelegatingHandler(new HttpClientHandler())

@@ -1,6 +1,4 @@
 using System.Collections.Concurrent;
-using System.Security.Cryptography;
-using System.Text;
 using Seldevex.Authentication.OAuth;
 using Seldevex.Core.Domain.Enums;
 using Seldevex.Core.Domain.Interfaces;
@@ -9,14 +7,17 @@ using Seldevex.Stubs;
 
 namespace Seldevex.Authentication.Tests;
 
-/// <summary>One stand-in server for all tests, trusted through the current user's root store.</summary>
+/// <summary>
+/// One stand-in server for all tests, trusted through the current user's root store. It listens
+/// on 443, where the issuer discovery probes a mail host, so the tests run as root (as CI does).
+/// </summary>
 public sealed class OAuthServerFixture : IAsyncLifetime
 {
     public OAuthServer Server { get; private set; } = null!;
 
     public async Task InitializeAsync()
     {
-        Server = await OAuthServer.StartAsync();
+        Server = await OAuthServer.StartAsync(port: 443);
         Server.TrustForCurrentUser();
     }
 
@@ -80,13 +81,3 @@ internal sealed class InMemoryTokenStore : IOAuthTokenStore
 }
 
 internal sealed class EmptyProviderCatalog : IKnownImapProviderCatalog;
-
-internal static class Pkce
-{
-    public static (string Verifier, string Challenge) Create()
-    {
-        var verifier = Convert.ToBase64String(RandomNumberGenerator.GetBytes(32)).TrimEnd('=').Replace('+', '-').Replace('/', '_');
-        var challenge = Convert.ToBase64String(SHA256.HashData(Encoding.ASCII.GetBytes(verifier))).TrimEnd('=').Replace('+', '-').Replace('/', '_');
-        return (verifier, challenge);
-    }
-}

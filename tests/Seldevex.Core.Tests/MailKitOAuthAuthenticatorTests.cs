@@ -31,6 +31,9 @@ public class MailKitOAuthAuthenticatorTests
             Calls.Add("refresh");
             return _tokens.Count > 0 ? Task.FromResult(_tokens.Dequeue()) : throw new OAuthGrantInvalidException("The grant was revoked.");
         }
+
+        public Task<Seldevex.Core.Domain.Models.Authorization.OAuthSetupSession> SignInAsync(Seldevex.Core.Domain.Entities.Shared.AccountOAuthProfile profile, CancellationToken cancellationToken = default)
+            => throw new NotSupportedException();
     }
 
     private static async Task<ImapClient> ConnectAsync(ImapOAuthServer server)

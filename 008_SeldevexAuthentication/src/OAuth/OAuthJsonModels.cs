@@ -23,6 +23,9 @@ public sealed class OAuthServerMetadata
 
     [JsonPropertyName("registration_endpoint")]
     public string? RegistrationEndpoint { get; set; }
+
+    [JsonPropertyName("scopes_supported")]
+    public List<string>? ScopesSupported { get; set; }
 }
 
 /// <summary>

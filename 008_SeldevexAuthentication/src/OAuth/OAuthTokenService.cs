@@ -2,14 +2,17 @@ using System;
 using System.Threading;
 using System.Threading.Tasks;
 using Serilog;
+using Seldevex.Core.Domain.Entities.Shared;
 using Seldevex.Core.Domain.Exceptions;
 using Seldevex.Core.Domain.Interfaces;
+using Seldevex.Core.Domain.Models.Authorization;
 
 namespace Seldevex.Authentication.OAuth;
 
 /// <summary>
-/// Hands out the access token of a stored OAuth grant, refreshing it through the protocol client
-/// when it is due and keeping the result in the token store.
+/// Runs the interactive OAuth sign-in and hands out the access token of a stored OAuth grant,
+/// refreshing it through the protocol client when it is due and keeping the result in the token
+/// store.
 /// </summary>
 public sealed class OAuthTokenService : IOAuthTokenService
 {
@@ -19,10 +22,19 @@ public sealed class OAuthTokenService : IOAuthTokenService
     /// </summary>
     private static readonly TimeSpan RefreshMargin = TimeSpan.FromMinutes(2);
 
+    /// <summary>
+    /// How long the user has to finish the sign-in in the browser.
+    /// </summary>
+    private static readonly TimeSpan SignInTimeout = TimeSpan.FromMinutes(5);
+
     private static readonly ILogger Logger = Log.ForContext<OAuthTokenService>();
 
     private readonly IOAuthProtocolClient _protocolClient;
     private readonly IOAuthTokenStore _tokenStore;
+    private readonly Func<IOAuthBrowserBroker?> _browserBroker;
+    private readonly Func<IExternalLauncher?> _launcher;
+    private readonly Func<IExternalBrowserAuthenticationPresenter?> _presenter;
+    private readonly bool _allowLoopbackRedirect;
 
     // One refresh at a time: a refresh token may be rotated by the server, so two refreshes with
     // the same one would make the second fail.
@@ -37,6 +49,82 @@ public sealed class OAuthTokenService : IOAuthTokenService
     {
         _protocolClient = protocolClient;
         _tokenStore = tokenStore;
+        _browserBroker = browserBroker;
+        _launcher = launcher;
+        _presenter = presenter;
+        _allowLoopbackRedirect = allowLoopbackRedirect;
+    }
+
+    /// <summary>
+    /// Signs in with the profile's issuer: registers a client when the profile has none, gets the
+    /// code through a loopback redirect or the browser broker's custom-scheme callback, exchanges
+    /// it with PKCE and keeps the grant under a new key.
+    /// </summary>
+    /// <exception cref="OAuthSignInException">The browser sign-in gave no code; the errors of
+    /// the loopback receiver and of <see cref="OAuthAuthorizationCallback.ReadCode"/> pass through.</exception>
+    public async Task<OAuthSetupSession> SignInAsync(AccountOAuthProfile profile, CancellationToken cancellationToken = default)
+    {
+        var endpoints = await _protocolClient.ResolveEndpointsAsync(profile, cancellationToken).ConfigureAwait(false);
+
+        var clientId = profile.ClientId;
+        var redirectKind = _allowLoopbackRedirect ? OAuthRedirectKind.Loopback : OAuthRedirectKind.CustomScheme;
+        if (string.IsNullOrWhiteSpace(clientId))
+        {
+            var registration = await _protocolClient.RegisterClientAsync(endpoints.RegistrationEndpoint!,
+                                                                         profile.Scopes,
+                                                                         preferCustomScheme: !_allowLoopbackRedirect,
+                                                                         cancellationToken,
+                                                                         _allowLoopbackRedirect).ConfigureAwait(false);
+            clientId = registration.ClientId;
+            redirectKind = registration.RedirectKind;
+        }
+
+        var state = GoogleAuthorizationPkce.CreateState();
+        var verifier = GoogleAuthorizationPkce.CreateCodeVerifier();
+        var challenge = GoogleAuthorizationPkce.CreateChallenge(verifier);
+        Uri Authorize(Uri redirect) => _protocolClient.BuildAuthorizationUri(endpoints, clientId, profile.Scopes, null!, redirect, state, challenge, null!);
+
+        string code;
+        Uri redirectUri;
+        if (redirectKind == OAuthRedirectKind.Loopback)
+        {
+            var launcher = _launcher() ?? throw NoBrowser();
+            var received = await new OAuthLoopbackReceiver(launcher, _presenter()!)
+                .ReceiveAsync(Authorize, state, endpoints.Issuer, new Uri(endpoints.Issuer).Host, null, SignInTimeout, cancellationToken)
+                .ConfigureAwait(false);
+            (code, redirectUri) = (received!.Code, received.RedirectUri);
+        }
+        else
+        {
+            var broker = _browserBroker() ?? throw NoBrowser();
+            redirectUri = OAuthRedirect.CustomSchemeRedirectUri;
+            var callback = await broker.AuthorizeAsync(Authorize(redirectUri), redirectUri.Scheme, cancellationToken).ConfigureAwait(false);
+            code = OAuthAuthorizationCallback.ReadCode(callback.Query, isAbsoluteRedirect: true, state, endpoints.Issuer);
+        }
+
+        var tokens = await _protocolClient.ExchangeCodeAsync(endpoints.TokenEndpoint, clientId, code, verifier, redirectUri, null!, cancellationToken)
+                                          .ConfigureAwait(false);
+        var key = Guid.NewGuid();
+        await _tokenStore.SaveAsync(key, new OAuthStoredToken
+        {
+            TokenEndpoint = endpoints.TokenEndpoint.AbsoluteUri,
+            ClientId = clientId,
+            AccessToken = tokens.AccessToken,
+            RefreshToken = tokens.RefreshToken,
+            ExpiresAtUtc = tokens.ExpiresAtUtc,
+            Scope = tokens.Scope,
+        }, cancellationToken).ConfigureAwait(false);
+
+        // The session's profile names the client and endpoints the grant was made with.
+        var signedIn = profile.Clone();
+        signedIn.ClientId = clientId;
+        signedIn.AuthorizationEndpoint = endpoints.AuthorizationEndpoint.AbsoluteUri;
+        signedIn.TokenEndpoint = endpoints.TokenEndpoint.AbsoluteUri;
+        signedIn.RevocationEndpoint = endpoints.RevocationEndpoint?.AbsoluteUri!;
+        return new OAuthSetupSession(key, signedIn) { HasRefreshToken = !string.IsNullOrEmpty(tokens.RefreshToken) };
+
+        static OAuthSignInException NoBrowser()
+            => new(OAuthSignInFailureKind.Infrastructure, "No browser is available on this device for the sign-in.", null);
     }
 
     /// <summary>
