@@ -18,7 +18,7 @@ public static class DateTimeDisplayFormatter
         var dayEnd = dayStart;
         while (dayEnd < pattern.Length && pattern[dayEnd] is not (' ' or 'M')) dayEnd++;
         var dayFormat = dayEnd - dayStart == 1 ? "%d" : pattern[dayStart..dayEnd];
-        bool dayFirst = pattern.IndexOf('d') < pattern.IndexOf('M');
+        bool dayFirst = dayStart < pattern.IndexOf('M');
         return dayFirst
             ? start.ToString(dayFormat, culture) + " - " + end.ToString(pattern, culture)
             : start.ToString(pattern, culture) + " - " + end.ToString(dayFormat, culture);
