@@ -117,7 +117,7 @@ public sealed partial class HtmlContentSanitizer : IHtmlContentSanitizer
         return HiddenMarker().IsMatch(marker);
     }
 
-    [System.Text.RegularExpressions.GeneratedRegex(@"(?:display\s*:\s*none|visibility\s*:\s*hidden|opacity\s*:\s*0(?:[;\s]|$)|font-size\s*:\s*0(?:px|pt|em|rem|%|[;\s]))", System.Text.RegularExpressions.RegexOptions.IgnoreCase)]
+    [System.Text.RegularExpressions.GeneratedRegex(@"(?:display\s*:\s*none|visibility\s*:\s*hidden|opacity\s*:\s*0(?:[;\s]|$)|font-size\s*:\s*0(?:px|pt|em|rem|%|[;\s]|$))", System.Text.RegularExpressions.RegexOptions.IgnoreCase)]
     private static partial System.Text.RegularExpressions.Regex HiddenStyle();
 
     [System.Text.RegularExpressions.GeneratedRegex(@"(?:^|[\s_-])(?:hidden|preheader|preview|tracking|tracker|pixel)(?:$|[\s_-])", System.Text.RegularExpressions.RegexOptions.IgnoreCase)]
