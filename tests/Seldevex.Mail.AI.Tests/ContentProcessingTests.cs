@@ -66,6 +66,10 @@ public class ContentProcessingTests
         Assert.Contains("<details><summary>Quoted history</summary><blockquote>Earlier</blockquote></details>", reader);
 
         Assert.Contains("<p>Hallo <b>Welt</b></p>", result.ApplyTranslations(translations));
+
+        var knowledge = new MailContentProjector().Project(
+            "<p>Visible <span style=\"display:none\">secret</span></p>", MailContentProjectionProfile.KnowledgeBase);
+        Assert.Equal("Visible", knowledge.Projection.NormalizedText);
     }
 
     [Theory]

@@ -240,6 +240,12 @@ public sealed partial class MailContentProjector : IMailContentProjector
         var binding = CreateBinding(wrapper, section, state);
         if (binding is null)
         {
+            foreach (var node in wrapper.ChildNodes.ToArray())
+            {
+                node.Remove();
+                parent.InsertBefore(node, wrapper);
+            }
+
             wrapper.Remove();
             return;
         }
@@ -320,6 +326,11 @@ public sealed partial class MailContentProjector : IMailContentProjector
         if (node.Name == "br")
         {
             builder.AppendLine();
+            return;
+        }
+
+        if (DroppedElements.Contains(node.Name) || IsHidden(node))
+        {
             return;
         }
 
