@@ -8,5 +8,9 @@ public sealed class VisibleTextExtractor : IVisibleTextExtractor
     /// A null input is treated as empty, so the result is never built from null.
     /// </summary>
     public string Extract(string sanitizedHtml)
-        => MailTextNormalizer.Normalize(HtmlEntity.DeEntitize(sanitizedHtml ?? string.Empty));
+    {
+        var document = new HtmlDocument();
+        document.LoadHtml(sanitizedHtml ?? string.Empty);
+        return MailTextNormalizer.Normalize(HtmlEntity.DeEntitize(document.DocumentNode.InnerText ?? string.Empty));
+    }
 }
