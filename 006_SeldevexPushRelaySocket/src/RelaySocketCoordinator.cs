@@ -452,6 +452,15 @@ namespace Seldevex.PushRelay.Socket
 				{
 					// A reconnect, a newer retry or stop replaced or cancelled the retry.
 				}
+				finally
+				{
+					lock (_gate)
+					{
+						if (ReferenceEquals(_retry, retry)) _retry = null;
+					}
+
+					retry.Dispose();
+				}
 			});
 		}
 
