@@ -230,7 +230,23 @@ public sealed class SeldevexRelaySocketClient : ISeldevexRelaySocketClient, IAsy
 
             State = RelaySocketConnectionState.Connecting;
 
-            var result = await ConnectAsync(session, cancellationToken).ConfigureAwait(false);
+            RelaySocketStartResult result;
+            try
+            {
+                result = await ConnectAsync(session, cancellationToken).ConfigureAwait(false);
+            }
+            catch
+            {
+                lock (_gate)
+                {
+                    _session = null;
+                }
+
+                State = RelaySocketConnectionState.Stopped;
+                session.Lifetime.Cancel();
+                await session.DisposeConnectionAsync().ConfigureAwait(false);
+                throw;
+            }
             // On a failed first connect the session is torn down completely. The next StartAsync
             // then begins from scratch, and no reconnect loop is left running.
             if (!result.IsConnected)
@@ -652,10 +668,20 @@ public sealed class SeldevexRelaySocketClient : ISeldevexRelaySocketClient, IAsy
 
         await session.ReleaseAsync(attempt).ConfigureAwait(false);
 
-        // Only a relay restart spreads the first retry. Other causes go straight to the backoff
-        // ladder.
-        session.SpreadNextReconnect = reason == RelaySocketDisconnectReason.RelayRestarting;
-        session.ReconnectTask = Task.Run(() => ReconnectLoopAsync(session));
+        lock (_gate)
+        {
+            // A reconnect loop that is still running sees this close, through its own attempt or
+            // through the Reconnecting state, and retries by itself.
+            if (session.ReconnectTask is { IsCompleted: false })
+            {
+                return;
+            }
+
+            // Only a relay restart spreads the first retry. Other causes go straight to the backoff
+            // ladder.
+            session.SpreadNextReconnect = reason == RelaySocketDisconnectReason.RelayRestarting;
+            session.ReconnectTask = Task.Run(() => ReconnectLoopAsync(session));
+        }
     }
 
     /// <summary>Limits how often a replaced connection may reconnect within a window.</summary>
@@ -714,9 +740,17 @@ public sealed class SeldevexRelaySocketClient : ISeldevexRelaySocketClient, IAsy
             if (result.IsConnected)
             {
                 // On success the loop clears its own handle. A later close then starts a new loop
-                // rather than finding a finished one.
-                session.ReconnectTask = null;
-                return;
+                // rather than finding a finished one; a close that came first keeps this one going.
+                lock (_gate)
+                {
+                    if (State != RelaySocketConnectionState.Reconnecting)
+                    {
+                        session.ReconnectTask = null;
+                        return;
+                    }
+                }
+
+                continue;
             }
 
             session.FailedAttempts++;
