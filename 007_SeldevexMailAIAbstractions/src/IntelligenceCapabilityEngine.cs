@@ -125,7 +125,10 @@ public static class IntelligenceCapabilityEngine
         ArgumentNullException.ThrowIfNull(artifacts);
 
         return artifacts
-            .Where(artifact => !artifact.IsDeleted && TryGetDefinition(artifact.CapabilityId, out _))
+            .Where(artifact => TryGetDefinition(artifact.CapabilityId, out _))
+            .GroupBy(static artifact => (artifact.RemoteMessageId, artifact.CapabilityId))
+            .Select(static group => group.MaxBy(static artifact => artifact.ArtifactRevision)!)
+            .Where(static artifact => !artifact.IsDeleted)
             .GroupBy(static artifact => artifact.RemoteMessageId, StringComparer.Ordinal)
             .Select(ProjectMessage)
             .OrderBy(static message => message.RemoteMessageId, StringComparer.Ordinal)

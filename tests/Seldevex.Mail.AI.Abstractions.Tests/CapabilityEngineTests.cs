@@ -90,6 +90,7 @@ public class CapabilityEngineTests
             Artifact("m2", "smartLabels", 1, false, 1, new SmartLabelsCapabilityPayload([MailSmartLabel.Social])),
             Artifact("m1", "smartLabels", 1, false, 1, new SmartLabelsCapabilityPayload([MailSmartLabel.Social])),
             Artifact("m1", "smartLabels", 2, false, 1, new SmartLabelsCapabilityPayload([MailSmartLabel.Receipt])),
+            Artifact("m1", "suggestedReplies", 0, false, 1, new SuggestedRepliesCapabilityPayload([])),
             Artifact("m1", "suggestedReplies", 1, true, 1, new SuggestedRepliesCapabilityPayload([])),
             Artifact("m1", "retired", 1, false, 1, new SmartLabelsCapabilityPayload([])),
         ]);
