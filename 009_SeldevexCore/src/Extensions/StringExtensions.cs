@@ -18,9 +18,8 @@ public static class StringExtensions
     /// <returns>An updated copy of <paramref name="text" /> where the first occurrence of <paramref name="search"/> was replaced with <paramref name="replace"/>.</returns>
     public static string ReplaceFirst(this string text, string search, string replace)
     {
-        // IndexOf(string) without a comparison is culture-sensitive, so matches can differ from
-        // ordinal ones.
-        int pos = text.IndexOf(search);
+        // Ordinal search, so the matched span is exactly search.Length characters long.
+        int pos = text.IndexOf(search, StringComparison.Ordinal);
 
         if (pos < 0) return text;
 
