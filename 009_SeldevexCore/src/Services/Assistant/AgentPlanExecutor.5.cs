@@ -352,6 +352,7 @@ public sealed partial class AgentPlanExecutor : IAgentPlanExecutor
     private async Task<StepOutcome> MoveToInboxTabAsync(ResolvedStep step, PlanRun run, bool focused, CancellationToken ct)
     {
         var all = await ResolveMailsAsync(step, run, ct).ConfigureAwait(false);
+        if (all.Count == 0) return NothingMatched(step, Translator.VoiceIssue_NoMails);
 
         // Focused and Other tabs exist only for providers whose traits report support; mails of
         // other accounts are dropped silently when at least one mail remains.
