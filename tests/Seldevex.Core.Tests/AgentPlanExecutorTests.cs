@@ -8,10 +8,12 @@ using Seldevex.Core.Domain.Entities.Mail;
 using Seldevex.Core.Domain.Entities.Shared;
 using Seldevex.Core.Domain.Enums;
 using Seldevex.Core.Domain.Interfaces;
+using Seldevex.Core.Domain.Messaging.Server;
 using Seldevex.Core.Domain.Models.Calendar;
 using Seldevex.Core.Domain.Models.Contacts;
 using Seldevex.Core.Domain.Models.Folders;
 using Seldevex.Core.Domain.Models.MailItem;
+using Seldevex.Core.Domain.Models.Synchronization;
 using Seldevex.Core.Providers;
 using Seldevex.Core.Requests.Contact;
 using Seldevex.Core.Requests.Folder;
@@ -33,6 +35,7 @@ public class AgentPlanExecutorTests
     private readonly InMemoryTaskService _tasks = new();
     private readonly RecordingDelegator _delegator = new();
     private readonly RecordingHost _host = new();
+    private readonly StrongReferenceMessenger _messenger = new();
     private readonly AgentPlanExecutor _executor;
     private readonly InMemoryAccountService _accounts = new();
     private readonly InMemoryFolderService _folders = new();
@@ -54,7 +57,7 @@ public class AgentPlanExecutorTests
         _tasks.Lists.Add(_list);
 
         _executor = new AgentPlanExecutor(_mail, _folders, _delegator, _calendar, _tasks, contactService: null!, mailCategoryService: null!,
-            mimeFileService: null!, new FixedPreferences(), _accounts, synchronizationManager: null!, new StrongReferenceMessenger(),
+            mimeFileService: null!, new FixedPreferences(), _accounts, synchronizationManager: null!, _messenger,
             new ServiceCollectionProvider(), new MailProviderRegistry(() => []))
         { Host = _host };
     }
@@ -124,6 +127,20 @@ public class AgentPlanExecutorTests
 
         var cancelled = await _executor.ExecuteAsync(plan, null, new CancellationToken(canceled: true));
         Assert.Equal([StepStatus.Cancelled, StepStatus.Skipped], cancelled.Steps.Select(step => step.Status));
+    }
+
+    [Fact]
+    public async Task Syncing_an_account_asks_for_its_mail()
+    {
+        var sent = new List<MailSynchronizationOptions>();
+        _messenger.Register<NewMailSynchronizationRequested>(this, (_, message) => sent.Add(message.Options));
+        var plan = new ResolvedPlan(Guid.NewGuid(), [Step(1, AgentAction.SyncMail, StepTarget.None.Instance, new SystemArgs(_account.Id))], "Sync my work mail", 1, false);
+
+        var outcome = await _executor.ExecuteAsync(plan, null, CancellationToken.None);
+
+        Assert.Equal(StepStatus.Done, Assert.Single(outcome.Steps).Status);
+        var options = Assert.Single(sent);
+        Assert.Equal((_account.Id, MailSynchronizationType.FullFolders), (options.AccountId, options.Type));
     }
 
     [Fact]

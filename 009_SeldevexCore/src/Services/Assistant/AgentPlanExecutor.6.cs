@@ -237,7 +237,7 @@ public sealed partial class AgentPlanExecutor : IAgentPlanExecutor
         foreach (var account in accounts)
         {
             // Fire-and-forget: the step reports the sync as started, not finished.
-            messenger.Send(new NewMailSynchronizationRequested(new MailSynchronizationOptions { AccountId = account.Id, Type = MailSynchronizationType.UpdateProfile }));
+            messenger.Send(new NewMailSynchronizationRequested(new MailSynchronizationOptions { AccountId = account.Id, Type = MailSynchronizationType.FullFolders }));
         }
 
         return Done(step, accounts.Select(account => ItemRef.Account(account.Id)),
