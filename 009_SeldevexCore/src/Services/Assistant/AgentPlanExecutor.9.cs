@@ -16,7 +16,7 @@ public sealed partial class AgentPlanExecutor : IAgentPlanExecutor
     private async Task<StepOutcome> CreateFolderAsync(PlanRun run, ResolvedStep step, StepArgs.FolderArgs? args)
     {
         // Name wins over NewName; both are trimmed, so a name of only spaces counts as missing.
-        var name = args?.Name?.Trim() ?? args?.NewName?.Trim();
+        var name = args?.Name?.Trim() is { Length: > 0 } trimmedName ? trimmedName : args?.NewName?.Trim();
         if (string.IsNullOrWhiteSpace(name))
             return Failed(step, string.Format(CultureInfo.CurrentCulture, Translator.VoiceIssue_Missing, Translator.VoiceIssue_Missing_FolderName));
 
