@@ -722,7 +722,7 @@ public sealed class MailInvitationService : IMailInvitationService
         {
             await _smtpTransport.SendAsync(account, reply, cancellationToken).ConfigureAwait(false);
         }
-        catch (Exception ex) when (ex is not OperationCanceledException)
+        catch (Exception ex)
         {
             Logger.Warning(ex, "The reply to invitation {Uid} could not be sent after the calendar write; undoing the write", invitation.Uid);
 
@@ -738,6 +738,11 @@ public sealed class MailInvitationService : IMailInvitationService
                 // If the undo also fails, the user is told the reply failed after the calendar had
                 // already changed.
                 throw new MailInvitationException(string.Format(Translator.MailInvitationService_ReplyFailedAfterCalendar, ex.Message), ex);
+            }
+
+            if (ex is OperationCanceledException)
+            {
+                throw;
             }
 
             throw new MailInvitationException(string.Format(Translator.MailInvitationService_ReplyFailed, ex.Message), ex);
