@@ -56,6 +56,13 @@ public class CalDavAttachmentRowsTests : IDisposable
         Assert.True(kept.IsDownloaded);
         Assert.True(File.Exists(kept.LocalFilePath));
         Assert.False(File.Exists(before["drop"].LocalFilePath));
+
+        await CalDavAttachmentRows.ReplaceAsync(_calendar, _itemId,
+        [
+            new CalDavEventAttachment { RemoteAttachmentId = "new", FileName = "keep.txt", InlineData = [9] },
+            new CalDavEventAttachment { RemoteAttachmentId = "keep", FileName = "keep.txt" },
+        ], _root, storeInlineData: true);
+        Assert.Equal(new byte[] { 1 }, File.ReadAllBytes(_calendar.Attachments[_itemId].Single(row => row.RemoteAttachmentId == "keep").LocalFilePath));
     }
 
     [Fact]
@@ -92,5 +99,6 @@ public class CalDavAttachmentRowsTests : IDisposable
 
         Assert.Equal(120, safe.Length);
         Assert.EndsWith(".pdf", safe);
+        Assert.Equal(120, CalDavAttachmentRows.ToSafeFileName("notes." + new string('x', 130)).Length);
     }
 }

@@ -148,7 +148,7 @@ public static class CalDavAttachmentRows
             var extension = Path.GetExtension(safe);
             // The extension is kept and the base is cut: a 130-character name ending in ".pdf"
             // keeps 116 characters plus ".pdf", 120 in all.
-            safe = safe[..(MaximumFileNameLength - extension.Length)] + extension;
+            safe = extension.Length < MaximumFileNameLength ? safe[..(MaximumFileNameLength - extension.Length)] + extension : safe[..MaximumFileNameLength];
         }
 
         return string.IsNullOrWhiteSpace(safe) || safe is "." or ".." ? "attachment" : safe;
@@ -185,14 +185,14 @@ public static class CalDavAttachmentRows
             var suffix = 1;
 
             // A taken "a.pdf" becomes "a (1).pdf", then "a (2).pdf", until the path is free.
-            while (usedPaths.Contains(path))
+            while (usedPaths.Contains(path) || File.Exists(path))
             {
                 // Same sanitized name twice in one event: keep both copies side by side.
                 path = Path.Combine(folder, $"{Path.GetFileNameWithoutExtension(safeName)} ({suffix}){Path.GetExtension(safeName)}");
                 suffix++;
             }
 
-            // An existing file at the same path is overwritten in place.
+            // The chosen path is free, so no other copy on disk is overwritten.
             await File.WriteAllBytesAsync(path, data).ConfigureAwait(false);
             return path;
         }
