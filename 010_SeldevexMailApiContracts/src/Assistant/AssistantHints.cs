@@ -16,6 +16,6 @@ public sealed record AssistantHints(
     /// "short" appears in both Tones and Lengths, so a bare value does not say which setting it is.
     /// </summary>
     public static readonly IReadOnlyList<string> Tones = ["formal", "friendly", "short"];
-    public static readonly IReadOnlyList<string> Lengths = ["short", "medium"];
+    public static readonly IReadOnlyList<string> Lengths = ["short", "medium", "long"];
     public static readonly IReadOnlyList<string> Signoffs = ["none", "firstName"];
 }
