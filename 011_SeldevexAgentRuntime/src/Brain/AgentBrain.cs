@@ -182,6 +182,7 @@ public sealed class AgentBrain : IAgentBrain
             // ChangedAt decides both merge wins and prune order, so every revive moves the entry
             // to newest.
             entry.ChangedAt = now;
+            if (!entry.IsLive || entry.Kind == BrainEntryKind.Declined && now - entry.CreatedAt > DeclineRetention) entry.CreatedAt = now;
             entry.DeletedAt = null;
             entry.DeviceId = _document.DeviceId;
             // Only the 8 most recent phrasings are kept. The oldest goes first, and repeats in any
