@@ -80,21 +80,29 @@ public sealed class BrainStore
 
     private async Task WritePendingAsync(CancellationToken ct)
     {
-        BrainDocument? document;
-        lock (_lock)
-        {
-            document = _pending;
-            _pending = null;
-        }
-        if (document is null) return;
+        BrainDocument? document = null;
 
         // The semaphore serializes storage writes, so a flush and a delayed write never write at
         // the same time.
         await _lock.WaitAsync(ct).ConfigureAwait(false);
         try
         {
+            lock (_lock)
+            {
+                document = _pending;
+                _pending = null;
+            }
+            if (document is null) return;
+
             var bytes = JsonSerializer.SerializeToUtf8Bytes(document, BrainJsonContext.Default.BrainDocument);
             await _storage.WriteAsync(bytes, ct).ConfigureAwait(false);
+        }
+        catch
+        {
+            // Keep the unwritten snapshot unless a newer one has replaced it, so the next flush writes it.
+            if (document is not null)
+                lock (_lock) _pending ??= document;
+            throw;
         }
         finally
         {
