@@ -164,6 +164,12 @@ public class BrainSyncTests
         var server = BrainCrypto.DecryptBlob(transport.Blob.Bytes, key).Entries.Select(e => e.Value).Order();
         Assert.Equal(["length=short", "signoff=none", "tone=formal"], server);
         Assert.Contains(brain.Entries, e => e.Value == "signoff=none");
+
+        // An edit made while the upload is in flight stays to be synced.
+        transport.OnUpload = () => brain.RememberAsync(BrainEntryKind.Preference, BrainSubject.Self(), "signoff=kind", BrainSource.Stated, null, CancellationToken.None).GetAwaiter().GetResult();
+        await brain.RememberAsync(BrainEntryKind.Preference, BrainSubject.Self(), "length=long", BrainSource.Stated, null, CancellationToken.None);
+        await sync.FlushAsync(CancellationToken.None);
+        Assert.True(sync.Status.Dirty);
     }
 
     [Fact]
@@ -201,6 +207,7 @@ public class BrainSyncTests
         await second.LoadAsync(CancellationToken.None);
         await second.RememberAsync(BrainEntryKind.Preference, BrainSubject.Self(), "tone=formal", BrainSource.Stated, null, CancellationToken.None);
         await using var two = new BrainSync(second, secondStorage, transport);
+        transport.HideRevisionOnce = true;
         await two.EnableAsync("pw", CancellationToken.None);
         Assert.Equal("2", transport.Blob!.Revision);
 

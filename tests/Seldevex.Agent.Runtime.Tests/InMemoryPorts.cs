@@ -83,12 +83,24 @@ internal sealed class InMemoryTransport : IBrainSyncTransport
     public BrainBlob? Blob { get; set; }
     public int Uploads { get; private set; }
     public int Conflicts { get; private set; }
+    // Lets a test stand for another device writing between the revision check and the upload.
+    public bool HideRevisionOnce { get; set; }
+    // Lets a test stand for an edit made while an upload is in flight.
+    public Action? OnUpload { get; set; }
 
-    public Task<string> GetRevisionAsync(CancellationToken ct) => Task.FromResult(Blob?.Revision!);
+    public Task<string> GetRevisionAsync(CancellationToken ct)
+    {
+        if (!HideRevisionOnce) return Task.FromResult(Blob?.Revision!);
+        HideRevisionOnce = false;
+        return Task.FromResult<string>(null!);
+    }
     public Task<BrainBlob?> DownloadAsync(CancellationToken ct) => Task.FromResult(Blob);
 
     public Task<string> UploadAsync(byte[] blob, string? ifMatchRevision, CancellationToken ct)
     {
+        var onUpload = OnUpload;
+        OnUpload = null;
+        onUpload?.Invoke();
         var current = Blob?.Revision ?? "0";
         if (ifMatchRevision is not null && ifMatchRevision != current)
         {

@@ -53,6 +53,7 @@ public sealed class BrainSync : IAsyncDisposable
 
 	private CancellationTokenSource? _debounce;
 	private bool _disposed;
+	private long _edits;
 
 	public BrainSync(AgentBrain brain, IAgentBrainStorage storage, IBrainSyncTransport transport, TimeProvider? time = null)
 	{
@@ -306,6 +307,9 @@ public sealed class BrainSync : IAsyncDisposable
 		await _gate.WaitAsync(ct).ConfigureAwait(false);
 		try
 		{
+			if (!IsEnabled)
+				return;
+
 			await UploadWithRetryAsync(ct).ConfigureAwait(false);
 		}
 		finally
@@ -333,7 +337,11 @@ public sealed class BrainSync : IAsyncDisposable
 
 		lock (_stateLock)
 		{
-			_state!.Dirty = true;
+			if (_state == null)
+				return;
+
+			_state.Dirty = true;
+			_edits++;
 			Save();
 		}
 
@@ -414,8 +422,15 @@ public sealed class BrainSync : IAsyncDisposable
 		{
 			// Empty server: this device's Brain wins outright. If_match "0" only matches a row that
 			// does not exist, so this cannot clobber a copy that appeared just now.
-			await UploadAsync(ifMatch: "0", ct).ConfigureAwait(false);
-			return;
+			try
+			{
+				await UploadAsync(ifMatch: "0", ct).ConfigureAwait(false);
+				return;
+			}
+			catch (BrainSyncConflictException)
+			{
+				// A copy appeared meanwhile; it is merged below.
+			}
 		}
 
 		if (!await DownloadAndMergeAsync(password, ct).ConfigureAwait(false))
@@ -548,11 +563,13 @@ public sealed class BrainSync : IAsyncDisposable
 		byte[] blob;
 		byte[] key;
 		BrainKeyParameters parameters;
+		long edits;
 
 		lock (_stateLock)
 		{
 			key = _key!;
 			parameters = _state!.Parameters;
+			edits = _edits;
 		}
 
 		try
@@ -591,7 +608,7 @@ public sealed class BrainSync : IAsyncDisposable
 
 			_state.LastKnownRevision = revision;
 			_state.LastSyncedUtc = _time.GetUtcNow();
-			_state.Dirty = false;
+			_state.Dirty = _edits != edits;
 			_state.Problem = BrainSyncProblem.None;
 			Save();
 		}
