@@ -44,7 +44,8 @@ public static class ActionCatalog
         "list" => ItemKind.TaskList,
         _ => (action is AgentAction.CreateDraft or AgentAction.CreateReplyDraft) ? ItemKind.Draft
            : action is AgentAction.CreateEvent ? ItemKind.Event
-           : action is AgentAction.CreateTask or AgentAction.CreateTaskList ? ItemKind.Task
+           : action is AgentAction.CreateTask ? ItemKind.Task
+           : action is AgentAction.CreateTaskList ? ItemKind.TaskList
            : action is AgentAction.CreateContact ? ItemKind.Contact
            : action is AgentAction.CreateFolder ? ItemKind.Folder
            : (ItemKind?)null,
