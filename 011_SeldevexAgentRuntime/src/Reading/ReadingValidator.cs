@@ -96,7 +96,7 @@ public static class ReadingValidator
         if (memory.Count != (reading.Memory?.Count ?? 0)) problems.Add("memory statements with unknown subjects or predicates were dropped");
 
         // A link points backwards: the step it reads from must exist already when the chain runs.
-        var staged = steps.Select(s => s.From is { Step: var n } && n > steps.Count ? s with { From = null } : s).ToList();
+        var staged = steps.Select(s => s.From is { Step: var n } && n >= s.N ? s with { From = null } : s).ToList();
         return new Result(reading with { Steps = staged, Refs = refs, Memory = memory }, problems);
     }
 
