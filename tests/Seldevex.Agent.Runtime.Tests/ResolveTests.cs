@@ -51,7 +51,7 @@ public class TimeResolverTests
     public void Backwards_range_is_corrected_and_whole_days_are_all_day()
     {
         var backwards = TimeResolver.Resolve(TimeRef(new AssistantTime("2026-12-19T15:00", "2026-12-19T14:00"), AssistantRefBy.Range), Clock);
-        Assert.Equal(new DateTime(2026, 12, 20), backwards.End);
+        Assert.Equal(new DateTime(2026, 12, 19, 16, 0, 0), backwards.End);
         Assert.Contains("end", backwards.Assumed);
 
         var days = TimeResolver.Resolve(TimeRef(new AssistantTime("2026-12-21", "2026-12-23"), AssistantRefBy.Range), Clock);

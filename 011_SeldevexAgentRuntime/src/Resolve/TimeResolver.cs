@@ -52,7 +52,7 @@ public static class TimeResolver
         if (start is { } dtStart && end is { } dtEnd && dtEnd < dtStart)
         {
             // A range that runs backwards is corrected, not carried forward.
-            end = allDay || dtStart.Date == dtEnd.Date ? dtStart.Date.AddDays(1) : dtStart.AddHours(1);
+            end = allDay ? dtStart.Date.AddDays(1) : dtStart.AddHours(1);
             assumed.Add("end");
         }
 
