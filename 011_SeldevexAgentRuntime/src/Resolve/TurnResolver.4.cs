@@ -234,6 +234,7 @@ public sealed partial class TurnResolver
         // risk and args resolution then see.
         if (target is StepTarget.Mails { AccountId: { } accountId } && scope.IsAll)
             scope = AccountScope.Of(accountId);
+        _scopes[step.N] = scope;
 
         var args = await ResolveStepAsync(step, action, scope, ct).ConfigureAwait(false);
         var assessment = PlanPolicy.Assess(action, target, args, count, _index);
@@ -256,6 +257,7 @@ public sealed partial class TurnResolver
 
         var pronounArgs = step.Args
             .Where(a => a.Name is "to" or "attendees"
+                && (a.Refs ?? (a.Ref is null ? [] : [a.Ref])).Any()
                 && (a.Refs ?? (a.Ref is null ? [] : [a.Ref]))
                     .Select(Ref)
                     .All(r => r is not null && r.By == "pronoun"))
