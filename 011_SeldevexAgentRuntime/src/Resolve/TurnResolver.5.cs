@@ -243,9 +243,9 @@ public sealed partial class TurnResolver
     /// <summary>How many of a set a reading asks for, or 0 for the lot of them.</summary>
     private static int LimitOf(string scope)
         => scope == null ? 0
-         : scope.StartsWith("count:", StringComparison.Ordinal) ? int.Parse(scope["count:".Length..])
+         : scope.StartsWith("count:", StringComparison.Ordinal) ? (int.TryParse(scope["count:".Length..], out var c) ? c : 0)
          : scope is "superlative:latest" or "superlative:oldest" or "one" ? 1
-         : scope.StartsWith("ordinal:", StringComparison.Ordinal) ? int.Parse(scope["ordinal:".Length..])
+         : scope.StartsWith("ordinal:", StringComparison.Ordinal) ? (int.TryParse(scope["ordinal:".Length..], out var n) ? n : 0)
          : 0;
 
     /// <summary>
