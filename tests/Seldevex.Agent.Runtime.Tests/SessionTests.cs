@@ -107,6 +107,17 @@ public class SessionTests
         var confirmed = await session.ConfirmAsync(new PlanConfirmation(plan.Id, [1]), CancellationToken.None);
         Assert.Equal(plan.Id, Assert.IsType<AgentTurn.Plan>(confirmed).Resolved.Id);
         Assert.IsType<AgentTurn.Nothing>(await session.ConfirmAsync(new PlanConfirmation(plan.Id, []), CancellationToken.None));
+
+        // Rejecting the first step of a chain drops every step that follows from it.
+        var chain = new AgentRequest("find the shop's mails, delete them, then mark them read", PreRead: new AssistantReading(1, AssistantReadingKinds.Command, "en", null,
+            [new AssistantStep(1, "SearchMail", null, null, null, false, null, [new AssistantArg("sender", "r1")], 0.9, null, "find mails from Shop"),
+             new AssistantStep(2, "Delete", null, new AssistantStepLink(1, "items"), null, false, null, [], 0.9, null, "delete them"),
+             new AssistantStep(3, "MarkRead", null, new AssistantStepLink(2, "items"), null, false, null, [], 0.9, null, "mark them read")],
+            [new AssistantRef("r1", AssistantRefKinds.Person, AssistantRefBy.Name, "Shop", "shop")],
+            null, null, 0.9));
+        var chained = Assert.IsType<AgentTurn.Plan>(await session.HandleAsync(chain, CancellationToken.None)).Resolved;
+        Assert.Equal([null, 1, 2], chained.Steps.Select(s => s.DependsOn));
+        Assert.IsType<AgentTurn.Nothing>(await session.ConfirmAsync(new PlanConfirmation(chained.Id, [2, 3]), CancellationToken.None));
     }
 
     [Fact]

@@ -49,8 +49,8 @@ public sealed class AgentSession(
     public async Task<AgentTurn> HandleAsync(AgentRequest request, CancellationToken ct)
     {
         // One request or answer at a time: turn state, last plan and last turn are shared by
-        // HandleAsync and AnswerAsync, so the gate serialises them. ConfirmAsync and ReportAsync
-        // do not take it.
+        // HandleAsync, AnswerAsync and ConfirmAsync, so the gate serialises them. ReportAsync
+        // does not take it.
         await _gate.WaitAsync(ct).ConfigureAwait(false);
         try
         {
@@ -196,24 +196,38 @@ public sealed class AgentSession(
         finally { _gate.Release(); }
     }
 
-    public Task<AgentTurn> ConfirmAsync(PlanConfirmation confirmation, CancellationToken ct)
+    public async Task<AgentTurn> ConfirmAsync(PlanConfirmation confirmation, CancellationToken ct)
     {
-        if (_lastPlan is null || _lastPlan.Id != confirmation.PlanId)
-            return Task.FromResult<AgentTurn>(AgentTurn.Nothing.Instance);
-        // Accepted steps, with dependants dropped.
-        List<ResolvedStep> accepted = _lastPlan.Steps
-            .Where(s => confirmation.AcceptedSteps.Contains(s.N)).ToList();
-        // A single pass: a step whose parent was rejected is dropped, but a grandchild of a
-        // rejected step stays if its direct parent was accepted and then dropped here.
-        accepted = accepted.Where(s => s.DependsOn is null || accepted.Any(a => a.N == s.DependsOn)).ToList();
-        if (accepted.Count == 0)
-            return Task.FromResult<AgentTurn>(AgentTurn.Nothing.Instance);
-        // The confirmed plan replaces the last plan, so a second confirmation can only narrow it
-        // further.
-        ResolvedPlan confirmed = _lastPlan with { Steps = accepted };
-        _lastPlan = confirmed;
-        if (_lastTurn is not null) _lastTurn.Plan = confirmed;
-        return Task.FromResult<AgentTurn>(new AgentTurn.Plan(confirmed));
+        await _gate.WaitAsync(ct).ConfigureAwait(false);
+        try
+        {
+            if (_lastPlan is null || _lastPlan.Id != confirmation.PlanId)
+                return AgentTurn.Nothing.Instance;
+            // Accepted steps, with dependants dropped.
+            List<ResolvedStep> accepted = _lastPlan.Steps
+                .Where(s => confirmation.AcceptedSteps.Contains(s.N)).ToList();
+            // Repeated until nothing more is dropped: a step whose parent was rejected or dropped
+            // is dropped too, so every dependant down the chain goes.
+            int before;
+            do
+            {
+                before = accepted.Count;
+                accepted = accepted.Where(s => s.DependsOn is null || accepted.Any(a => a.N == s.DependsOn)).ToList();
+            }
+            while (accepted.Count != before);
+            if (accepted.Count == 0)
+                return AgentTurn.Nothing.Instance;
+            // The confirmed plan replaces the last plan, so a second confirmation can only narrow it
+            // further.
+            ResolvedPlan confirmed = _lastPlan with { Steps = accepted };
+            _lastPlan = confirmed;
+            ConversationContext.Turn? owner = _lastTurn?.Plan?.Id == confirmed.Id
+                ? _lastTurn
+                : _context.Turns(_clock.LocalNow).LastOrDefault(t => t.Plan?.Id == confirmed.Id);
+            if (owner is not null) owner.Plan = confirmed;
+            return new AgentTurn.Plan(confirmed);
+        }
+        finally { _gate.Release(); }
     }
 
     public async Task ReportAsync(PlanOutcome outcome, CancellationToken ct)
