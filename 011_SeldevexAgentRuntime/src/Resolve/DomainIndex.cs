@@ -15,7 +15,7 @@ namespace Seldevex.Agent.Runtime.Resolve;
 /// <summary>
 /// The snapshot grounding is built from: every account and its folders / calendars / task lists / categories,
 /// flattened into <see cref="Container"/>s and <see cref="AccountEntry"/>s. Loaded once per plan — grounding is
-/// context, never a tool result (PLAN.md §5.7). No domain logic: it lists and flattens what domain methods return.
+/// context, never a tool result. No domain logic: it lists and flattens what domain methods return.
 /// </summary>
 public sealed class DomainIndex
 {
@@ -98,7 +98,7 @@ public sealed class DomainIndex
         return new DomainIndex { Accounts = accounts, ContactLists = contactLists, Containers = containers };
     }
 
-    /// <summary>Well-known folder keys (PLAN.md §5.6) translate to a SpecialFolderType on resolution.</summary>
+    /// <summary>Well-known folder keys translate to a SpecialFolderType on resolution.</summary>
     public static SpecialFolderType? SpecialOf(string wellKnown) => wellKnown switch
     {
         "inbox" => SpecialFolderType.Inbox,
