@@ -16,9 +16,9 @@ using Seldevex.Mail.Api.Contracts.Assistant;
 namespace Seldevex.Agent.Runtime.Resolve;
 
 // Methods of another version of TurnResolver, moved here unchanged from TurnResolver.cs
-// (ChooseActionAsync) and TurnResolver.7.cs (ResolveEventArgsAsync, ResolveTaskArgsAsync); nothing
-// in this version calls them. ResolveMemoryAsync below is TurnResolver.7.cs's whole first-commit
-// method, kept for its person_contact and person.contact blocks: TurnResolver.7.cs builds the
+// (ChooseActionAsync) and TurnResolver.Memory.cs (ResolveEventArgsAsync, ResolveTaskArgsAsync); nothing
+// in this version calls them. ResolveMemoryAsync below is TurnResolver.Memory.cs's whole first-commit
+// method, kept for its person_contact and person.contact blocks: TurnResolver.Memory.cs builds the
 // method without them, since they name types and members that stand nowhere in this version
 // (TurnState.Steps, ArgRefs, AssistantRef.Key/PersonKind, ItemKind.Person/Unknown, Candidate.Text,
 // BrainEntryKind.PersonEmail, BrainSubject.Person, BrainSource.Suggested,
