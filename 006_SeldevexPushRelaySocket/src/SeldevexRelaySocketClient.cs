@@ -230,38 +230,28 @@ public sealed class SeldevexRelaySocketClient : ISeldevexRelaySocketClient, IAsy
 
             State = RelaySocketConnectionState.Connecting;
 
-            RelaySocketStartResult result;
+            RelaySocketStartResult? result = null;
             try
             {
                 result = await ConnectAsync(session, cancellationToken).ConfigureAwait(false);
+                return result;
             }
-            catch
+            finally
             {
-                lock (_gate)
+                // On a failed or cancelled first connect the session is torn down completely. The
+                // next StartAsync then begins from scratch, and no reconnect loop is left running.
+                if (result is not { IsConnected: true })
                 {
-                    _session = null;
+                    lock (_gate)
+                    {
+                        _session = null;
+                    }
+
+                    State = RelaySocketConnectionState.Stopped;
+                    session.Lifetime.Cancel();
+                    await session.DisposeConnectionAsync().ConfigureAwait(false);
                 }
-
-                State = RelaySocketConnectionState.Stopped;
-                session.Lifetime.Cancel();
-                await session.DisposeConnectionAsync().ConfigureAwait(false);
-                throw;
             }
-            // On a failed first connect the session is torn down completely. The next StartAsync
-            // then begins from scratch, and no reconnect loop is left running.
-            if (!result.IsConnected)
-            {
-                lock (_gate)
-                {
-                    _session = null;
-                }
-
-                State = RelaySocketConnectionState.Stopped;
-                session.Lifetime.Cancel();
-                await session.DisposeConnectionAsync().ConfigureAwait(false);
-            }
-
-            return result;
         }
         finally
         {
